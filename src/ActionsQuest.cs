@@ -134,7 +134,7 @@ public class QuestTypeMessage : QuestType
 	{
 		base.Process();
 
-		if (m_State != QuestState.Complete)
+		if (m_State == QuestState.Locked)
 		{
 			m_State = QuestState.Complete;
 		}

@@ -1,4 +1,5 @@
 using Jet;
+using Debug = Jet.Debug;
 using UnityEngine;
 using Advertisements = UnityEngine.Advertisements;
 using Newtonsoft.Json.Linq;

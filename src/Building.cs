@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Jet;
+using Debug = Jet.Debug;
 using Jet.SVG;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -1452,7 +1453,7 @@ public class Building : MonoBehaviour
             {
                 // The screen-space drag offset keeps the building from sitting under the finger.
                 // The result is snapped, so the building moves in whole cells.
-                Vector3 pos = GameWorld.GetInstance().GetTerrainPosUnderTouch(touches [0].position + (Vector2)CameraController.GetInstance().GetBuildingScreenSpaceDragOffset());
+                Vector3 pos = GameWorld.GetInstance().GetTerrainPosUnderTouch((Vector2)touches [0].position + (Vector2)CameraController.GetInstance().GetBuildingScreenSpaceDragOffset());
 
                 pos = SnapToGrid(pos, m_GridSize);
                 transform.position = pos;

@@ -72,7 +72,7 @@ public class FishingSpot : HarvestableBuilding
 
     protected override bool IsHarvestingAllowed()
     {
-        // Only one spot can harvest at a time, and only while the boat is fishing at a spot.
+        // Only one spot can harvest at a time, and only while the boat is on shore to take the crew out.
         FishingSpot spot = GetActiveFishingSpot();
         if (spot != null)
         {
@@ -84,7 +84,7 @@ public class FishingSpot : HarvestableBuilding
             return false;
         }
 
-        if (FishingBoat.GetInstance().GetState() != FishingBoat.State.eFishingAtSpot)
+        if (FishingBoat.GetInstance().GetState() != FishingBoat.BoatState.eOnShore)
         {
             return false;
         }

@@ -897,6 +897,13 @@ public class GameWorld : MonoBehaviour
     /// </summary>
     public float GetTerrainHeight(float xPos, float zPos)
     {
+        Vector3 normal;
+        return GetTerrainHeight(xPos, zPos, out normal);
+    }
+
+    public float GetTerrainHeight(float xPos, float zPos, out Vector3 normal)
+    {
+        normal = Vector3.up;
         Ray ray = new Ray(new Vector3(xPos, 40, zPos), new Vector3(0, -1, 0));
 
         float maxY = -1;
@@ -916,6 +923,7 @@ public class GameWorld : MonoBehaviour
                     if (tierYPos > maxY)
                     {
                         maxY = tierYPos;
+                        normal = hits[i].normal;
                     }
                 }
             }
@@ -986,7 +994,7 @@ public class GameWorld : MonoBehaviour
     public void RemoveBuilding(Building b)
     {
         // The tech tree is only notified for buildings that have started being built.
-        if(b.GetBuildState() != Building.BuildState.eNotBuilt)
+        if(b.GetBuildState() != Building.BuildState.eBuildState_NotPlaced)
         {
             TechTree.Instance().OnRemoveBuilding(b.GetDatabaseID());
         }

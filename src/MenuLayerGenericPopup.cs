@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Jet;
+using Debug = Jet.Debug;
 using Jet.Menus;
 using Jet.SVG;
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Jet;
+using Debug = Jet.Debug;
 using Jet.IO;
 using Jet.Actions;
 using Jet.Menus;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Jet;
+using Debug = Jet.Debug;
 using Jet.SVG;
 using System.Collections.Generic;
 
@@ -163,7 +164,7 @@ public class MenuLayerHUDLevelUp : MenuLayerHUDBase
         MenuLayerHUDProgressIndicators.SuppressCharacterMessageBubbles(20.0f);
     }
 
-    public override bool ExitPage(Menus.eMenuAction action = Menus.eMenuAction.eAction_Select)
+    public override bool ExitPage(Jet.Menus.eMenuAction action = Jet.Menus.eMenuAction.eAction_Select)
     {
         // When the base refuses to exit, rewards and the showing flag are kept so the page stays
         // consistent.

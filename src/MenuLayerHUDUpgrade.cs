@@ -1,4 +1,5 @@
 using Jet;
+using Debug = Jet.Debug;
 using Jet.SVG;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Jet;
+using Debug = Jet.Debug;
 using Jet.SVG;
 using Jet.Menus;
 

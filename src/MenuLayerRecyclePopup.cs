@@ -95,7 +95,7 @@ public class MenuLayerRecyclePopup : MenuLayerMessageBox
                     break;
 
                 case MenuAction.eRecycle:
-                    Singleton<Economy>.Instance().ModifyResourceAmount(m_ResourceId, -m_AmountToRecycle);
+                    Singleton<Economy>.Instance().ModifyResourceAmount(m_ResourceId, -m_AmountToRecycle, false);
                     // The profile is saved right after the removal, so the deduction is kept; the
                     // storehouse HUD is then refreshed to show the new count.
                     PlayerProfile.Instance().Save();

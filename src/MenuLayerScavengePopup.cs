@@ -172,11 +172,11 @@ public class MenuLayerScavengePopup : MenuLayerMessageBox
                     // Rewards are granted on dismissal, not when the popup opens.
                     if(m_BundleReward != null)
                     {
-                        Jet.Singleton<Economy>.Instance().AwardResources(m_BundleReward);
+                        Jet.Singleton<Economy>.Instance().AwardResources(m_BundleReward, false);
                     }
                     if(m_Reward != null)
                     {
-                        Jet.Singleton<Economy>.Instance().ModifyResourceAmount(m_Reward.m_Reward, 1);
+                        Jet.Singleton<Economy>.Instance().ModifyResourceAmount(m_Reward.m_Reward, 1, false);
                         if(m_BuildingData != null)
                         {
                             // XP is the building's removal time converted by the economy; with no

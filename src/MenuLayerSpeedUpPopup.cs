@@ -194,7 +194,7 @@ public class MenuLayerSpeedUpPopup : MenuLayerMessageBox
             return;
         }
 
-        m_timeLeftText.SetNumber(timeLeft, SVG.SVGTextNumberFormat.SVGTextNumberFormat_dD_hH_mM_sS_Longest2);
+        m_timeLeftText.SetNumber(timeLeft, Jet.SVG.SVGTextNumberFormat.SVGTextNumberFormat_dD_hH_mM_sS_Longest2);
 
         // The price follows the shrinking time left, so the text is rebuilt only when the
         // converted cost actually changes.
@@ -208,7 +208,7 @@ public class MenuLayerSpeedUpPopup : MenuLayerMessageBox
             // purchase.
             if (m_Cost <= Jet.Singleton<Economy>.Instance().Premium)
             {
-                m_ButtonText.SetText(string.Format(SVG.DictionaryManager.Instance().GetDictionary().GetPhrase("ExchangeForPremium"), m_Cost));
+                m_ButtonText.SetText(string.Format(Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase("ExchangeForPremium"), m_Cost));
             }
             else
             {

@@ -45,7 +45,7 @@ internal class InboxCard
 
         string action = m_FBMessage.ContainsRandomGift() == false ? "Request" : "Gift";
         // The looked-up phrase is used as a format string, with the sender put in at {0}.
-        action=SVG.DictionaryManager.Instance().GetDictionary().GetPhrase(action);
+        action=Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase(action);
         m_Title.SetText(string.Format(action, m_FBMessage.m_From));
 
         m_Icon.SetTexture("HUD_Icon_Message.png");

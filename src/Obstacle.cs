@@ -49,7 +49,7 @@ public class Obstacle : Building
 		base.OnRemove ();
 
 		// Removing an obstacle that was still initiating returns no spawn point, rewards or stats.
-		if (GetBuildState() != Building.BuildState.eBuildState_Initiating)
+		if (GetBuildState() != Building.BuildState.eBuildState_NotPlaced)
 		{
 			GameWorld.GetInstance().GetObstacleManager().AddObstacleSpawnPoint(this);
 			Vector2 gridSize = GetGridSize();

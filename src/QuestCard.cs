@@ -145,7 +145,7 @@ public class QuestCard
         m_IconName.SetTextTag(quest.Data.GetResourceNameTag());
         m_IconNamePlate.SetVisible(true);
 
-        int playerlevel = Singleton<Economy>.Instance().XpLevelTruncated;
+        int playerlevel = quest.CreatedAtLevel;
 
         // Rewards fill slots in this order, premium, coins, XP, skipping zeros; once two slots are
         // filled any later reward is dropped.

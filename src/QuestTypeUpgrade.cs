@@ -19,7 +19,7 @@ public class QuestTypeUpgrade : QuestType
 	{
 		base.Process();
 
-		if (m_State == QuestState.Incomplete)
+		if (m_State == QuestState.Locked)
 		{
 			int currentLevel = TechTree.Instance().GetBuildingPeakLevel(m_TargetBuilding);
 

@@ -10,6 +10,7 @@ public class SceneControllerInGame : SceneController
 	public SceneControllerInGame()
 	{
 		ms_This = this;
+		m_SceneID = SceneID.eInGame;
 	}
 	
 	public static SceneControllerInGame Instance()

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Jet;
+using Debug = Jet.Debug;
 using Jet.SVG;
 
 public class TechTree
@@ -149,7 +150,7 @@ public class TechTree
 		string preReqTool = levelData.m_PreReqTool; 
 		if (!string.IsNullOrEmpty(preReqTool)) 
 		{
-			if (!Jet.Economy.Instance().HasResources(new ResourceBundle(preReqTool, 1) ))
+			if (!Economy.Instance().HasResources(new ResourceBundle(preReqTool, 1) ))
 			{
 				// Missing prereq tool if it is required to buy something
 				reason.SetReason(TechTree.PreReqFailure.Reason.eToolMissing, levelData);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Jet;
+using Debug = Jet.Debug;
 
 public class WebViewManager : Singleton<WebViewManager>
 {

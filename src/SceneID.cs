@@ -1,0 +1,5 @@
+public enum SceneID
+{
+	eNone,
+	eInGame,
+}

@@ -1,0 +1,76 @@
+// Stand-in for the Unity engine's Application, RuntimePlatform, SystemLanguage and SystemInfo.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXPlayer = 1,
+		IPhonePlayer = 8,
+		Android = 11,
+		LinuxPlayer = 13
+	}
+
+	public enum SystemLanguage
+	{
+		Arabic = 1,
+		English = 10,
+		French = 14,
+		German = 15,
+		Italian = 21,
+		Portuguese = 28,
+		Russian = 30,
+		Spanish = 34,
+		Turkish = 37
+	}
+
+	public class Application
+	{
+		static string s_PersistentDataPath;
+
+		// UNITY_PERSISTENT_DATA_PATH, or SetPersistentDataPath, or ./SaveData; created on use.
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = s_PersistentDataPath ?? Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+				if (string.IsNullOrEmpty(path))
+				{
+					path = "SaveData";
+				}
+				path = Path.GetFullPath(path);
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+
+		public static void SetPersistentDataPath(string path)
+		{
+			s_PersistentDataPath = path;
+		}
+
+		public static RuntimePlatform platform
+		{
+			get { return RuntimePlatform.LinuxPlayer; }
+		}
+
+		public static SystemLanguage systemLanguage
+		{
+			get { return SystemLanguage.English; }
+		}
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("[Application] OpenURL: " + url);
+		}
+	}
+
+	public class SystemInfo
+	{
+		public static string deviceModel
+		{
+			get { return "Engine stand-in"; }
+		}
+	}
+}

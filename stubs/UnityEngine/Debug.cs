@@ -1,0 +1,69 @@
+// Stand-in for the Unity engine's Debug: log lines to the console with a level prefix.
+using System;
+
+namespace UnityEngine
+{
+	public class Debug
+	{
+		static void Write(string level, object message)
+		{
+			Console.WriteLine("[" + level + "] " + (message == null ? "Null" : message.ToString()));
+		}
+
+		public static void Log(object message)
+		{
+			Write("Log", message);
+		}
+
+		public static void Log(object message, Object context)
+		{
+			Write("Log", message);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write("Warning", message);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			Write("Warning", message);
+		}
+
+		public static void LogError(object message)
+		{
+			Write("Error", message);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			Write("Error", message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write("Exception", exception);
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			Write("Exception", exception);
+		}
+
+		public static void Assert(bool condition)
+		{
+			if (!condition)
+			{
+				Write("Error", "Assertion failed");
+			}
+		}
+
+		public static void Assert(bool condition, object message)
+		{
+			if (!condition)
+			{
+				Write("Error", "Assertion failed: " + message);
+			}
+		}
+	}
+}

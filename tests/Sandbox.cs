@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using UnityEngine;
+
+/// <summary>
+/// Runs a test body in fresh copies of the game, the stand-ins and the tests (a collectible load
+/// context), so every test starts a new game with no static state left from another test, and gives
+/// it an empty save folder. Boot runs frames from the start until the world is fully loaded.
+/// </summary>
+public static class Sandbox
+{
+	public static void Run(Type type, string method, params object[] args)
+	{
+		string dir = Path.GetDirectoryName(typeof(Sandbox).Assembly.Location);
+		AssemblyLoadContext context = new IsolatedContext(dir);
+		try
+		{
+			Type isolated = context.LoadFromAssemblyPath(typeof(Sandbox).Assembly.Location).GetType(type.FullName);
+			isolated.GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).Invoke(Activator.CreateInstance(isolated), args);
+		}
+		catch (TargetInvocationException e)
+		{
+			System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+		finally
+		{
+			context.Unload();
+		}
+	}
+
+	public static string NewSaveFolder()
+	{
+		string path = Path.Combine(Path.GetTempPath(), "camp-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(path);
+		Application.SetPersistentDataPath(path);
+		return path;
+	}
+
+	public static void Boot(int maxFrames = 3000)
+	{
+		new GameObject("Game").AddComponent<Game>();
+		for (int i = 0; i < maxFrames && !(GameWorld.GetInstance() != null && GameWorld.GetInstance().IsFullyLoaded()); i++)
+		{
+			EngineHost.Step();
+		}
+		Xunit.Assert.True(GameWorld.GetInstance().IsFullyLoaded(), "the world did not load");
+		EngineHost.Step(2);
+	}
+
+	private class IsolatedContext : AssemblyLoadContext
+	{
+		private readonly string m_Dir;
+
+		public IsolatedContext(string dir) : base(true)
+		{
+			m_Dir = dir;
+		}
+
+		protected override Assembly Load(AssemblyName name)
+		{
+			if (name.Name == "Game" || name.Name == "Stubs" || name.Name == "Tests")
+			{
+				return LoadFromAssemblyPath(Path.Combine(m_Dir, name.Name + ".dll"));
+			}
+			return null;
+		}
+	}
+}
