@@ -41,12 +41,16 @@ public static class Sandbox
 	public static void Boot(int maxFrames = 3000)
 	{
 		new GameObject("Game").AddComponent<Game>();
-		for (int i = 0; i < maxFrames && !(GameWorld.GetInstance() != null && GameWorld.GetInstance().IsFullyLoaded()); i++)
+		for (int i = 0; i < maxFrames && !IsUp(); i++)
 		{
 			EngineHost.Step();
 		}
-		Xunit.Assert.True(GameWorld.GetInstance().IsFullyLoaded(), "the world did not load");
-		EngineHost.Step(2);
+		Xunit.Assert.True(IsUp(), "the world did not load");
+	}
+
+	private static bool IsUp()
+	{
+		return GameWorld.GetInstance() != null && GameWorld.GetInstance().IsFullyLoaded() && MenuLayerLoadScreen.GetInstance().IsFullyHidden();
 	}
 
 	private class IsolatedContext : AssemblyLoadContext
