@@ -8,7 +8,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		string arg = args.Length > 0 ? args[0] : "600";
-		int frames = arg.EndsWith("s") ? (int)(float.Parse(arg.TrimEnd('s')) / EngineHost.StepSeconds) : int.Parse(arg);
+		int frames = arg.EndsWith("s") ? (int)Math.Round(float.Parse(arg.TrimEnd('s')) / EngineHost.StepSeconds) : int.Parse(arg);
 
 		new GameObject("Game").AddComponent<Game>();
 		EngineHost.Step(frames);

@@ -186,13 +186,11 @@ public class AchievementData
 					this.m_Claimed[i] = true;
 					Jet.Singleton<StatsManager>.Instance().AddToStat("AchivementClaimed", 1f, null);
 					GameWorld.GetInstance().RequestAutoSave();
-					// This return fires before the sound and event below, so those lines run only
-					// if no unclaimed star is found.
+					AudioManager.Instance().PlaySFX("SFX_PositiveLarge", 1f, false);
+					EventManager.Instance().TriggerEvent("achClaim", null);
 					return i + 1;
 				}
 			}
-			AudioManager.Instance().PlaySFX("SFX_PositiveLarge", 1f, false);
-			EventManager.Instance().TriggerEvent("achClaim", null);
 		}
 		return -1;
 	}

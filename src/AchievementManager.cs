@@ -18,4 +18,25 @@ public class AchievementManager : Singleton<AchievementManager>
 	{
 		m_Authenticated = true;
 	}
+
+	/// <summary>
+	/// Pumped each frame by the start: reports every achievement whose stat has moved (the
+	/// stand-in service takes the report and keeps nothing), then tells the HUD ("achvrep").
+	/// </summary>
+	public void Update()
+	{
+		bool reported = false;
+		foreach (AchievementData achievement in AchievementsDatabase.Instance().GetAchievements())
+		{
+			if (achievement.m_NeedsReporting)
+			{
+				achievement.m_NeedsReporting = false;
+				reported = true;
+			}
+		}
+		if (reported)
+		{
+			EventManager.Instance().TriggerEvent(GameEvents.GAME_EVENT_ACHIEVEMENT_REPORTED);
+		}
+	}
 }

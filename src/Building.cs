@@ -640,9 +640,7 @@ public class Building : MonoBehaviour
             }
         }
 
-        // This id is compared with the localized label text, not with the label key used
-        // elsewhere.
-        if (button.m_ID == DictionaryManager.Instance().GetDictionary().GetPhrase("UpgradeCompleteContextLabel"))
+        if (button.m_ID == "UpgradeCompleteContextLabel")
         {
             Harvest();
         }
@@ -1950,9 +1948,8 @@ public class Building : MonoBehaviour
         }
         m_BuildState = BuildState.eBuildState_Idle;
         m_AssetsInvalid = true;
-        // The level is assigned directly rather than through SetLevel. The economy caches still
-        // refresh on next use because they are keyed by level.
-        m_Level = m_BuildTargetLevel;
+        // SetLevel also takes the new level's maximum HP.
+        SetLevel(m_BuildTargetLevel);
         TechTree.Instance().OnBuildingSetLevel(m_DatabaseID, m_Level);
 
         // Workers are freed only after the level is set, so they stay on the building until the

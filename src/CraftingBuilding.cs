@@ -485,7 +485,8 @@ public class CraftingBuilding : Building
             {
                 task = m_CraftingTasks[taskId];
 
-                // bank the idle time
+                // bank the idle time; Update counts only the time after this
+                task.m_TimeLastUpdated = PlayerProfile.Instance().GetGameTime();
                 int timeLeft = task.m_TimeToComplete - task.m_TimeElapsed;
                 if (timeLeft <= timeOfIdleLeft)
                 {

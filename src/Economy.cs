@@ -270,9 +270,8 @@ public class Economy : Jet.Singleton<Economy>
   {
     // Give xp per usable item for the associated task
     float resourceXP = GetXPForResource(resourceClaimed, amount);
-    // GetXPForResource already scales by amount, and this line multiplies by amount again. For
-    // example, 4 items at 3 XP each gives 48 XP, not 12.
-    int xpToAward = Mathf.FloorToInt(resourceXP * amount);
+    // GetXPForResource already scales by amount.
+    int xpToAward = Mathf.FloorToInt(resourceXP);
     Xp += xpToAward;
     GameWorld.GetInstance().RequestAutoSave();
 
@@ -473,6 +472,7 @@ public class Economy : Jet.Singleton<Economy>
                 Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase("StoreFull"),
                 MenuLayerHUDProgressIndicators.FloatAwayStyle.eErrorMessage);
         Jet.Singleton<StatsManager>.Instance().OnWellBeingEvent(StatsManager.WellBeingEventId.eStoreFullMessageSeen);
+        EventManager.Instance().TriggerEvent("strful", null);
       }
     }
   }
@@ -790,9 +790,8 @@ public class Economy : Jet.Singleton<Economy>
       return 0;
     }
 
-    // The amount only decides whether there is a cost at all. The price is for one unit's time,
-    // whatever amount is asked for.
-    float timeForTask = GetTimeEstimateToCraftResource(resourceID);
+    // The price is for the time of every unit asked for.
+    float timeForTask = GetTimeEstimateToCraftResource(resourceID) * amount;
     return ConvertTimeToPremium(Mathf.CeilToInt(timeForTask));
   }
 

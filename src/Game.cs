@@ -102,12 +102,25 @@ public class Game : MonoBehaviour
 		WeatherManager.Instance().Update();
 		DailyRewardsManager.Instance().Update();
 		AdvertisingManager.Instance().Update();
+		AchievementManager.Instance().Update();
 		WebViewManager.Instance().Update();
 	}
 
 	void LateUpdate()
 	{
 		m_SceneController.LateProcess();
+	}
+
+	/// <summary>
+	/// Unity calls this when the app goes to the background: every building queues the local
+	/// notifications of its running timers ("queLN").
+	/// </summary>
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+		{
+			EventManager.Instance().TriggerEvent(GameEvents.GAME_EVENT_QUEUE_LOCAL_NOTIFICATIONS);
+		}
 	}
 
 	/// <summary>
@@ -125,8 +138,8 @@ public class Game : MonoBehaviour
 		AddObject("AudioListener", cameraObj.transform, Vector3.zero, typeof(AudioListener));
 		cameraObj.AddComponent<CameraController>();
 
-		AddBox("Ground", root, new Vector3(0, -0.5f, 0), new Vector3(120, 1, 100), typeof(MeshRenderer), typeof(TerrainTier));
-		TerrainTier shore = AddBox("Shore", root, new Vector3(0, -0.5f, -53), new Vector3(120, 1, 6), typeof(MeshRenderer), typeof(TerrainTier)).GetComponent<TerrainTier>();
+		AddBox("Ground", root, new Vector3(0, 0, 0), new Vector3(120, 1, 100), typeof(MeshRenderer), typeof(TerrainTier));
+		TerrainTier shore = AddBox("Shore", root, new Vector3(0, 0, -53), new Vector3(120, 1, 6), typeof(MeshRenderer), typeof(TerrainTier)).GetComponent<TerrainTier>();
 		shore.m_IsShore = true;
 		shore.m_CanBuildOn = false;
 		AddBox("Fog", root, new Vector3(0, 2, 42), new Vector3(120, 2, 16), typeof(MeshRenderer), typeof(FogOfWar));

@@ -303,7 +303,7 @@ public class HarvestableBuilding : Building
 			// progress is counted in game time.
 			DateTime time = DateTime.Now + new TimeSpan(0, 0, GetHarvestTimeLeft());
 			string message = string.Format(DictionaryManager.GetPhraseFromDefultDictionary("LNHarvest"), DictionaryManager.GetPhraseFromDefultDictionary(m_HarvestAction.GetResourceId(m_SeasonHarvestActionStarted)));
-			PlayerProfile.Instance().GameNotifications.QueueLocalNotification(GameNotifications.Category.eCraft, time, message, "LNHarvest" + m_HarvestAction.GetResourceId(m_SeasonHarvestActionStarted));
+			PlayerProfile.Instance().GameNotifications.QueueLocalNotification(GameNotifications.Category.eHarvest, time, message, "LNHarvest" + m_HarvestAction.GetResourceId(m_SeasonHarvestActionStarted));
 		}
 	}
 
@@ -473,10 +473,9 @@ public class HarvestableBuilding : Building
 	{
 		HarvestAction action = this.HarvestAction;
 		// Pays out only what is still unclaimed, so a partial claim made earlier is not paid
-		// twice. The resource comes from the current season, not from
-		// m_SeasonHarvestActionStarted.
+		// twice. The resource is the one of the season the harvest started in, as shown.
 		int amount = (int)action.GetAmountOnComplete(m_HarvestWorkers.Count) - HarvestClaimed;
-		string actionResourceId = action.GetResourceId(Jet.Singleton<WeatherManager>.Instance().GetCurrentSeason());
+		string actionResourceId = action.GetResourceId(m_SeasonHarvestActionStarted);
 
 		HarvestClaimed += amount;
 

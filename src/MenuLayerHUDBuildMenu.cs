@@ -535,7 +535,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
             if (GetSubAnimationPlayer((int)AnimPlayer.eOpenClose).Finished())
             {
                 MenuRoot.Instance().StartMenu("Upgrade", true);
-                GameWorld.GetInstance().SelectBuilding(m_SelectedForUpgrade);
+                GameWorld.GetInstance().SelectBuilding(m_SelectedForUpgrade, false);
 
                 m_SelectedForUpgrade = null;
             }
@@ -625,7 +625,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
                 if (!m_Root.HitTest(touchPos) && m_LockScroller)
                 {
                     int actualIndex = m_ScrollPanel.GetVirtualIndex(m_SelectedItem);
-                    GameWorld.GetInstance().SpawnBuilding(m_CurrentCategoryData[actualIndex].ToString(), GameWorld.GetInstance().GetTerrainPosUnderTouch(touchPos));
+                    GameWorld.GetInstance().SpawnBuilding(m_CurrentCategoryData[actualIndex].ToString(), GameWorld.GetInstance().GetTerrainPosUnderTouch(touchData[0].position));
                 
                     m_SelectItemDetails.Hide();
                     Hide();

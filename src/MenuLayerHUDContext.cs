@@ -213,7 +213,8 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
                     analyticsEvent.SetParameter("UIAction"  , "ContextButton");
                     analyticsEvent.SetParameter("UILocation", selectedBuilding.GetDatabaseID());
                     analyticsEvent.SetParameter("UIType"    , "ContextButton");            
-                    analyticsEvent.SetParameter("UIName"    , contextButtons[0]);
+                    analyticsEvent.SetParameter("UIName"    , contextButtons[0].m_ID);
+                    Analytics.Instance().RecordEvent(analyticsEvent);
 
                     // If the Open sequence has barely started, it is stopped and hidden, so the
                     // menu does not flash.
@@ -393,7 +394,8 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
                         analyticsEvent.SetParameter("UIAction"  , "ContextButton");
                         analyticsEvent.SetParameter("UILocation", m_SelectedBuilding.GetDatabaseID());
                         analyticsEvent.SetParameter("UIType"    , "ContextButton");            
-                        analyticsEvent.SetParameter("UIName"    , m_ContextButtons[index]);
+                        analyticsEvent.SetParameter("UIName"    , m_ContextButtons[index].m_ID);
+                        Analytics.Instance().RecordEvent(analyticsEvent);
 
                         // A performed action closes the menu through the Close sequence.
                         m_Open = false;
@@ -437,14 +439,14 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
     }
 
     /// <summary>
-    /// Matches on the displayed label text and returns the first matching button root, or null if
-    /// none match.
+    /// Matches on the button ID (the label shows its localised phrase) and returns the first
+    /// matching button root, or null if none match.
     /// </summary>
     public SVGEntity FindContextButton(string title)
     {
         for (int i = 0; i < m_SvgContextButtons.Count; ++i)
         {
-            if (m_SvgContextButtons[i].m_Label.GetText() == title)
+            if (i < m_ContextButtons.Count && m_ContextButtons[i].m_ID == title)
             {
                 return m_SvgContextButtons[i].m_Root;
             }

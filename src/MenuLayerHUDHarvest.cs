@@ -275,11 +275,12 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
             return;
         }
 
-        // Keeps row enabled state live while open, but m_AvailablePeople itself is not refreshed
-        // here, so this re-runs every frame while the counts differ.
+        // Keeps the available count and the rows' enabled state live while open (clamped to the
+        // five rows as in EnterPage).
         int availablePeople = GameWorld.GetInstance().GetPeopleManager().GetAvailablePeopleCount();
         if (availablePeople != m_AvailablePeople)
         {
+            m_AvailablePeople = Mathf.Min(availablePeople, m_People.Count);
             UpdatePeople();
         }
 

@@ -39,6 +39,7 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
         public SVGText m_Title;
         public SVGText m_Quantity;
         public SVGImage m_Icon;
+        public string m_ItemId;
 
         public UpgradeResource(SVGResource svgResource, string rootName)
         {
@@ -75,11 +76,12 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
         }
 
         /// <summary>
-        /// The title holds the item id as a text tag. The ingredient click handler later reads that
-        /// text back to open the resource source popup.
+        /// The title shows the item's phrase; the ingredient click handler reads m_ItemId to open
+        /// the resource source popup.
         /// </summary>
         public void SetItem(string itemId)
         {
+            m_ItemId = itemId;
             m_Title.SetTextTag(itemId);
             Singleton<Economy>.Instance().SetResourceIcon(m_Icon, itemId);
         }
@@ -251,7 +253,7 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
                     // below.
                     if (data != null)
                     {
-                        TechTree.Instance().ShowResourceSourcePopup(m_Items[index].m_Title.GetText());
+                        TechTree.Instance().ShowResourceSourcePopup(m_Items[index].m_ItemId);
                     }
 
                     MenuRoot.Instance().GetMenuVars().MenuEvent = (int)MenuLayerGlobalNav.MenuAction.eAction_None;

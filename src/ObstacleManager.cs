@@ -104,6 +104,7 @@ public class ObstacleManager {
 					// If the placement check passes but the spawn returns null, neither the index
 					// nor the attempt count changes, so the same point is tried again next frame.
 					if( obstacle != null ) {
+						obstacle.SetPlacedByPlayer(false);
 						obstacle.ConfirmPlacement();
 						m_AttemptingToSpawn = false;
 						break;

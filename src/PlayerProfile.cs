@@ -229,16 +229,16 @@ public class PlayerProfile : SaveGame
 				break;
 			case PlayerProfile.Language.ePortuguese: 
 			case PlayerProfile.Language.eBrazilianPortuguese:
-				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("chinese");
+				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("portuguese");
 				break;
 			case PlayerProfile.Language.eTurkish: 
-				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("korean");
+				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("turkish");
 				break;
 			case PlayerProfile.Language.eRussian: 
-				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("japanese");
+				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("russian");
 				break;
 			case PlayerProfile.Language.eArabic: 
-				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("portuguese");
+				Jet.SVG.DictionaryManager.Instance().GetDictionary().SetLanguage("arabic");
 				break;
 			case PlayerProfile.Language.eEnglish:
 			default:

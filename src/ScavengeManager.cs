@@ -116,6 +116,7 @@ public class ScavengeManager {
 		}
 
 		m_NextUpdateTime = gameTime + m_UpdateFrequencySec;
+		PopulateSettings ();
 
 		// While the count is at or above the minimum, the spawn timer keeps being pushed forward,
 		// so the first spawn after a drop waits at least SPAWN_TIME.

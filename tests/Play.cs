@@ -58,4 +58,79 @@ public static class Play
 		}
 		return null;
 	}
+
+	/// <summary>The screen position (pixels) of the centre of a view element of a menu layer.</summary>
+	public static Vector3 ViewElementScreenPos(string layerClass, string element)
+	{
+		Jet.Menus.MenuLayer layer = MenuRoot.Instance().GetMenuLayer(layerClass);
+		Vector2 min, max;
+		layer.GetSVGResource().Find(element).GetBounds(out min, out max);
+		Vector3 fraction = layer.SVGSpaceToScreenSpace((min + max) * 0.5f);
+		return new Vector3(fraction.x * Screen.width, fraction.y * Screen.height, 0);
+	}
+
+	/// <summary>
+	/// Picks an option of the HUD's notification widget ("Inbox_Button", "Achievements_Button",
+	/// "Settings_Button") as a player does: press the widget, slide onto the option once it has
+	/// opened, release there.
+	/// </summary>
+	public static void HudWidget(string option)
+	{
+		Input.SetMousePosition(ViewElementScreenPos("MenuLayerHUD", "Notifications_Button"));
+		Input.SetMouseButton(0, true);
+		EngineHost.Step(15);
+		Input.SetMousePosition(ViewElementScreenPos("MenuLayerHUD", option));
+		EngineHost.Step(3);
+		Input.SetMouseButton(0, false);
+		EngineHost.Step(10);
+	}
+
+	/// <summary>
+	/// A finger drag: press at the first screen point, move through the others (some frames at
+	/// each), release at the last.
+	/// </summary>
+	public static void Drag(params Vector3[] screenPoints)
+	{
+		Input.SetMousePosition(screenPoints[0]);
+		Input.SetMouseButton(0, true);
+		EngineHost.Step(3);
+		for (int i = 1; i < screenPoints.Length; i++)
+		{
+			Input.SetMousePosition(screenPoints[i]);
+			EngineHost.Step(10);
+		}
+		Input.SetMouseButton(0, false);
+		EngineHost.Step(3);
+	}
+
+	/// <summary>A tap on a given view element of a menu layer (at the centre of its rect).</summary>
+	public static void TapView(Jet.Menus.MenuLayer layer, Jet.SVG.SVGEntity element)
+	{
+		Vector2 min, max;
+		element.GetBounds(out min, out max);
+		Vector3 fraction = layer.SVGSpaceToScreenSpace((min + max) * 0.5f);
+		Input.SetMousePosition(new Vector3(fraction.x * Screen.width, fraction.y * Screen.height, 0));
+		Input.SetMouseButton(0, true);
+		EngineHost.Step();
+		Input.SetMouseButton(0, false);
+		EngineHost.Step(3);
+	}
+
+	/// <summary>
+	/// The player sends the app to the background (paused) or brings it back: as Unity does, every
+	/// live behaviour with an OnApplicationPause(bool) gets it; then a frame runs.
+	/// </summary>
+	public static void AppPause(bool paused)
+	{
+		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			System.Reflection.MethodInfo method = behaviour.GetType().GetMethod("OnApplicationPause", flags, null, new System.Type[] { typeof(bool) }, null);
+			if (method != null)
+			{
+				method.Invoke(behaviour, new object[] { paused });
+			}
+		}
+		EngineHost.Step();
+	}
 }

@@ -46,6 +46,12 @@ public static class Sandbox
 			EngineHost.Step();
 		}
 		Xunit.Assert.True(IsUp(), "the world did not load");
+		// With the tutorial off, the camp fire its first lesson has the player build is put in place.
+		if (!GameConfig.TUTORIAL_ENABLED && CampFire.GetInstance() == null)
+		{
+			GameWorld.GetInstance().LoadBuildingFromJSON(Newtonsoft.Json.Linq.JObject.Parse("{\"DatabaseID\":\"CampFire\",\"XPos\":0.5,\"ZPos\":0.5,\"level\":1,\"PlacementConfirmed\":true}"));
+			EngineHost.Step(2);
+		}
 	}
 
 	private static bool IsUp()

@@ -9,10 +9,10 @@ namespace Jet.SVG
 	/// the two characters \n in a phrase become a line break; lines without a tab are ignored; a
 	/// later line for the same tag wins.
 	/// Language names: SetLanguage takes the lower-case name the game passes ("english", "french",
-	/// "italian", "german", "spanish", "portuguese", "chinese", "korean", "japanese", see
+	/// "italian", "german", "spanish", "portuguese", "turkish", "russian", "arabic", see
 	/// PlayerProfile.SetLangauge); the file is that name with a capital first letter:
-	/// English.txt, French.txt, Italian.txt, German.txt, Spanish.txt, Portuguese.txt, Chinese.txt,
-	/// Korean.txt, Japanese.txt. English.txt is the default dictionary.
+	/// English.txt, French.txt, Italian.txt, German.txt, Spanish.txt, Portuguese.txt, Turkish.txt,
+	/// Russian.txt, Arabic.txt. English.txt is the default dictionary.
 	/// GetPhrase(tag) looks in the current language, then in English, and gives null when neither
 	/// has the tag. A language without a file shows English.
 	/// </summary>

@@ -41,12 +41,12 @@ public static class MathUtils
 	}
 
 	/// <summary>
-	/// The direction of a 2D vector in radians, 0 to 2π, counter-clockwise from +x: (1,0) is 0,
-	/// (0,1) is π/2, (-1,0) is π, (0,-1) is 3π/2.
+	/// The compass bearing of a 2D vector in view space (y grows downward), in radians, 0 to 2π,
+	/// clockwise from up: up (0,-1) is 0, right (1,0) is π/2, down (0,1) is π, left (-1,0) is 3π/2.
 	/// </summary>
 	public static float GetBearing(Vector2 direction)
 	{
-		float angle = Mathf.Atan2(direction.y, direction.x);
+		float angle = Mathf.Atan2(direction.x, -direction.y);
 		if (angle < 0.0f)
 		{
 			angle += 2.0f * Mathf.PI;

@@ -247,12 +247,12 @@ public class MenuRoot : MonoBehaviour
 		m_PopupQueue.Remove(className);
 	}
 
-	/// <summary>Whether a popup (of that class, or any with null) is shown and not closing.</summary>
+	/// <summary>Whether a popup (of that class, or any with null) is shown; one still closing counts.</summary>
 	public bool IsPopupShown(string className = null)
 	{
 		foreach (MenuLayer layer in m_Popups)
 		{
-			if (!m_ExitingPopups.Contains(layer) && (className == null || layer.GetType().Name == className))
+			if (className == null || layer.GetType().Name == className)
 			{
 				return true;
 			}

@@ -126,6 +126,8 @@ namespace Jet.Menus
 		{
 			for (int i = 0; i < m_Rows.Count; i++)
 			{
+				// Rows holding data are shown and the others hidden, before each row refreshes itself.
+				m_Rows[i].GetEntity().SetVisible(GetVirtualIndex(i) < m_VirtualSize);
 				m_Rows[i].Refresh(GetVirtualIndex(i));
 			}
 		}
