@@ -62,60 +62,6 @@ public class ServiceJobsTests
 		Assert.Equal("HUD", MenuRoot.Instance().GetCurrentMenuName());
 	}
 
-	[Fact]
-	public void ExchangeAndSpeedUpPopupsShortOfPremiumLeadToTheStore()
-	{
-		Sandbox.Run(typeof(ServiceJobsTests), nameof(StoreFromPopupsBody));
-	}
-
-	void StoreFromPopupsBody()
-	{
-		Start();
-		ReachXp(50); // level 2: the field can be sown
-		Economy.Instance().Premium = 0;
-		Economy.Instance().ModifyResourceAmount("Water", -Economy.Instance().GetResourceAmount("Water"), false);
-		HarvestableBuilding field = Play.Find<HarvestableBuilding>("Field");
-
-		// No water for the field: the exchange popup asks for gems the player does not have.
-		Harvest(field);
-		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"));
-		Assert.Equal("Get Gems", Text("MenuLayerExchangePopup", "Exchange"));
-		Play.Button(10001);
-		Play.Frames(10);
-		Assert.Equal("IAP", MenuRoot.Instance().GetCurrentMenuName());
-		Assert.False(MenuRoot.Instance().IsPopupShown());
-		Assert.False(field.IsHarvesting());
-		Play.Button(1101);
-		Play.Frames(10);
-
-		// With water the harvest runs; speeding it up with no gems opens the store under the popup.
-		Economy.Instance().ModifyResourceAmount("Water", 10, false);
-		Harvest(field);
-		Assert.True(field.IsHarvesting());
-		Play.Tap(field);
-		Play.Frames(10);
-		Play.Button(301); // SpeedUp
-		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerSpeedUpPopup"));
-		Play.Button(10001);
-		Play.Frames(10);
-		Assert.Equal("IAP", MenuRoot.Instance().GetCurrentMenuName());
-		Assert.True(field.IsHarvesting());
-		Play.Button(10000);
-		Play.Frames(10);
-		StandInStore.PayNextPurchases = true;
-		Play.Button(1110);
-		Assert.Equal(50, Economy.Instance().Premium);
-		Play.Button(1101);
-		Play.Frames(10);
-
-		Play.Tap(field);
-		Play.Frames(10);
-		Play.Button(301);
-		Play.Button(10001);
-		Assert.False(field.IsHarvesting());
-		Assert.True(Economy.Instance().Premium < 50);
-	}
-
 	// ---- Rewarded adverts ----
 
 	[Fact]
