@@ -117,20 +117,11 @@ public static class Play
 	}
 
 	/// <summary>
-	/// The player sends the app to the background (paused) or brings it back: as Unity does, every
-	/// live behaviour with an OnApplicationPause(bool) gets it; then a frame runs.
+	/// The player sends the app to the background (paused) or brings it back; then a frame runs.
 	/// </summary>
 	public static void AppPause(bool paused)
 	{
-		System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-		foreach (MonoBehaviour behaviour in Object.FindObjectsOfType<MonoBehaviour>())
-		{
-			System.Reflection.MethodInfo method = behaviour.GetType().GetMethod("OnApplicationPause", flags, null, new System.Type[] { typeof(bool) }, null);
-			if (method != null)
-			{
-				method.Invoke(behaviour, new object[] { paused });
-			}
-		}
+		EngineHost.Pause(paused);
 		EngineHost.Step();
 	}
 }

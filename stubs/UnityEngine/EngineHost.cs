@@ -12,6 +12,7 @@ namespace UnityEngine
 	/// then Start for components that have not started, Update, LateUpdate, the destroys due this frame (OnDisable/OnDestroy),
 	/// and last the input of this frame is aged (Down/Up flags cleared, touch phases advanced; see Input).</item>
 	/// <item><c>EngineHost.Step(int frames)</c>: run that many frames.</item>
+	/// <item><c>EngineHost.Pause(bool paused)</c>: the app goes to the background or comes back (OnApplicationPause).</item>
 	/// <item><c>EngineHost.StepSeconds</c>: seconds per frame (default 1/30). <c>Time.realtimeSinceStartup</c> follows it too (no wall clock).</item>
 	/// <item><c>EngineHost.Reset()</c>: destroy every live object at once (OnDisable/OnDestroy run), clear time, input, the Resources cache
 	/// and PlayerPrefs in memory, then raise <c>EngineHost.OnReset</c> so frameworks clear their static state.</item>
@@ -65,6 +66,26 @@ namespace UnityEngine
 
 			ProcessDestroyQueue();
 			Input.EndFrame();
+		}
+
+		/// <summary>The app goes to the background (true) or comes back (false): live behaviours get OnApplicationPause(bool), as in Unity.</summary>
+		public static void Pause(bool paused)
+		{
+			foreach (MonoBehaviour b in s_Behaviours.ToArray())
+			{
+				MethodInfo m = b.GetType().GetMethod("OnApplicationPause", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(bool) }, null);
+				if (m != null && IsRunnable(b))
+				{
+					try
+					{
+						m.Invoke(b, new object[] { paused });
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e);
+					}
+				}
+			}
 		}
 
 		public static void Step(int frames)
