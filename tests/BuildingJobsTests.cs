@@ -183,7 +183,8 @@ public class BuildingJobsTests
 		SelectAndPress(tree, ContextSlot0); // Remove: two minutes
 		Assert.Equal(Building.BuildState.eBuildState_Removing, tree.GetBuildState());
 
-		// Not enough premium: the confirm button opens the store and the timer keeps running.
+		// Not enough premium: the confirm button opens the store, the popup waits behind it and the
+		// timer keeps running; bought premium then pays for the speed-up.
 		eco.Premium = 0;
 		SelectAndPress(tree, ContextSlot0); // SpeedUp
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerSpeedUpPopup"), "no speed-up popup");
@@ -191,15 +192,15 @@ public class BuildingJobsTests
 		Play.Frames(5);
 		Assert.Equal("IAP", MenuRoot.Instance().GetCurrentMenuName());
 		Assert.Equal(Building.BuildState.eBuildState_Removing, tree.GetBuildState());
-		Play.Button(PopupExit); // the popup stays over the store
+		UnityEngine.Purchasing.StandInStore.PayNextPurchases = true;
+		Play.Button(1110);
 		Play.Button(1101); // leave the store
-		Play.Seconds(1);
-
-		eco.Premium = 10;
-		SelectAndPress(tree, ContextSlot0);
+		Play.Frames(10);
+		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerSpeedUpPopup"));
+		int premium = eco.Premium;
 		int cost = eco.ConvertTimeToPremium(tree.GetRemovalTimeLeft());
 		Play.Button(PopupConfirm);
-		Assert.Equal(10 - cost, eco.Premium);
+		Assert.Equal(premium - cost, eco.Premium);
 		Assert.Equal(Building.BuildState.eBuildState_RemoveCompleteWaitingForHarvest, tree.GetBuildState());
 	}
 

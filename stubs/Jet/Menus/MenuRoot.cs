@@ -38,7 +38,9 @@ using UnityEngine;
 /// behaviours (an ExitPage that throws counts as done).
 ///
 /// Focus (MenuLayer.HasFocus): overlays always; the top popup shown (not exiting); the page
-/// layers that are up and not exiting while no popup is shown.
+/// layers that are up and not exiting while no popup is shown. A popup that starts a page from its
+/// own Process (the speed-up popup opening the store) stays open behind that page, without focus,
+/// until another page starts.
 ///
 /// Taps: touch 0 (MenuControllers: Input touches, or the left mouse button) in screen pixels is
 /// mapped to view space (see SVGResource: x * VIEW_WIDTH / Screen.width,
@@ -73,6 +75,8 @@ public class MenuRoot : MonoBehaviour
 	private bool m_PageEnterPending = false;
 
 	private List<MenuLayer> m_Popups = new List<MenuLayer>();
+	private MenuLayer m_ProcessingLayer = null;
+	private MenuLayer m_PopupBehindPage = null;
 	private List<MenuLayer> m_ExitingPopups = new List<MenuLayer>();
 	private List<string> m_PopupQueue = new List<string>();
 
@@ -168,6 +172,7 @@ public class MenuRoot : MonoBehaviour
 		{
 			return;
 		}
+		m_PopupBehindPage = m_Popups.Contains(m_ProcessingLayer) ? m_ProcessingLayer : null;
 		m_RequestForce = force;
 		m_CurrentPage = name;
 		m_HasPageRequest = true;
@@ -229,6 +234,10 @@ public class MenuRoot : MonoBehaviour
 			}
 			m_Popups.Remove(layer);
 		}
+		if (layer == m_PopupBehindPage)
+		{
+			m_PopupBehindPage = null;
+		}
 		m_Popups.Add(layer);
 		Call(layer.EnterPage);
 	}
@@ -240,6 +249,10 @@ public class MenuRoot : MonoBehaviour
 		{
 			if (layer.GetType().Name == className && !m_ExitingPopups.Contains(layer))
 			{
+				if (layer == m_PopupBehindPage)
+				{
+					m_PopupBehindPage = null;
+				}
 				m_ExitingPopups.Add(layer);
 				return;
 			}
@@ -280,7 +293,7 @@ public class MenuRoot : MonoBehaviour
 	{
 		for (int i = m_Popups.Count - 1; i >= 0; i--)
 		{
-			if (!m_ExitingPopups.Contains(m_Popups[i]))
+			if (!m_ExitingPopups.Contains(m_Popups[i]) && m_Popups[i] != m_PopupBehindPage)
 			{
 				return m_Popups[i];
 			}
@@ -344,8 +357,10 @@ public class MenuRoot : MonoBehaviour
 
 		foreach (MenuLayer layer in GetProcessedLayers())
 		{
+			m_ProcessingLayer = layer;
 			Call(layer.Process);
 		}
+		m_ProcessingLayer = null;
 	}
 
 	void LateUpdate()
