@@ -14,9 +14,7 @@ namespace ChartboostSDK
 
         public static readonly CBLocation Default = new CBLocation("Default");
         public static readonly CBLocation Startup = new CBLocation("Startup");
-        public static readonly CBLocation HomeScreen = new CBLocation("Home Screen");
         public static readonly CBLocation MainMenu = new CBLocation("Main Menu");
-        public static readonly CBLocation GameScreen = new CBLocation("Game Screen");
 
         public override string ToString()
         {

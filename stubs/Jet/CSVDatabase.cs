@@ -38,24 +38,11 @@ public class CSVDatabase
 	{
 		private CSVDatabase m_Database;
 		private string[] m_Fields;
-		private int m_Index;
 
-		public CSVRow(CSVDatabase database, string[] fields, int index)
+		public CSVRow(CSVDatabase database, string[] fields)
 		{
 			m_Database = database;
 			m_Fields = fields;
-			m_Index = index;
-		}
-
-		/// <summary>Position of the row among the data rows (0 = the row after the header).</summary>
-		public int GetIndex()
-		{
-			return m_Index;
-		}
-
-		public bool HasColumn(string column)
-		{
-			return m_Database.GetColumnIndex(column) >= 0;
 		}
 
 		/// <summary>The raw cell text, or null when the column is missing.</summary>
@@ -202,7 +189,7 @@ public class CSVDatabase
 			}
 			else
 			{
-				m_Rows.Add(new CSVRow(this, fields, m_Rows.Count));
+				m_Rows.Add(new CSVRow(this, fields));
 			}
 		}
 
@@ -214,11 +201,6 @@ public class CSVDatabase
 		return m_Loaded;
 	}
 
-	public string[] GetColumnNames()
-	{
-		return m_ColumnNames;
-	}
-
 	public int GetColumnIndex(string column)
 	{
 		int index;
@@ -227,11 +209,6 @@ public class CSVDatabase
 			return index;
 		}
 		return -1;
-	}
-
-	public int GetRowCount()
-	{
-		return m_Rows.Count;
 	}
 
 	public CSVRow GetRow(int index)
@@ -246,19 +223,6 @@ public class CSVDatabase
 	public List<CSVRow> GetRows()
 	{
 		return m_Rows;
-	}
-
-	/// <summary>The first row whose cell in column equals value, or null.</summary>
-	public CSVRow FindRow(string column, string value)
-	{
-		foreach (CSVRow row in m_Rows)
-		{
-			if (row.GetString(column) == value)
-			{
-				return row;
-			}
-		}
-		return null;
 	}
 
 	/// <summary>

@@ -31,7 +31,6 @@ public class UniWebViewEdgeInsets
 public struct UniWebViewMessage
 {
     public string rawMessage { get; private set; }
-    public string scheme { get; private set; }
     public string path { get; private set; }
     public Dictionary<string, string> args { get; private set; }
 }

@@ -17,7 +17,6 @@ namespace UnityEngine.Advertisements
 
     public static class Advertisement
     {
-        public static bool isInitialized { get { return false; } }
 
         public static void Initialize(string gameId, bool testMode)
         {

@@ -170,12 +170,6 @@ namespace UnityEngine
             }
         }
 
-        public bool IsPlaying(string name)
-        {
-            AnimationState s = Find(States(), name);
-            return s != null && s.IsPlayingNow();
-        }
-
         public bool Play()
         {
             return m_Clip != null && Play(m_Clip.name, PlayMode.StopSameLayer);

@@ -3,15 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
-    }
-
     public sealed class Camera : Behaviour
     {
         float m_FieldOfView = 60f;
@@ -23,9 +14,6 @@ namespace UnityEngine
         bool m_AspectSet = false;
         Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
         RenderTexture m_TargetTexture;
-        int m_CullingMask = -1;
-        CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
-        Color m_BackgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         float m_Depth = 0f;
 
         // The enabled camera tagged "MainCamera", else the first enabled camera; null when there is none.
@@ -72,10 +60,6 @@ namespace UnityEngine
         public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
         public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public int cullingMask { get { return m_CullingMask; } set { m_CullingMask = value; } }
-        public CameraClearFlags clearFlags { get { return m_ClearFlags; } set { m_ClearFlags = value; } }
-        public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
         public float depth { get { return m_Depth; } set { m_Depth = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }
 
@@ -117,11 +101,6 @@ namespace UnityEngine
             }
         }
 
-        public void ResetAspect()
-        {
-            m_AspectSet = false;
-        }
-
         float TargetWidth()
         {
             return m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
@@ -132,31 +111,6 @@ namespace UnityEngine
             return m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
         }
 
-        // Camera space as Unity's: right-handed, looking down -z.
-        public Matrix4x4 worldToCameraMatrix
-        {
-            get
-            {
-                Matrix4x4 flip = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
-                return flip * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-            }
-        }
-
-        public Matrix4x4 cameraToWorldMatrix { get { return worldToCameraMatrix.inverse; } }
-
-        public Matrix4x4 projectionMatrix
-        {
-            get
-            {
-                if (m_Orthographic)
-                {
-                    float halfH = m_OrthographicSize;
-                    float halfW = halfH * aspect;
-                    return Matrix4x4.Ortho(-halfW, halfW, -halfH, halfH, m_NearClipPlane, m_FarClipPlane);
-                }
-                return Matrix4x4.Perspective(m_FieldOfView, aspect, m_NearClipPlane, m_FarClipPlane);
-            }
-        }
 
         // Viewport (0..1 from the bottom left) to the camera's local frame (+z forward) at view depth z.
         Vector3 ViewportToLocal(Vector3 viewport)
@@ -230,16 +184,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 position)
         {
             return ViewportToWorldPoint(ScreenToViewport(position));
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            return ScreenToViewport(position);
-        }
-
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            return ViewportToScreen(position);
         }
 
         // The ray starts on the near clip plane, as Unity's.

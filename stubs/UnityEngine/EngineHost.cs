@@ -14,8 +14,8 @@ namespace UnityEngine
 	/// <item><c>EngineHost.Step(int frames)</c>: run that many frames.</item>
 	/// <item><c>EngineHost.Pause(bool paused)</c>: the app goes to the background or comes back (OnApplicationPause).</item>
 	/// <item><c>EngineHost.StepSeconds</c>: seconds per frame (default 1/30). <c>Time.realtimeSinceStartup</c> follows it too (no wall clock).</item>
-	/// <item><c>EngineHost.Reset()</c>: destroy every live object at once (OnDisable/OnDestroy run), clear time, input, the Resources cache
-	/// and PlayerPrefs in memory, then raise <c>EngineHost.OnReset</c> so frameworks clear their static state.</item>
+	/// <item><c>EngineHost.Reset()</c>: destroy every live object at once (OnDisable/OnDestroy run), clear time, input, the Resources cache,
+	/// then raise <c>EngineHost.OnReset</c> so frameworks clear their static state.</item>
 	/// <item><c>EngineHost.OnReset</c>: event for such reset hooks.</item>
 	/// <item>Logging: everything logged by UnityEngine.Debug goes to Console.Out as "[Log] ...", "[Warning] ...", "[Error] ...", "[Exception] ...".</item>
 	/// </list>
@@ -119,7 +119,6 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			Time.Reset();
 			Input.Reset();
-			PlayerPrefs.ResetMemory();
 			Resources.ClearCache();
 			if (OnReset != null)
 			{

@@ -1,23 +1,14 @@
 // Stand-in for the Unity engine's Light: holds its settings; lights nothing.
 namespace UnityEngine
 {
-    public enum LightShadows
-    {
-        None,
-        Hard,
-        Soft
-    }
-
     public sealed class Light : Behaviour
     {
         float m_Intensity = 1f;
         Color m_Color = Color.white;
         float m_Range = 10f;
-        LightShadows m_Shadows = LightShadows.None;
 
         public float intensity { get { return m_Intensity; } set { m_Intensity = value; } }
         public Color color { get { return m_Color; } set { m_Color = value; } }
         public float range { get { return m_Range; } set { m_Range = value; } }
-        public LightShadows shadows { get { return m_Shadows; } set { m_Shadows = value; } }
     }
 }

@@ -28,13 +28,9 @@ namespace UnityEngine
     public class Material : Object
     {
         Shader m_Shader;
-        int m_RenderQueue = -1;
         Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
         Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> m_TextureOffsets = new Dictionary<string, Vector2>();
-        Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
         // The renderer that made this material as its own instance (Renderer.material), if any.
         internal Renderer m_Owner;
 
@@ -53,24 +49,14 @@ namespace UnityEngine
         {
             CopyPropertiesFromMaterial(source);
             m_Shader = source.m_Shader;
-            m_RenderQueue = source.m_RenderQueue;
             name = source.name;
         }
 
         public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
-        public int renderQueue { get { return m_RenderQueue; } set { m_RenderQueue = value; } }
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-        public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-
-        // A property counts once it has been given a value.
-        public bool HasProperty(string propertyName)
-        {
-            return m_Colors.ContainsKey(propertyName) || m_Floats.ContainsKey(propertyName) || m_Vectors.ContainsKey(propertyName)
-                || m_Textures.ContainsKey(propertyName) || m_TextureOffsets.ContainsKey(propertyName) || m_TextureScales.ContainsKey(propertyName);
-        }
 
         public void SetColor(string propertyName, Color color) { m_Colors[propertyName] = color; }
 
@@ -78,25 +64,6 @@ namespace UnityEngine
         {
             Color c;
             return m_Colors.TryGetValue(propertyName, out c) ? c : new Color(1f, 1f, 1f, 1f);
-        }
-
-        public void SetFloat(string propertyName, float value) { m_Floats[propertyName] = value; }
-
-        public float GetFloat(string propertyName)
-        {
-            float f;
-            return m_Floats.TryGetValue(propertyName, out f) ? f : 0f;
-        }
-
-        public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-        public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
-
-        public void SetVector(string propertyName, Vector4 vector) { m_Vectors[propertyName] = vector; }
-
-        public Vector4 GetVector(string propertyName)
-        {
-            Vector4 v;
-            return m_Vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero;
         }
 
         public void SetTexture(string propertyName, Texture texture) { m_Textures[propertyName] = texture; }
@@ -115,22 +82,11 @@ namespace UnityEngine
             return m_TextureOffsets.TryGetValue(propertyName, out v) ? v : Vector2.zero;
         }
 
-        public void SetTextureScale(string propertyName, Vector2 scale) { m_TextureScales[propertyName] = scale; }
-
-        public Vector2 GetTextureScale(string propertyName)
-        {
-            Vector2 v;
-            return m_TextureScales.TryGetValue(propertyName, out v) ? v : Vector2.one;
-        }
-
         public void CopyPropertiesFromMaterial(Material mat)
         {
             m_Colors = new Dictionary<string, Color>(mat.m_Colors);
-            m_Floats = new Dictionary<string, float>(mat.m_Floats);
-            m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
             m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
             m_TextureOffsets = new Dictionary<string, Vector2>(mat.m_TextureOffsets);
-            m_TextureScales = new Dictionary<string, Vector2>(mat.m_TextureScales);
         }
     }
 }

@@ -48,7 +48,6 @@ namespace UnityEngine
             set { m_Triangles = value != null ? (int[])value.Clone() : new int[0]; }
         }
 
-        public int vertexCount { get { return m_Vertices.Length; } }
 
         public Bounds bounds { get { return m_Bounds; } set { m_Bounds = value; } }
 
@@ -75,11 +74,6 @@ namespace UnityEngine
                 b.Encapsulate(m_Vertices[i]);
             }
             m_Bounds = b;
-        }
-
-        // Nothing is lit in this stand-in, so normals are left as set.
-        public void RecalculateNormals()
-        {
         }
     }
 

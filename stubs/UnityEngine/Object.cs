@@ -32,11 +32,6 @@ namespace UnityEngine
 			m_Name = value ?? "";
 		}
 
-		public int GetInstanceID()
-		{
-			return m_InstanceID;
-		}
-
 		// Unity's null rule: a destroyed object compares equal to null.
 		static bool IsNull(Object o)
 		{
@@ -210,10 +205,6 @@ namespace UnityEngine
 				return;
 			}
 			EngineHost.DestroyNow(obj);
-		}
-
-		public static void DontDestroyOnLoad(Object target)
-		{
 		}
 
 		// ---- Find ----

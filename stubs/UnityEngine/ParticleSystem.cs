@@ -22,10 +22,8 @@ namespace UnityEngine
 
         bool m_Playing = true;
         bool m_EmissionEnabled = true;
-        Color m_StartColor = Color.white;
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
-        public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
 
         // Playing unless stopped (Unity's play-on-awake default).
         public bool isPlaying { get { return m_Playing; } }
@@ -54,10 +52,6 @@ namespace UnityEngine
             {
                 ps.m_Playing = false;
             }
-        }
-
-        public void Emit(int count)
-        {
         }
 
         public bool IsAlive()

@@ -37,16 +37,6 @@ namespace UnityEngine
             return s_Random.Next(max + 1, min + 1);
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = value * Mathf.PI * 2f;
-                float radius = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-            }
-        }
-
         public static Vector3 onUnitSphere
         {
             get

@@ -47,12 +47,6 @@ namespace UnityEngine
             set { Slots()[0] = value; }
         }
 
-        public Material sharedMaterial
-        {
-            get { return Slots()[0]; }
-            set { Slots()[0] = value; }
-        }
-
         public Material[] materials
         {
             get
@@ -65,12 +59,6 @@ namespace UnityEngine
                 }
                 return result;
             }
-            set { m_Materials = value != null ? (Material[])value.Clone() : null; }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])Slots().Clone(); }
             set { m_Materials = value != null ? (Material[])value.Clone() : null; }
         }
 

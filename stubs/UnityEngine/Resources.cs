@@ -37,10 +37,6 @@ namespace UnityEngine
 
 	public class AsyncOperation
 	{
-		public bool isDone
-		{
-			get { return true; }
-		}
 
 		public float progress
 		{

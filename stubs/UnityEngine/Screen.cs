@@ -16,11 +16,6 @@ namespace UnityEngine
 			get { return s_Height; }
 		}
 
-		public static float dpi
-		{
-			get { return 160.0f; }
-		}
-
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			s_Width = width;

@@ -11,13 +11,6 @@ namespace UnityEngine
         RGB565 = 7
     }
 
-    public enum FilterMode
-    {
-        Point,
-        Bilinear,
-        Trilinear
-    }
-
     public enum TextureWrapMode
     {
         Repeat,
@@ -28,12 +21,10 @@ namespace UnityEngine
     {
         protected int m_Width;
         protected int m_Height;
-        FilterMode m_FilterMode = FilterMode.Bilinear;
         TextureWrapMode m_WrapMode = TextureWrapMode.Repeat;
 
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
-        public FilterMode filterMode { get { return m_FilterMode; } set { m_FilterMode = value; } }
         public TextureWrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
     }
 
@@ -41,7 +32,6 @@ namespace UnityEngine
     {
         Color[] m_Pixels;
         TextureFormat m_Format = TextureFormat.RGBA32;
-        static Texture2D s_White;
 
         // For blank placeholders (Resources.Load makes these by reflection): one white pixel.
         public Texture2D() : this(1, 1)
@@ -64,18 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                if (s_White == null)
-                {
-                    s_White = new Texture2D(4, 4);
-                }
-                return s_White;
-            }
-        }
-
         int Index(int x, int y)
         {
             if (wrapMode == TextureWrapMode.Clamp)
@@ -95,12 +73,6 @@ namespace UnityEngine
         {
             if (m_Pixels.Length == 0) return;
             m_Pixels[Index(x, y)] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (m_Pixels.Length == 0) return Color.clear;
-            return m_Pixels[Index(x, y)];
         }
 
         // Row by row from the bottom left, as Unity's.

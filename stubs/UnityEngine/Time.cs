@@ -25,16 +25,6 @@ namespace UnityEngine
 			get { return s_DeltaTime; }
 		}
 
-		public static float unscaledTime
-		{
-			get { return s_UnscaledTime; }
-		}
-
-		public static float unscaledDeltaTime
-		{
-			get { return s_UnscaledDeltaTime; }
-		}
-
 		// Follows the frame step, not the wall clock, so runs are repeatable.
 		public static float realtimeSinceStartup
 		{

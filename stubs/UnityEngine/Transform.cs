@@ -74,16 +74,6 @@ namespace UnityEngine
 			get { return ReferenceEquals(m_Parent, null) ? this : m_Parent.root; }
 		}
 
-		public int childCount
-		{
-			get { return m_Children.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return m_Children[index];
-		}
-
 		// Path "a/b": child a, then its child b.
 		public Transform Find(string name)
 		{
@@ -113,52 +103,6 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray())
-			{
-				child.SetParent(null, true);
-			}
-		}
-
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; !ReferenceEquals(t, null); t = t.m_Parent)
-			{
-				if (ReferenceEquals(t, parent))
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		public int GetSiblingIndex()
-		{
-			return ReferenceEquals(m_Parent, null) ? 0 : m_Parent.m_Children.IndexOf(this);
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if (ReferenceEquals(m_Parent, null))
-			{
-				return;
-			}
-			List<Transform> siblings = m_Parent.m_Children;
-			siblings.Remove(this);
-			siblings.Insert(System.Math.Max(0, System.Math.Min(index, siblings.Count)), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return m_Children.ToArray().GetEnumerator();
@@ -182,12 +126,6 @@ namespace UnityEngine
 		{
 			get { return m_LocalScale; }
 			set { m_LocalScale = value; }
-		}
-
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { m_LocalRotation = Quaternion.Euler(value); }
 		}
 
 		// ---- World values ----
@@ -241,11 +179,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return localToWorldMatrix.inverse; }
-		}
-
 		public Vector3 TransformPoint(Vector3 position)
 		{
 			Vector3 p = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, position);
@@ -272,11 +205,6 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		// ---- Moving ----
@@ -345,13 +273,6 @@ namespace UnityEngine
 			{
 				rotation = q * rotation;
 			}
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public void LookAt(Transform target)

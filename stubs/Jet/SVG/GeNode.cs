@@ -45,11 +45,6 @@ namespace Jet.SVG
 			return m_Children;
 		}
 
-		internal GeNode GetParentNode()
-		{
-			return m_ParentNode;
-		}
-
 		public void SetScale(float scale)
 		{
 			m_Scale = new Vector4(scale, scale, 1.0f, 1.0f);
@@ -69,11 +64,6 @@ namespace Jet.SVG
 		public void SetRotation(float radians)
 		{
 			m_Rotation = radians;
-		}
-
-		public float GetRotation()
-		{
-			return m_Rotation;
 		}
 
 		public void SetPosition(Vector2 position)

@@ -107,11 +107,6 @@ namespace Jet.SVG
 			m_Colour = colour;
 		}
 
-		public Color GetColour()
-		{
-			return m_Colour;
-		}
-
 		public Vector2 GetSize()
 		{
 			return m_Size;

@@ -79,11 +79,6 @@ namespace Jet.SVG
 			return m_TexturePath;
 		}
 
-		public string GetShader()
-		{
-			return m_Shader;
-		}
-
 		/// <summary>The whole texture as one mapping; m_TexturePageRef.m_Texture is the texture.</summary>
 		public TexturePageLoader.TextureMapping GetTextureMapping()
 		{

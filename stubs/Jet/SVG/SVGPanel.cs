@@ -15,9 +15,5 @@ namespace Jet.SVG
 			m_HorizontalFillCrop = crop;
 		}
 
-		public float GetHorizontalFillCrop()
-		{
-			return m_HorizontalFillCrop;
-		}
 	}
 }

@@ -18,19 +18,9 @@ namespace Jet.SVG
 			m_System = UnityEngine.Resources.Load(m_SystemPath);
 		}
 
-		public string GetSystemPath()
-		{
-			return m_SystemPath;
-		}
-
 		public void Trigger()
 		{
 			m_TriggerCount++;
-		}
-
-		public int GetTriggerCount()
-		{
-			return m_TriggerCount;
 		}
 
 		/// <summary>The live editor's hook for this system: reloads the named system.</summary>

@@ -86,11 +86,6 @@ namespace Jet.SVG
 			m_FillColour = colour;
 		}
 
-		public Color GetFillColour()
-		{
-			return m_FillColour;
-		}
-
 		public void SetTextBoxType(SVGTextBoxType type)
 		{
 			m_TextBoxType = type;
