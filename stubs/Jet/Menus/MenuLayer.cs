@@ -1,7 +1,6 @@
 // Stand-in for the Jet framework's MenuLayer: the base of every screen layer, with its view, options, scroll panels and animation players.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Xml;
 using Jet.SVG;
 using UnityEngine;
@@ -36,7 +35,6 @@ namespace Jet.Menus
 		private SVGSubAnimationPlayer m_ExitPlayer = null;
 		private bool m_FlushText = false;
 
-		private static Dictionary<string, Type> s_Classes = new Dictionary<string, Type>();
 
 		public MenuLayer()
 		{
@@ -63,7 +61,7 @@ namespace Jet.Menus
 				}
 				else if (pair.Key.m_Action != 0 || element.HasAttribute("option"))
 				{
-					Type optionType = FindClass(element.GetAttribute("option"), typeof(MenuOption)) ?? typeof(MenuOption);
+					Type optionType = TypeLookup.Find(element.GetAttribute("option"), typeof(MenuOption)) ?? typeof(MenuOption);
 					MenuOption option = (MenuOption)Activator.CreateInstance(optionType);
 					option.SetMenuData(this, m_SVGResource, element);
 					m_MenuOptions.Add(option);
@@ -249,11 +247,6 @@ namespace Jet.Menus
 				(1.0f - screenPos.y / Screen.height) * SVGResource.VIEW_HEIGHT);
 		}
 
-		internal List<MenuScrollPanel> GetScrollPanels()
-		{
-			return m_ScrollPanels;
-		}
-
 		internal List<MenuOption> GetMenuOptionList()
 		{
 			return m_MenuOptions;
@@ -291,74 +284,6 @@ namespace Jet.Menus
 				}
 			}
 			return false;
-		}
-
-		/// <summary>
-		/// The class of that simple name deriving from baseType in the loaded assemblies (global
-		/// namespace first), or null.
-		/// </summary>
-		internal static Type FindClass(string name, Type baseType)
-		{
-			if (string.IsNullOrEmpty(name))
-			{
-				return null;
-			}
-			string key = baseType.FullName + ":" + name;
-			Type found;
-			if (s_Classes.TryGetValue(key, out found))
-			{
-				return found;
-			}
-			found = SearchLoaded(name, baseType);
-			if (found == null)
-			{
-				// Assemblies load on first use: load the ones referenced by those loaded, then look again.
-				foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
-					{
-						try
-						{
-							Assembly.Load(reference);
-						}
-						catch (Exception)
-						{
-						}
-					}
-				}
-				found = SearchLoaded(name, baseType);
-			}
-			if (found != null)
-			{
-				s_Classes[key] = found;
-			}
-			return found;
-		}
-
-		private static Type SearchLoaded(string name, Type baseType)
-		{
-			Type found = null;
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try
-				{
-					types = assembly.GetTypes();
-				}
-				catch (ReflectionTypeLoadException e)
-				{
-					types = e.Types;
-				}
-				foreach (Type type in types)
-				{
-					if (type != null && type.Name == name && !type.IsAbstract && baseType.IsAssignableFrom(type) &&
-						(found == null || (found.Namespace != null && type.Namespace == null)))
-					{
-						found = type;
-					}
-				}
-			}
-			return found;
 		}
 	}
 }

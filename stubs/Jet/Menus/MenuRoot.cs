@@ -606,7 +606,7 @@ namespace Jet.Menus
 				return layer;
 			}
 
-			Type type = MenuLayer.FindClass(className, typeof(MenuLayer));
+			Type type = TypeLookup.Find(className, typeof(MenuLayer));
 			if (type == null)
 			{
 				Jet.Debug.LogError("MenuRoot: no layer class " + className);

@@ -47,7 +47,7 @@ namespace Jet.Menus
 				m_Spacing = new Vector2(x, y);
 			}
 
-			Type rowType = MenuLayer.FindClass(element.GetAttribute("option"), typeof(MenuOption)) ?? typeof(MenuOption);
+			Type rowType = TypeLookup.Find(element.GetAttribute("option"), typeof(MenuOption)) ?? typeof(MenuOption);
 			foreach (XmlNode node in element.ChildNodes)
 			{
 				XmlElement rowElement = node as XmlElement;
@@ -100,11 +100,6 @@ namespace Jet.Menus
 		{
 			m_VirtualSize = Mathf.Max(0, size);
 			ClampScroll();
-		}
-
-		public int GetVirtualSize()
-		{
-			return m_VirtualSize;
 		}
 
 		/// <summary>The virtual item shown in the given row slot.</summary>
