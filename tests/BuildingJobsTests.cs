@@ -454,9 +454,7 @@ public class BuildingJobsTests
 	/// <summary>A new game without the tutorial; with xp &gt; 0 the player has levelled up and closed the level-up page.</summary>
 	static void NewGame(int xp)
 	{
-		Sandbox.NewSaveFolder();
-		GameConfig.TUTORIAL_ENABLED = false;
-		Sandbox.Boot();
+		Sandbox.NewGame();
 		if (xp > 0)
 		{
 			Economy.Instance().Xp = xp;

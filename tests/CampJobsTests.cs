@@ -19,7 +19,7 @@ public class CampJobsTests
 
 	void DailyRewardBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		Economy eco = Economy.Instance();
 		ReachXp(60);
 		NewDay();
@@ -66,7 +66,7 @@ public class CampJobsTests
 
 	void DailyStreakBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		Assert.True(Economy.Instance().XpLevelTruncated < SettingsDatabase.Instance().GetIntSetting("DAILY_REWARD_MIN_XP_LEVEL"));
 		NewDay();
 		Assert.False(DailyPopupShown());
@@ -97,7 +97,7 @@ public class CampJobsTests
 
 	void ScavengeBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		ScavengableBuilding ruin = Play.Find<ScavengableBuilding>("Ruin_Small");
 		CameraController.GetInstance().SetFocusOnLocation(true, ruin.transform.position, true);
 		Play.Seconds(2);
@@ -132,7 +132,7 @@ public class CampJobsTests
 
 	void RespawnBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		// The default world's third ruin lies under the fog: it is cleared at load.
 		Assert.Equal(2, Ruins().Count);
 		Vector3 fogged = new Vector3(10, 0, 44);
@@ -174,7 +174,7 @@ public class CampJobsTests
 
 	void AlertBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		ReachXp(60);
 		Building workshop = StartBuild("Workshop", new Vector3(-4, 0, -8));
 		Play.Seconds(20);
@@ -205,7 +205,7 @@ public class CampJobsTests
 
 	void NotificationsBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		ReachXp(60);
 		StartBuild("Workshop", new Vector3(-4, 0, -8));
 		HarvestableBuilding rocks = Play.Find<HarvestableBuilding>("Rocks");
@@ -239,7 +239,7 @@ public class CampJobsTests
 
 	void CampStatusBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		Play.Button(103);
 		Play.Seconds(1);
 		MenuLayerHUDCampStatus status = (MenuLayerHUDCampStatus)MenuRoot.Instance().GetMenuLayer("MenuLayerHUDCampStatus");
@@ -286,7 +286,7 @@ public class CampJobsTests
 
 	void WellBeingBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		PeopleManager people = GameWorld.GetInstance().GetPeopleManager();
 		Assert.Equal("Prefabs/Effects/CampFire/BigFlames", FireLook());
 
@@ -331,7 +331,7 @@ public class CampJobsTests
 
 	void SeasonsBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		WeatherManager weather = WeatherManager.Instance();
 		Jet.Menus.MenuLayer popup = MenuRoot.Instance().GetMenuLayer("MenuLayerSeasonChangedPopup");
 		string[] intros = { "NewSeasonSummerIntro", "NewSeasonAutumnIntro", "NewSeasonWinterIntro", "NewSeasonSpringIntro" };
@@ -358,7 +358,7 @@ public class CampJobsTests
 
 	void WeatherBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		WeatherManager weather = WeatherManager.Instance();
 		Building store = Store.GetInstance();
 		float calmSea = WaterPlane.GetInstance().m_DesiredWaveHeight;
@@ -402,7 +402,7 @@ public class CampJobsTests
 
 	void StormBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		WeatherManager weather = WeatherManager.Instance();
 		Play.FastForward(2 * WeatherManager.DAYS_PER_SEASON * DAY);
 		Play.Seconds(1);
@@ -437,7 +437,7 @@ public class CampJobsTests
 
 	void SunshineBody()
 	{
-		Boot();
+		Sandbox.NewGame();
 		WeatherManager weather = WeatherManager.Instance();
 		Building store = Store.GetInstance();
 		Play.FastForward(Mathf.CeilToInt(weather.GetTimeUntilNextWeatherEvent()));
@@ -467,13 +467,6 @@ public class CampJobsTests
 	}
 
 	// ---- helpers ----
-
-	static void Boot()
-	{
-		Sandbox.NewSaveFolder();
-		GameConfig.TUTORIAL_ENABLED = false;
-		Sandbox.Boot();
-	}
 
 	/// <summary>The player's XP reaches this amount; the level-up screens are closed.</summary>
 	static void ReachXp(int xp)

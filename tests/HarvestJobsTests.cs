@@ -19,7 +19,7 @@ public class HarvestJobsTests
 
 	void HarvestBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		ReachXp(50); // level 2: sowing the field unlocks
 		Economy eco = Economy.Instance();
 		PeopleManager people = GameWorld.GetInstance().GetPeopleManager();
@@ -58,7 +58,7 @@ public class HarvestJobsTests
 
 	void FishingBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		ReachXp(150); // level 3: fishing unlocks
 		Economy eco = Economy.Instance();
 		eco.ModifyResourceAmount("FishingRod", 1, false);
@@ -104,7 +104,7 @@ public class HarvestJobsTests
 
 	void StorehouseBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		Economy eco = Economy.Instance();
 		Play.Tap(Store.GetInstance());
 		Play.Seconds(2);
@@ -132,7 +132,7 @@ public class HarvestJobsTests
 
 	void ToolShedBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		Play.Tap(Play.Find<ToolShed>("ToolShed"));
 		Play.Seconds(2);
 		Assert.Equal("ToolShed", MenuRoot.Instance().GetCurrentMenuName());
@@ -153,7 +153,7 @@ public class HarvestJobsTests
 
 	void FullStoreBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		Economy eco = Economy.Instance();
 		eco.ModifyResourceAmount("Wood", 48, false); // 98 of 100 used
 		int told = 0;
@@ -182,7 +182,7 @@ public class HarvestJobsTests
 
 	void SeasonBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		ReachXp(50);
 		HarvestableBuilding field = Play.Find<HarvestableBuilding>("Field");
 		Play.Tap(field);
@@ -206,7 +206,7 @@ public class HarvestJobsTests
 
 	void RefusedBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		ReachXp(50);
 		Economy eco = Economy.Instance();
 		PeopleManager people = GameWorld.GetInstance().GetPeopleManager();
@@ -244,7 +244,7 @@ public class HarvestJobsTests
 
 	void FreedWhileOpenBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		ReachXp(50);
 		PeopleManager people = GameWorld.GetInstance().GetPeopleManager();
 		foreach (string id in new[] { "Well", "Forest", "Rocks" }) // five each: nobody left
@@ -286,7 +286,7 @@ public class HarvestJobsTests
 
 	void VillagerBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		HarvestableBuilding well = Play.Find<HarvestableBuilding>("Well");
 		int returned = 0;
 		EventManager.Instance().RegisterForEvent(o => returned++, "hvstret");
@@ -317,7 +317,7 @@ public class HarvestJobsTests
 
 	void TimeBody()
 	{
-		Start();
+		Sandbox.NewGame();
 		HarvestAction sow = HarvestDatabase.Instance().GetAction("SowField");
 		float[] expected = { 240, 210, 180, 150, 120 }; // Mins1-5
 		for (int crew = 1; crew <= 5; crew++)
@@ -330,13 +330,6 @@ public class HarvestJobsTests
 	}
 
 	// ---------------------------------------------------------------------------------------
-
-	static void Start()
-	{
-		Sandbox.NewSaveFolder();
-		GameConfig.TUTORIAL_ENABLED = false;
-		Sandbox.Boot();
-	}
 
 	static void ReachXp(int xp)
 	{

@@ -47,16 +47,20 @@ public static class Play
 		EngineHost.Step(3);
 	}
 
+	/// <summary>A named element of a menu layer's view, and what a text element shows.</summary>
+	public static Jet.SVG.SVGEntity View(string layerClass, string element)
+	{
+		return MenuRoot.Instance().GetMenuLayer(layerClass).GetSVGResource().Find(element);
+	}
+
+	public static string Text(string layerClass, string element)
+	{
+		return MenuRoot.Instance().GetMenuLayer(layerClass).GetSVGResource().FindText(element).GetText();
+	}
+
 	public static T Find<T>(string databaseId) where T : Building
 	{
-		foreach (Building b in GameWorld.GetInstance().GetAllBuildings())
-		{
-			if (b.GetDatabaseID() == databaseId)
-			{
-				return (T)b;
-			}
-		}
-		return null;
+		return (T)GameWorld.GetInstance().FindBuildingByID(databaseId);
 	}
 
 	/// <summary>The screen position (pixels) of the centre of a view element of a menu layer.</summary>

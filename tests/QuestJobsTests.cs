@@ -63,10 +63,10 @@ public class QuestJobsTests
 		// the camp fire, which the player drags out and builds.
 		Until(() => quests.GetElementVisibility(UIElement.eBuild_OpenClose), 600, "the build button is unlocked");
 		Play.Frames(5);
-		Assert.True(View("MenuLayerHUDBuildMenu", "OpenCloseButton").IsVisible());
+		Assert.True(Play.View("MenuLayerHUDBuildMenu", "OpenCloseButton").IsVisible());
 		Play.Button(201);
 		Play.Frames(30);
-		Assert.True(View("MenuLayer2DSpotlight", "Spotlight").IsVisible());
+		Assert.True(Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible());
 		Assert.Equal(new[] { "CampFire" }, MenuLayerHUDBuildMenu.GetCurrentCategoryData().Select(t => t.ToString()));
 		Vector3 item = Play.ViewElementScreenPos("MenuLayerHUDBuildMenu", "ItemImage");
 		Vector3 site = CameraController.GetInstance().GetCamera().WorldToScreenPoint(new Vector3(14.5f, 0, 4.5f));
@@ -81,7 +81,7 @@ public class QuestJobsTests
 		Play.Tap(Play.Find<Building>("Well"));
 		Play.Frames(30);
 		Assert.Equal("Harvest", MenuRoot.Instance().GetCurrentMenuName());
-		Assert.True(View("MenuLayer2DSpotlight", "Spotlight").IsVisible());
+		Assert.True(Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible());
 		Play.Button(607);
 		Play.Button(602);
 		Until(() => quests.IsTutorialQuestComplete("TutorialHarvestWater"), 120, "the harvest step ends");
@@ -182,7 +182,7 @@ public class QuestJobsTests
 	/// <summary>The camp fire's camp-status context button when the spotlight sits on it, else -1.</summary>
 	static int CampStatusButtonSpotlit()
 	{
-		if (GameWorld.GetInstance().GetSelectedBuilding() != CampFire.GetInstance() || !View("MenuLayer2DSpotlight", "Spotlight").IsVisible() || !MenuLayer2DSpotlight.GetInstance().IsInPosition())
+		if (GameWorld.GetInstance().GetSelectedBuilding() != CampFire.GetInstance() || !Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible() || !MenuLayer2DSpotlight.GetInstance().IsInPosition())
 		{
 			return -1;
 		}
@@ -192,8 +192,8 @@ public class QuestJobsTests
 			return -1;
 		}
 		Vector2 min, max;
-		View("MenuLayerHUDContext", "Option" + index).GetBounds(out min, out max);
-		Vector2 spot = View("MenuLayer2DSpotlight", "Spotlight").GetPosition();
+		Play.View("MenuLayerHUDContext", "Option" + index).GetBounds(out min, out max);
+		Vector2 spot = Play.View("MenuLayer2DSpotlight", "Spotlight").GetPosition();
 		return (spot - (min + max) * 0.5f).magnitude < 2.0f ? index : -1;
 	}
 
@@ -226,7 +226,7 @@ public class QuestJobsTests
 		QuestType berries = quests.GetActiveQuests().First(q => q.Data.m_Id == "GatherBerries");
 		Assert.Equal(QuestType.QuestState.Complete, berries.State);
 		int done = quests.GetActiveQuests().Count(q => q.IsComplete());
-		Assert.Equal(done + "/" + GameConfig.MAX_ACTIVE_QUESTS, ((Jet.SVG.SVGText)View("MenuLayerHUDProgressIndicators", "VAR:Tasks")).GetText());
+		Assert.Equal(done + "/" + GameConfig.MAX_ACTIVE_QUESTS, ((Jet.SVG.SVGText)Play.View("MenuLayerHUDProgressIndicators", "VAR:Tasks")).GetText());
 
 		// Tapping the camp fire opens the board: every active quest, the completed ones first.
 		Play.Tap(CampFire.GetInstance());
@@ -313,9 +313,9 @@ public class QuestJobsTests
 		Play.Frames(10);
 		Assert.Equal(2, economy.XpLevelTruncated);
 		Assert.Equal("LevelUp", MenuRoot.Instance().GetCurrentMenuName());
-		Assert.Equal(string.Format(MenuLayerMessage.GetPhrase("LevelDisplay"), 2), Text("MenuLayerHUDLevelUp", "LevelDisplay"));
+		Assert.Equal(string.Format(MenuLayerMessage.GetPhrase("LevelDisplay"), 2), Play.Text("MenuLayerHUDLevelUp", "LevelDisplay"));
 		Assert.Equal(new[] { reward.m_Coins.ToString(), reward.m_Premium.ToString(), reward.m_Resources["Wood"].ToString() },
-			new[] { Text("MenuLayerHUDLevelUp", "VAR:Rewards1"), Text("MenuLayerHUDLevelUp", "VAR:Rewards2"), Text("MenuLayerHUDLevelUp", "VAR:Rewards3") });
+			new[] { Play.Text("MenuLayerHUDLevelUp", "VAR:Rewards1"), Play.Text("MenuLayerHUDLevelUp", "VAR:Rewards2"), Play.Text("MenuLayerHUDLevelUp", "VAR:Rewards3") });
 
 		Play.Button(701);
 		Assert.Equal("HUD", MenuRoot.Instance().GetCurrentMenuName());
@@ -380,7 +380,7 @@ public class QuestJobsTests
 		Assert.Equal(water.m_Counts[1], water.GetTarget());
 		Assert.Equal(1, (int)stats.GetStat("AchivementClaimed"));
 		// The HUD counter now shows the one star still waiting (the builder's).
-		Assert.Equal("1", Text("MenuLayerHUD", "AchievementsCount"));
+		Assert.Equal("1", Play.Text("MenuLayerHUD", "AchievementsCount"));
 	}
 
 	// ---------------------------------------------------------------------------------------
@@ -446,15 +446,7 @@ public class QuestJobsTests
 		Assert.True(condition(), what);
 	}
 
-	static string Text(string layerClass, string element)
-	{
-		return ((Jet.SVG.SVGText)View(layerClass, element)).GetText();
-	}
 
-	static Jet.SVG.SVGEntity View(string layerClass, string element)
-	{
-		return MenuRoot.Instance().GetMenuLayer(layerClass).GetSVGResource().Find(element);
-	}
 
 	/// <summary>The tutorial overlay animation playing now.</summary>
 	static string Overlay()
@@ -487,7 +479,7 @@ public class QuestJobsTests
 		for (int i = 0; i < 20 && MenuLayerMessage.GetMessageQueueCount() > 0; i++)
 		{
 			Play.Frames(10);
-			if (View("MenuLayerMessage", "Root").IsVisible())
+			if (Play.View("MenuLayerMessage", "Root").IsVisible())
 			{
 				Vector3 box = Play.ViewElementScreenPos("MenuLayerMessage", "MsgBtm_Box");
 				Input.SetMousePosition(box);

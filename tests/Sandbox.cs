@@ -38,6 +38,14 @@ public static class Sandbox
 		return path;
 	}
 
+	/// <summary>A new game from an empty save folder, with the tutorial off.</summary>
+	public static void NewGame()
+	{
+		NewSaveFolder();
+		GameConfig.TUTORIAL_ENABLED = false;
+		Boot();
+	}
+
 	public static void Boot(int maxFrames = 3000)
 	{
 		new GameObject("Game").AddComponent<Game>();

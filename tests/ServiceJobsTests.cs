@@ -35,11 +35,11 @@ public class ServiceJobsTests
 		string[] quantities = { "50", "300", "20" };
 		for (int i = 0; i < quantities.Length; i++)
 		{
-			Assert.True(View("MenuLayerIAP", "IAP" + i).IsVisible());
+			Assert.True(Play.View("MenuLayerIAP", "IAP" + i).IsVisible());
 			Assert.Equal(quantities[i], SlotText(i, "IAP_Qty"));
 			Assert.Equal(StandInStore.PriceString, SlotText(i, "IAP_Price"));
 		}
-		Assert.False(View("MenuLayerIAP", "IAP3").IsVisible());
+		Assert.False(Play.View("MenuLayerIAP", "IAP3").IsVisible());
 		Assert.False(SlotEntity(0, "IAP_Badge").IsVisible());
 		Assert.Equal("Best value", SlotText(1, "IAP_BadgeText"));
 		Assert.False(SlotEntity(1, "IAP_Sunshine").IsVisible());
@@ -86,7 +86,7 @@ public class ServiceJobsTests
 		MenuLayerSpeedUpPopup speedUp = (MenuLayerSpeedUpPopup)MenuRoot.Instance().GetMenuLayer("MenuLayerSpeedUpPopup");
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerSpeedUpPopup"));
 		Assert.InRange(speedUp.GetCost(), 2, 20);
-		Assert.False(View("MenuLayerSpeedUpPopup", "AdvertButton").IsVisible());
+		Assert.False(Play.View("MenuLayerSpeedUpPopup", "AdvertButton").IsVisible());
 		Play.Button(10002);
 		Assert.False(adverts.IsShowingAdvert());
 		Assert.Equal(0, adverts.GetNumAdvertsSeenToday());
@@ -109,7 +109,7 @@ public class ServiceJobsTests
 		Economy.Instance().ModifyResourceAmount("Water", -Economy.Instance().GetResourceAmount("Water"), false);
 		Harvest(Play.Find<HarvestableBuilding>("Field"));
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"));
-		Assert.False(View("MenuLayerExchangePopup", "AdvertButton").IsVisible());
+		Assert.False(Play.View("MenuLayerExchangePopup", "AdvertButton").IsVisible());
 		Play.Button(10002);
 		Assert.False(adverts.IsShowingAdvert());
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"));
@@ -133,7 +133,7 @@ public class ServiceJobsTests
 
 		Play.Button(1305);
 		Assert.True(AudioManager.Instance().IsMusicMuted());
-		Assert.True(View("MenuLayerHUDSettings", "Music_Off").IsVisible());
+		Assert.True(Play.View("MenuLayerHUDSettings", "Music_Off").IsVisible());
 		Play.Button(1304);
 		Assert.True(AudioManager.Instance().IsSFXMuted());
 
@@ -150,12 +150,12 @@ public class ServiceJobsTests
 			Play.Button(button.Key);
 			Assert.Equal(!before, notifications.IsCategoryEnabled(button.Value));
 		}
-		Assert.Equal("Off", Text("MenuLayerHUDSettings", "Idle_Text"));
+		Assert.Equal("Off", Play.Text("MenuLayerHUDSettings", "Idle_Text"));
 
 		// Analytics off: a toggle that records an event records nothing.
 		int events = DDNA.Instance.RecordedEvents.Count;
 		Play.Button(1308);
-		Assert.True(View("MenuLayerHUDSettings", "AnalyticsOff").IsVisible());
+		Assert.True(Play.View("MenuLayerHUDSettings", "AnalyticsOff").IsVisible());
 		Play.Button(1305);
 		Assert.Equal(events, DDNA.Instance.RecordedEvents.Count);
 		Play.Button(1308);
@@ -190,11 +190,11 @@ public class ServiceJobsTests
 		Play.Button(1815);
 		Assert.Equal(PlayerProfile.Language.ePortuguese, PlayerProfile.Instance().GetLanguage());
 		Assert.Equal("portuguese", DictionaryManager.Instance().GetDictionary().GetLanguage());
-		Assert.Equal("Desligado", Text("MenuLayerHUDSettings", "Idle_Text"));
+		Assert.Equal("Desligado", Play.Text("MenuLayerHUDSettings", "Idle_Text"));
 		Play.Button(1801);
 		Play.Frames(10);
 		Assert.Equal("Settings", MenuRoot.Instance().GetCurrentMenuName());
-		Assert.Equal("Language_Portuguese.png", ((SVGImage)View("MenuLayerHUDSettings", "Flag")).GetTexturePath());
+		Assert.Equal("Language_Portuguese.png", ((SVGImage)Play.View("MenuLayerHUDSettings", "Flag")).GetTexturePath());
 
 		Play.Button(1301);
 		Play.Seconds(11); // leaving the settings asks for an autosave (world and profile)
@@ -249,23 +249,23 @@ public class ServiceJobsTests
 		Play.HudWidget("Inbox_Button");
 		Assert.Equal("Inbox", MenuRoot.Instance().GetCurrentMenuName());
 		Play.Button(1210); // log in: the social stand-in never signs in
-		Assert.True(View("MenuLayerHUDInbox", "FBNotLoggedIn").IsVisible());
-		Assert.True(View("MenuLayerHUDInbox", "FBNoMessages").IsVisible());
-		Assert.True(View("MenuLayerHUDInbox", "FB_Login").IsVisible());
-		Assert.Equal(0.5f, View("MenuLayerHUDInbox", "FB_Gift").GetOpacity());
+		Assert.True(Play.View("MenuLayerHUDInbox", "FBNotLoggedIn").IsVisible());
+		Assert.True(Play.View("MenuLayerHUDInbox", "FBNoMessages").IsVisible());
+		Assert.True(Play.View("MenuLayerHUDInbox", "FB_Login").IsVisible());
+		Assert.Equal(0.5f, Play.View("MenuLayerHUDInbox", "FB_Gift").GetOpacity());
 		Play.Button(1201);
 		Play.Frames(10);
 
 		// The shipped settings keep the mail sign-in off, with the store in GBP.
 		Assert.Equal("GBP", IAPManager.Instance().GetCurrencyLocale());
 		Play.HudWidget("Settings_Button");
-		Assert.False(View("MenuLayerHUDSettings", "C4Mail").IsVisible());
+		Assert.False(Play.View("MenuLayerHUDSettings", "C4Mail").IsVisible());
 		Play.Button(1301);
 		Play.Frames(10);
 
 		Setting("C4_LOGON_ENABLED", "true");
 		Play.HudWidget("Settings_Button");
-		Assert.True(View("MenuLayerHUDSettings", "C4Mail").IsVisible());
+		Assert.True(Play.View("MenuLayerHUDSettings", "C4Mail").IsVisible());
 		Play.Button(1314);
 		Play.Seconds(2);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UniWebView>());
@@ -300,7 +300,7 @@ public class ServiceJobsTests
 		ReachXp(500); // level 5
 		Play.Seconds(2);
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerGenericPopup"));
-		Assert.Equal("Enjoying the Camp?", Text("MenuLayerGenericPopup", "Var:Title"));
+		Assert.Equal("Enjoying the Camp?", Play.Text("MenuLayerGenericPopup", "Var:Title"));
 		Play.Button(10002); // remind me later
 		Play.Seconds(3);
 		Assert.False(MenuRoot.Instance().IsPopupShown());
@@ -384,13 +384,11 @@ public class ServiceJobsTests
 	{
 		if (folder == null)
 		{
-			Sandbox.NewSaveFolder();
+			Sandbox.NewGame();
+			return;
 		}
-		else
-		{
-			Directory.CreateDirectory(folder);
-			Application.SetPersistentDataPath(folder);
-		}
+		Directory.CreateDirectory(folder);
+		Application.SetPersistentDataPath(folder);
 		GameConfig.TUTORIAL_ENABLED = false;
 		Sandbox.Boot();
 	}
@@ -422,19 +420,11 @@ public class ServiceJobsTests
 		Play.Button(602);
 	}
 
-	static SVGEntity View(string layer, string element)
-	{
-		return MenuRoot.Instance().GetMenuLayer(layer).GetSVGResource().Find(element);
-	}
 
-	static string Text(string layer, string element)
-	{
-		return MenuRoot.Instance().GetMenuLayer(layer).GetSVGResource().FindText(element).GetText();
-	}
 
 	static SVGEntity SlotEntity(int slot, string element)
 	{
-		SVGEntity root = View("MenuLayerIAP", "IAP" + slot);
+		SVGEntity root = Play.View("MenuLayerIAP", "IAP" + slot);
 		return root.Find(root, element, typeof(SVGEntity));
 	}
 
