@@ -1573,10 +1573,11 @@ public class Building : MonoBehaviour
 
     public void CancelPlacement()
     {
-        // Clears the waiting flag first, so a late callback cannot leave the building stuck
-        // without input. A building that was never placed is removed from the world; a moved
-        // building snaps back to where it was picked up.
-        m_AwaitingPlacementConfirmation = false;
+        // A building that stays clears the waiting flag first, so a late callback cannot leave it
+        // stuck without input. A building that was never placed is removed from the world and
+        // keeps the flag, so its Update this frame cannot drop it again; a moved building snaps
+        // back to where it was picked up.
+        m_AwaitingPlacementConfirmation = !m_PlacementConfirmed;
         if (!m_PlacementConfirmed)
         {
             GameWorld.GetInstance().RemoveBuilding(this);

@@ -167,6 +167,34 @@ public class BuildingJobsTests
 		Assert.Equal("IAP", MenuRoot.Instance().GetCurrentMenuName());
 		Assert.True(hut == null, "the unpaid hut is still in the world");
 		Assert.Equal(coins, eco.Coins);
+		Assert.False(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"), "the exchange popup came back over the store");
+		Play.Button(1101); // the store's exit
+		Play.Seconds(1);
+		Assert.Equal("HUD", MenuRoot.Instance().GetCurrentMenuName());
+	}
+
+	[Fact]
+	public void CancellingTheExchangePopupDropsTheBuildingAndSpendsNothing()
+	{
+		Sandbox.Run(typeof(BuildingJobsTests), nameof(CancelExchangeBody));
+	}
+
+	void CancelExchangeBody()
+	{
+		NewGame(50);
+		Economy eco = Economy.Instance();
+		eco.SetResourceAmount("Wood", 0);
+		int premium = eco.Premium, coins = eco.Coins;
+
+		OpenMenuTab(CampTab);
+		Building hut = DragFromMenu(0, new Vector3(-3, 0, -4));
+		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"), "no exchange popup");
+		Play.Button(PopupExit);
+		Play.Frames(5);
+		Assert.False(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"), "the exchange popup came back");
+		Assert.True(hut == null, "the cancelled hut is still in the world");
+		Assert.Equal(premium, eco.Premium);
+		Assert.Equal(coins, eco.Coins);
 	}
 
 	[Fact]

@@ -87,10 +87,7 @@ public class CraftingJobsTests
 		Assert.Equal(4, kitchen.CraftingSlotsUnlocked);
 		Assert.Equal(40, Economy.Instance().Premium);
 
-		Play.Button(824); // a fifth slot is not sold
-		Assert.False(MenuRoot.Instance().IsPopupShown());
-		Assert.Equal(4, kitchen.CraftingSlotsUnlocked);
-		Assert.Equal(40, Economy.Instance().Premium);
+		Assert.Null(Play.View("MenuLayerHUDCrafting", "Queue4")); // a fifth slot is not shown
 	}
 
 	[Fact]
