@@ -149,7 +149,7 @@ public class Game : MonoBehaviour
 		AddObject("SkyLight", root, new Vector3(0, 40, 0), typeof(Light), typeof(SkyLight));
 		AddObject("WeatherVFX", root, Vector3.zero, typeof(WeatherVFX));
 		AddBox("RewardCrate", root, new Vector3(6, 0.5f, -4), Vector3.one, typeof(MeshRenderer), typeof(RewardCrate));
-		AddBox("FishingJetty", root, new Vector3(0, 0.25f, -55), new Vector3(2, 0.5f, 6), typeof(FishingJetty));
+		AddBox("FishingJetty", root, new Vector3(0, 0.5f, -55), new Vector3(2, 0.5f, 6), typeof(FishingJetty));
 
 		GameObject boat = AddObject("FishingBoat", root, new Vector3(3, 0, -57), typeof(FishingBoat));
 		AddObject("BoardingPoint", boat.transform, new Vector3(-1.5f, 0, 1), typeof(AIVisitMarker));

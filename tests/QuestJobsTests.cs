@@ -28,9 +28,9 @@ public class QuestJobsTests
 		Directory.CreateDirectory(folder);
 		Application.SetPersistentDataPath(folder);
 		QuestManager quests = QuestManager.Instance();
+		// A device language the game does not map leaves the language unset: the intro asks first.
+		Application.SetSystemLanguage(SystemLanguage.Dutch);
 		new GameObject("Game").AddComponent<Game>();
-		// A device language the game does not map leaves the language unset: the intro asks.
-		PlayerProfile.Instance().SetLangauge(PlayerProfile.Language.eNotSet);
 
 		Until(() => MenuRoot.Instance().GetCurrentMenuName() == "LanguageSelect", 600, "the intro asks for a language");
 		Assert.True(quests.ShouldShowLoading() && quests.IsNonInteractiveMode());
@@ -142,8 +142,10 @@ public class QuestJobsTests
 	void TutorialResumeBody(string folder)
 	{
 		Application.SetPersistentDataPath(folder);
+		Application.SetSystemLanguage(SystemLanguage.Dutch);
 		Sandbox.Boot();
 		QuestManager quests = QuestManager.Instance();
+		Assert.Equal(PlayerProfile.Language.eEnglish, PlayerProfile.Instance().GetLanguage()); // the choice was kept
 		Assert.True(quests.IsTutorialQuestComplete("TutorialBuildMenu") && quests.IsTutorialQuestComplete("TutorialCompleteQuest"));
 		Assert.False(quests.IsNonInteractiveMode());
 		Assert.True(quests.IsTutorialHarvestQuestActive(), "the saved step (wood harvest) resumes");
@@ -152,13 +154,38 @@ public class QuestJobsTests
 		Assert.False(quests.GetElementVisibility(UIElement.eHUD_People));
 		Assert.Equal(File.ReadAllLines(Path.Combine(folder, "board.txt")), quests.GetActiveQuests().Select(q => q.Data.m_Id + ":" + q.State));
 
+		// The storm lesson: a storm comes and the camp fire's gather button is spotlit; once the
+		// camp gathers there, every building is left at half health and the repair lesson follows.
+		int button = -1;
+		for (int i = 0; i < 80 && (button = ButtonSpotlit(CampFire.GetInstance(), "GatherAtFire")) < 0; i++)
+		{
+			Play.Frames(10);
+			DismissMessages();
+		}
+		Assert.True(button >= 0, "the gather button is spotlit");
+		Play.Button(301 + button);
+		Until(() => quests.IsTutorialQuestComplete("TutorialWeatherEvents"), 300, "the storm lesson ends");
+		Assert.All(GameWorld.GetInstance().GetDamageableBuildings(), b => Assert.Equal(0.5f, b.GetHealthPercent()));
+		DismissMessages();
+		Play.Tap(Store.GetInstance());
+		for (int i = 0; i < 40 && (button = ButtonSpotlit(Store.GetInstance(), "Repair")) < 0; i++)
+		{
+			Play.Frames(10);
+			DismissMessages();
+		}
+		Assert.True(button >= 0, "the repair button is spotlit");
+		Play.Button(301 + button);
+		Assert.Equal("Repair", MenuRoot.Instance().GetCurrentMenuName());
+		Until(() => quests.IsTutorialQuestComplete("TutorialRepairBuilding"), 60, "the repair lesson ends");
+		Play.Button(901); // leave the repair page
+		Play.Seconds(1);
+
 		// A later step: at level 3, once well-being falls below its band, the camp fire is
 		// selected with its camp-status button spotlit; that button opens the camp status.
 		Economy.Instance().Xp = Economy.Instance().GetXpForLevel(3);
 		Play.Button(701);
 		Assert.False(quests.GetElementVisibility(UIElement.eContext_CampFireInfo));
-		int button = -1;
-		for (int i = 0; i < 80 && (button = CampStatusButtonSpotlit()) < 0; i++)
+		for (int i = 0; i < 80 && (button = ButtonSpotlit(CampFire.GetInstance(), "CampStatus")) < 0; i++)
 		{
 			if (StatsManager.Instance().GetWellBeing() >= 50)
 			{
@@ -179,14 +206,14 @@ public class QuestJobsTests
 		Assert.True(quests.IsTutorialQuestComplete("TutorialWellBeing"), "the camp status ends the well-being step");
 	}
 
-	/// <summary>The camp fire's camp-status context button when the spotlight sits on it, else -1.</summary>
-	static int CampStatusButtonSpotlit()
+	/// <summary>The selected building's context button of that id when the spotlight sits on it, else -1.</summary>
+	static int ButtonSpotlit(Building building, string id)
 	{
-		if (GameWorld.GetInstance().GetSelectedBuilding() != CampFire.GetInstance() || !Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible() || !MenuLayer2DSpotlight.GetInstance().IsInPosition())
+		if (GameWorld.GetInstance().GetSelectedBuilding() != building || !Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible() || !MenuLayer2DSpotlight.GetInstance().IsInPosition())
 		{
 			return -1;
 		}
-		int index = CampFire.GetInstance().GetContextButtons().FindIndex(b => b.m_ID == "CampStatus");
+		int index = building.GetContextButtons().FindIndex(b => b.m_ID == id);
 		if (index < 0)
 		{
 			return -1;

@@ -15,6 +15,7 @@ namespace UnityEngine
 	public enum SystemLanguage
 	{
 		Arabic = 1,
+		Dutch = 9,
 		English = 10,
 		French = 14,
 		German = 15,
@@ -22,12 +23,14 @@ namespace UnityEngine
 		Portuguese = 28,
 		Russian = 30,
 		Spanish = 34,
-		Turkish = 37
+		Turkish = 37,
+		Unknown = 42
 	}
 
 	public class Application
 	{
 		static string s_PersistentDataPath;
+		static SystemLanguage? s_SystemLanguage;
 
 		// UNITY_PERSISTENT_DATA_PATH, or SetPersistentDataPath, or ./SaveData; created on use.
 		public static string persistentDataPath
@@ -55,9 +58,29 @@ namespace UnityEngine
 			get { return RuntimePlatform.LinuxPlayer; }
 		}
 
+		// The device language: SetSystemLanguage, or UNITY_SYSTEM_LANGUAGE naming a SystemLanguage
+		// value (Unknown if it names none), or English when unset.
 		public static SystemLanguage systemLanguage
 		{
-			get { return SystemLanguage.English; }
+			get
+			{
+				if (s_SystemLanguage.HasValue)
+				{
+					return s_SystemLanguage.Value;
+				}
+				string name = Environment.GetEnvironmentVariable("UNITY_SYSTEM_LANGUAGE");
+				SystemLanguage language;
+				if (string.IsNullOrEmpty(name))
+				{
+					return SystemLanguage.English;
+				}
+				return Enum.TryParse(name, true, out language) ? language : SystemLanguage.Unknown;
+			}
+		}
+
+		public static void SetSystemLanguage(SystemLanguage language)
+		{
+			s_SystemLanguage = language;
 		}
 
 		public static void OpenURL(string url)
