@@ -41,8 +41,7 @@ public class AdvertisingManager : Singleton<AdvertisingManager>
 		bool rewardedAdvertsAvailable = AreRewardedAdvertsAvailable();
 
         int numAdvertsSeenToday = AdvertisingManager.Instance().GetNumAdvertsSeenToday();
-        // The check uses greater-than, so one more advert than the daily maximum is still allowed.
-        if(rewardedAdvertsAvailable && numAdvertsSeenToday > SettingsDatabase.Instance().GetIntSetting("MAX_INCENTIVISED_ADVERT_PER_DAY"))
+        if(rewardedAdvertsAvailable && numAdvertsSeenToday >= SettingsDatabase.Instance().GetIntSetting("MAX_INCENTIVISED_ADVERT_PER_DAY"))
             rewardedAdvertsAvailable = false;
         if(rewardedAdvertsAvailable && Economy.Instance().XpLevelTruncated < SettingsDatabase.Instance().GetIntSetting("INCENTIVISED_ADVERT_MIN_XP_LEVEL"))
 			rewardedAdvertsAvailable = false;

@@ -81,18 +81,16 @@ public class MenuLayerSpeedUpPopup : MenuLayerMessageBox
     }
 
     /// <summary>
-    /// The advert option needs adverts to be available, a daily count that has not gone past the
-    /// limit, a high enough XP level, and a cost inside the min/max premium range. It depends on
-    /// m_Cost, so it must run after the cost is set.
+    /// The advert option needs adverts to be available, a daily count below the limit, a high
+    /// enough XP level, and a cost inside the min/max premium range. It depends on m_Cost, so it
+    /// must run after the cost is set.
     /// </summary>
     private void InitAdvertOption()
     {
         m_AdvertOptionEnabled = Jet.Singleton<AdvertisingManager>.Instance().AreRewardedAdvertsAvailable();
 
         int numSeen = Jet.Singleton<AdvertisingManager>.Instance().GetNumAdvertsSeenToday();
-        // The test is strictly greater than, so one more advert is still offered once the count
-        // equals the setting.
-        if (m_AdvertOptionEnabled && numSeen > SettingsDatabase.Instance().GetIntSetting("MAX_INCENTIVISED_ADVERT_PER_DAY"))
+        if (m_AdvertOptionEnabled && numSeen >= SettingsDatabase.Instance().GetIntSetting("MAX_INCENTIVISED_ADVERT_PER_DAY"))
         {
             m_AdvertOptionEnabled = false;
         }

@@ -47,8 +47,8 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 	{
 		base.Process();
 
-		// Waits while the world is still loading, unless a scene load is in progress.
-		if(GameWorld.GetInstance().IsFullyLoaded() == false && !Game.Instance().IsLoadingScene())
+		// Waits while the world is still loading or a scene load is in progress.
+		if(GameWorld.GetInstance().IsFullyLoaded() == false || Game.Instance().IsLoadingScene())
 		{
 			return;
 		}
@@ -248,9 +248,14 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 			}
 			break;
 
-			// Claimed on the first pass, so the three-second timer set earlier is never used.
+			// The celebration lasts the three-second timer set above, then the lesson is claimed.
 			case Phase.eDone:
 			{
+				m_StateTimer -= Time.deltaTime;
+				if (m_StateTimer > 0.0f)
+				{
+					break;
+				}
 				// Assumes the camp fire still exists.
 				CampFire.GetInstance().SetGatherAtFire(false);
 				AICharacter.SetGlobalCelebration(false);

@@ -28,9 +28,16 @@ public class QuestTypeTutorialExchange : QuestTypeTutorial
 	//-----------------------------------------------------------------------------
 	public override void Init( QuestData data, int createdAtLevel ){	
 		base.Init(data, createdAtLevel);
-		// This class never deregisters the handler.
 		EventManager.Instance().RegisterForEvent( OnMenu, "opnmissm" );	
 	}	
+
+	//-----------------------------------------------------------------------------
+	// Release()
+	//-----------------------------------------------------------------------------
+	public override void Release(){
+		base.Release();
+		EventManager.Instance().DeRegisterForEvent( OnMenu, "opnmissm" );
+	}
 
 	//-----------------------------------------------------------------------------
 	// Process()

@@ -62,12 +62,12 @@ public class QuestTypeTutorialFishing : QuestType
 		//fihsing spot locations only.
 		if( m_FishingSpot == null ){
 			var spots = FishingSpot.GetAllFishingSpots();
-			// spots[0] is the starting candidate even when disabled; later spots replace it only
-			// if enabled and closer.
+			// spots[0] is the starting candidate; later spots replace it if enabled and closer, and
+			// any enabled one replaces it when it is disabled.
 			m_FishingSpot = spots[0];
 			
 			//decide which jetty is nearest the end of the pier at this stage
-			float shortestDistSq = ( m_Pier.transform.position - m_FishingSpot.transform.position ).sqrMagnitude;
+			float shortestDistSq = m_FishingSpot.IsSpotEnabled() ? ( m_Pier.transform.position - m_FishingSpot.transform.position ).sqrMagnitude : float.MaxValue;
 			for( int i = 1; i < spots.Count; ++i ){
 				if( spots[i].IsSpotEnabled() ){
 					float testDistSq = ( m_Pier.transform.position - spots[i].transform.position ).sqrMagnitude;

@@ -52,6 +52,14 @@ public class QuestTypeTutorialHarvest : QuestType
 	}
 
 	//-----------------------------------------------------------------------------
+	// Release()
+	//-----------------------------------------------------------------------------
+	public override void Release(){
+		base.Release();
+		EventManager.Instance().DeRegisterForEvent( OnHarvestMenuOpened, "opnhvst" );
+	}
+
+	//-----------------------------------------------------------------------------
 	// Process()
 	//-----------------------------------------------------------------------------
 	public override void Process(){

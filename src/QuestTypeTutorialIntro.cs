@@ -40,8 +40,8 @@ class QuestTypeTutorialIntro : QuestTypeTutorial
 		// scripted scene.
 		GameWorld.GetInstance().AutoSave = (m_Phase == Phase.eFinish);
 
-		// Waits until the world is loaded, unless a scene load is already running.
-		if(GameWorld.GetInstance().IsFullyLoaded() == false && Game.Instance().IsLoadingScene() == false)
+		// Waits until the world is loaded and no scene load is running.
+		if(GameWorld.GetInstance().IsFullyLoaded() == false || Game.Instance().IsLoadingScene())
 		{
 			return;
 		}

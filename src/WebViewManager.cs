@@ -4,8 +4,8 @@ using Debug = Jet.Debug;
 
 public class WebViewManager : Singleton<WebViewManager>
 {
-	public static string C4_LOGIN_URL = Defines.DEBUG_BUILD ? "http://www.mailportal.example/account/login.php" : "http://www.mailportal.example/account/login.php";
-	public static string C4_REGISTER_URL = Defines.DEBUG_BUILD ? "http://www.mailportal.example/account/register.php" : "http://www.mailportal.example/account/register.php";
+	public static string C4_LOGIN_URL = Defines.DEBUG_BUILD ? "https://www.mailportal.example/account/login.php" : "https://www.mailportal.example/account/login.php";
+	public static string C4_REGISTER_URL = Defines.DEBUG_BUILD ? "https://www.mailportal.example/account/register.php" : "https://www.mailportal.example/account/register.php";
 	public static string C4_SUCCESS_URL = Defines.DEBUG_BUILD ? "https://www.mailportal.example/account/login.php" : "https://www.mailportal.example/account/login.php";
 
 	private WebViewManager()
@@ -17,6 +17,7 @@ public class WebViewManager : Singleton<WebViewManager>
 	private GameObject m_AppRoot;
 	private UniWebView m_WebView;
 	private int m_Border = 10;
+	private int m_PagesLoaded = 0;
 
 	public void Init(GameObject appRoot)
 	{
@@ -35,7 +36,8 @@ public class WebViewManager : Singleton<WebViewManager>
 		{
 			Jet.Debug.Log ("WV URL:"+m_WebView.currentUrl);
 
-			if (m_WebView.currentUrl.Contains(WebViewManager.C4_SUCCESS_URL))
+			// The login page is loaded from the success address too, so only a later page there is a sign-in.
+			if (m_PagesLoaded > 1 && m_WebView.currentUrl.Contains(WebViewManager.C4_SUCCESS_URL))
 			{
 				// New used account that we have signed in.
 				PlayerProfile.Instance().SetLoggedIntoC4Mail();
@@ -81,6 +83,7 @@ public class WebViewManager : Singleton<WebViewManager>
 			m_WebView = null;
 		}
 
+		m_PagesLoaded = 0;
 		// Create a new web view game object and attach the UniWebView component.
 		GameObject webViewPrefab = Resources.Load("Prefabs/SceneSetup/WebView") as GameObject;
 
@@ -105,6 +108,10 @@ public class WebViewManager : Singleton<WebViewManager>
 	void OnWebViewLoadComplete (UniWebView webView, bool success, string errorMessage)
 	{
 		UnityEngine.Debug.Log ( "OnWebViewLoadComplete MSG:" + errorMessage + " Success:" + success + " newurl:" + webView.url);
+		if (success)
+		{
+			++m_PagesLoaded;
+		}
 	}
 
 	public void RenderOnGUI()

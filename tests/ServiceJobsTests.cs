@@ -269,6 +269,7 @@ public class ServiceJobsTests
 		Play.Button(1314);
 		Play.Seconds(2);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<UniWebView>());
+		Assert.StartsWith("https://", UnityEngine.Object.FindObjectOfType<UniWebView>().url); // the login page is not sent in clear
 		Assert.Equal(premium, Economy.Instance().Premium);
 		Assert.True(PlayerProfile.Instance().IsC4LoginAvailable());
 
