@@ -372,9 +372,8 @@ public class Building : MonoBehaviour
                     m_AudioSourceGO = GameObject.Instantiate(baseAudioSourceGo) as GameObject;
                     m_AudioSourceGO.transform.parent = transform;
                     m_AudioSourceGO.transform.localPosition = Vector3.zero;
-                    AudioSource baseAudioSource = baseAudioSourceGo.GetComponent<AudioSource>();
-                    baseAudioSource.clip = audioClip;
                     m_AudioSource = m_AudioSourceGO.GetComponent<AudioSource>();
+                    m_AudioSource.clip = audioClip;
                 }
             }
         }
@@ -425,10 +424,10 @@ public class Building : MonoBehaviour
         }
 
         bool isNotOtherwiseBusy = !HasInProgressAction() && m_BuildState != BuildState.eBuildState_RemoveCompleteWaitingForHarvest;
-        // A negative RemovableAt means no level requirement. The tool check looks up the amount by
-        // name even when the name is empty.
+        // A negative RemovableAt means no level requirement; an empty tool name means no tool is
+        // needed.
         bool meetsLevelReqs = elevData.m_RemovableAt < 0 || elevData.m_RemovableAt <= Economy.Instance().XpLevel;
-        bool hasRequiredItem = Economy.Instance().GetResourceAmount(elevData.m_RemovalTool) > 0;
+        bool hasRequiredItem = elevData.m_RemovalTool.Length == 0 || Economy.Instance().GetResourceAmount(elevData.m_RemovalTool) > 0;
 
         if (!isNotOtherwiseBusy || !meetsLevelReqs || !hasRequiredItem)
         {
@@ -626,7 +625,7 @@ public class Building : MonoBehaviour
                             }
                             else
                             {
-                                bool hasRequiredItem = Economy.Instance().GetResourceAmount(elevData.m_RemovalTool) > 0;
+                                bool hasRequiredItem = elevData.m_RemovalTool.Length == 0 || Economy.Instance().GetResourceAmount(elevData.m_RemovalTool) > 0;
                                 if (!hasRequiredItem)
                                 {
                                     string template = DictionaryManager.Instance().GetDictionary().GetPhrase("NeedRemoveTool");
@@ -691,7 +690,7 @@ public class Building : MonoBehaviour
                     for (int i = 0; i < m_AIVisitMarkersFree.Count; ++i)
                     {
                         Vector3 temp = m_AIVisitMarkersFree[i];
-                        int randomIndex = Random.Range(0, m_AIVisitMarkersFree.Count - 1);
+                        int randomIndex = Random.Range(0, m_AIVisitMarkersFree.Count);
                         m_AIVisitMarkersFree[i] = m_AIVisitMarkersFree[randomIndex];
                         m_AIVisitMarkersFree[randomIndex] = temp;
                     }
@@ -727,7 +726,7 @@ public class Building : MonoBehaviour
         else if (side == 3)
         {
             pos.x -= Random.Range(-xOffset, xOffset);
-            pos.z += zOffset;
+            pos.z -= zOffset;
         }
         else
         {
@@ -1606,7 +1605,7 @@ public class Building : MonoBehaviour
         {
             // Under-construction art is chosen for the level being built. The season is only
             // recorded for finished art, so seasonal models come back once the build is done.
-            assetPrefabPath = GetDatabaseObjectProperty("UnderConstructionAsset", m_BuildTargetLevel).ToString();
+            assetPrefabPath = (string)GetDatabaseObjectProperty("UnderConstructionAsset", m_BuildTargetLevel) ?? string.Empty;
             if (assetPrefabPath != null && assetPrefabPath.Length > 0)
             {
                 m_UsingUnderConstructionAsset = true;

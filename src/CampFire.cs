@@ -62,7 +62,7 @@ public class CampFire : Building
                     buttons.Add(new ContextButton("CampStatus", ContextButton.Icon.Info));
 
                 //Add the quest button for the info and camp upgrade menu
-                else if (menu == "CampStatus" || menu == "Upgrade")
+                if (menu == "CampStatus" || menu == "Upgrade")
                     buttons.Add(new ContextButton("QuestBoard", ContextButton.Icon.Quests));
             }
         }

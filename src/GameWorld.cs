@@ -313,6 +313,8 @@ public class GameWorld : MonoBehaviour
             }
             case LoadState.eLoadData:
             {
+                // Data parsed by an earlier load must not stand in for a missing or bad file.
+                m_LoadingJSON = null;
                 MD5TextFile saveFile = new MD5TextFile();
                 
                 if(m_LoadFromResources)
@@ -349,8 +351,8 @@ public class GameWorld : MonoBehaviour
                 }
                 else
                 {
-                    // m_LoadingJSON is not cleared here. If the default resource also fails to
-                    // load, this branch runs again on every pass.
+                    // If the default resource also fails to load, this branch runs again on every
+                    // pass.
                     Debug.LogWarning("Could not load save game ( it probably doesn't exist yet ) Loading default layout");
                     m_LoadState = LoadState.eNone;
                     LoadDefaultWorld();

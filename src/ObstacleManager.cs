@@ -75,8 +75,8 @@ public class ObstacleManager {
 			}
 		}
 
-		// Caches the loaded array even when it is null, which makes the next Serialize rebuild it.
-		m_JSONObstacleSpawnLocations = jSpawnLocations;
+		// The list has changed, so the next Serialize rebuilds the cache from all of it.
+		m_JSONObstacleSpawnLocations = null;
 
 		JToken jNextSpawn = saveData[ "NextSpawn" ];
 		if (jNextSpawn != null) {

@@ -539,7 +539,7 @@ public class TechTree
 
 			Building building = GameWorld.GetInstance().FindBuildingByID(databaseID);
 
-			if(!Instance().HasBuildingMetPrerequisites (EconomyDatabase.Instance().GetEntry(nexteconomyData.m_Id, building.GetLevel() + 1), ref reason))
+			if(building != null && !Instance().HasBuildingMetPrerequisites (EconomyDatabase.Instance().GetEntry(nexteconomyData.m_Id, building.GetLevel() + 1), ref reason))
 			{
 				// could also be lack of resources on an upgrading building.
 				upgradePotential.SetAvailability( TechTree.UpgradePotential.Availability.eBuildAndUpgradeBuildingLocked, reason.GetExplanation());
@@ -556,7 +556,7 @@ public class TechTree
 				// Upgrade is complete but needs some love!
 				upgradePotential.SetAvailability(TechTree.UpgradePotential.Availability.eBuiltAndUpgradeLevelLocked, DictionaryManager.GetPhraseFromDefultDictionary("UpgradePending"));
 			}
-			else if (building != null && building.GetBuildState() == Building.BuildState.eBuildState_Building || building.GetBuildState() == Building.BuildState.eBuildState_BuildCompleteWaitingForHarvest)
+			else if (building != null && (building.GetBuildState() == Building.BuildState.eBuildState_Building || building.GetBuildState() == Building.BuildState.eBuildState_BuildCompleteWaitingForHarvest))
 			{
 				// This is in progress
 				upgradePotential.SetAvailability(TechTree.UpgradePotential.Availability.eInProgress, DictionaryManager.GetPhraseFromDefultDictionary("BuildInProgress"));

@@ -31,9 +31,21 @@ public class BuildingJobsTests
 		int coins = eco.Coins, wood = eco.GetResourceAmount("Wood"), stone = eco.GetResourceAmount("Stone"), free = people.GetAvailablePeopleCount();
 		float purchased = StatsManager.Instance().GetStat("BuildingPurchased");
 
+		// An entry with no under-construction art: the build shows the finished model in place
+		// of the dark placement silhouette.
+		((Newtonsoft.Json.Linq.JObject)ObjectDatabase.Instance().GetBuildingData("Workshop")).Remove("UnderConstructionAsset");
 		OpenMenuTab(ProductionTab);
 		Vector3 target = new Vector3(3, 0, -5);
-		Building workshop = DragFromMenu(0, target);
+		Building workshop = DragFromMenu(0, target, false);
+		Play.Frames(2);
+		Transform silhouette = null;
+		foreach (Transform child in workshop.transform)
+		{
+			silhouette = child.name.Contains("Workshop_L1") ? child : silhouette;
+		}
+		Assert.NotNull(silhouette);
+		Input.SetMouseButton(0, false);
+		EngineHost.Step(5);
 
 		// Workshop level 1: 80 coins, 15 wood, 5 stone, 2 people, 2 minutes.
 		Assert.NotNull(workshop);
@@ -45,6 +57,7 @@ public class BuildingJobsTests
 		Assert.Equal(stone - 5, eco.GetResourceAmount("Stone"));
 		Assert.Equal(free - 2, people.GetAvailablePeopleCount());
 		Assert.Equal(purchased + 1, StatsManager.Instance().GetStat("BuildingPurchased"));
+		Assert.True(silhouette == null, "the placement silhouette is still shown");
 
 		WaitForWorkers();
 		Play.FastForward(120);
@@ -366,6 +379,14 @@ public class BuildingJobsTests
 		SelectAndPress(tuft, ContextSlot0);
 		Assert.Equal(Building.BuildState.eBuildState_Removing, tuft.GetBuildState());
 		Assert.Equal(1, eco.GetResourceAmount("Spade"));
+
+		// Removable from level 1 with no tool named: none is needed.
+		EconomyLevelData noTool = EconomyDatabase.Instance().GetEntry("ATree_1x1", 1);
+		noTool.m_RemovalTool = noTool.m_RemovalToolReplacement = string.Empty;
+		Building tree = Play.Find<Building>("ATree_1x1");
+		SelectAndPress(tree, ContextSlot0);
+		Assert.Equal(Building.BuildState.eBuildState_Removing, tree.GetBuildState());
+		Assert.Equal(2, eco.GetResourceAmount("Axe"));
 	}
 
 	[Fact]
