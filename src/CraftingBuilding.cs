@@ -476,9 +476,9 @@ public class CraftingBuilding : Building
         if (m_CraftingTasks.Count > 0)
         {
             CraftingTask task = m_CraftingTasks[0];
-            // Offline time is measured from the first task's last update and handed out in queue
-            // order; e.g. 100s idle with tasks needing 30s and 200s finishes the first and gives
-            // 70s to the second.
+            // Offline time is measured from the first task's last update and given to every task,
+            // as Update runs them in parallel; e.g. 100s idle with tasks needing 30s and 200s
+            // finishes the first and gives 100s to the second.
             int timeOfIdleLeft = PlayerProfile.Instance().GetGameTime() - task.m_TimeLastUpdated;
 
             for (int taskId = 0; taskId < m_CraftingTasks.Count; taskId++)
@@ -490,13 +490,11 @@ public class CraftingBuilding : Building
                 int timeLeft = task.m_TimeToComplete - task.m_TimeElapsed;
                 if (timeLeft <= timeOfIdleLeft)
                 {
-                    timeOfIdleLeft -= timeLeft;
                     task.m_TimeElapsed += timeLeft;
                 }
                 else
                 {
                     timeLeft = timeOfIdleLeft;
-                    timeOfIdleLeft = 0;
                     // handle the time the crew was left alone
                     task.m_TimeElapsed += timeLeft;
                 }

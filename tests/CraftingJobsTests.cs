@@ -131,27 +131,41 @@ public class CraftingJobsTests
 	{
 		Application.SetPersistentDataPath(folder);
 		CraftingBuilding kitchen = StartGameAtLevel(150, false);
-		Economy.Instance().ModifyResourceAmount("Wheat", 3, false);
+		Economy.Instance().ModifyResourceAmount("Wheat", 9, false);
+		Economy.Instance().Premium = 100;
 		OpenCrafting(kitchen);
+		Play.Button(822); // a third slot
+		Play.Button(10001);
+		Play.Frames(10);
 		DragRecipeToQueue(0);
-		CraftingTask task = kitchen.GetCraftingTasks()[0];
-		WaitForWorker(task);
+		WaitForWorker(kitchen.GetCraftingTasks()[0]);
+		Play.FastForward(115);
+		DragRecipeToQueue(0);
+		WaitForWorker(kitchen.GetCraftingTasks()[1]);
+		Play.FastForward(40); // the first task is done 35 s past its time, not yet collected
+		DragRecipeToQueue(0);
+		WaitForWorker(kitchen.GetCraftingTasks()[2]);
+		Assert.True(kitchen.GetCraftingTasks()[0].GetTimeRemaining() < -30);
 		GameWorld.GetInstance().ForceSaveNow();
-		File.WriteAllText(Path.Combine(folder, "elapsed.txt"), task.m_TimeElapsed.ToString());
+		File.WriteAllText(Path.Combine(folder, "elapsed.txt"), kitchen.GetCraftingTasks()[1].m_TimeElapsed + " " + kitchen.GetCraftingTasks()[2].m_TimeElapsed);
 		PlayerProfile.Instance().FastForwardTime(40); // the game is closed for 40 s
 		PlayerProfile.Instance().Save();
 	}
 
 	void ComeBack(string folder)
 	{
-		int elapsedAtSave = int.Parse(File.ReadAllText(Path.Combine(folder, "elapsed.txt")));
+		string[] elapsedAtSave = File.ReadAllText(Path.Combine(folder, "elapsed.txt")).Split(' ');
 		Application.SetPersistentDataPath(folder);
 		GameConfig.TUTORIAL_ENABLED = false;
 		Sandbox.Boot();
 		Play.Frames(5);
-		CraftingTask task = Play.Find<CraftingBuilding>("Kitchen").GetCraftingTasks()[0];
-		// 40 s away plus the few real seconds the restart takes
-		Assert.InRange(task.m_TimeElapsed, elapsedAtSave + 40, elapsedAtSave + 70);
+		var tasks = Play.Find<CraftingBuilding>("Kitchen").GetCraftingTasks();
+		Assert.True(tasks[0].IsWaitingToBeHarvested());
+		// The two running tasks both ran while the game was closed: 40 s away plus the few real
+		// seconds the restart takes, the finished one's overrun lending them nothing.
+		int gained = tasks[1].m_TimeElapsed - int.Parse(elapsedAtSave[0]);
+		Assert.InRange(gained, 40, 70);
+		Assert.Equal(gained, tasks[2].m_TimeElapsed - int.Parse(elapsedAtSave[1]));
 	}
 
 	[Fact]
