@@ -213,11 +213,11 @@ public class Store : Building
                 pos.z -= store.y;
                 break;
             case 10:
-                pos.z += store.y * 0.5f;
+                pos.x -= store.x * 0.5f;
                 pos.z += store.y;
                 break;
             case 11:
-                pos.z -= store.y * 0.5f;
+                pos.x += store.x * 0.5f;
                 pos.z -= store.y;
                 break;
             case 12:
@@ -238,7 +238,7 @@ public class Store : Building
                 break;
             default:
                 {
-                    return GetPendingResourceLocation(0, true);
+                    return GetPendingResourceLocation(-m_PendingResources.Count, true);
                 }
         }
 

@@ -175,6 +175,27 @@ public class HarvestJobsTests
 	}
 
 	[Fact]
+	public void SeventeenKindsOfGoodsWaitAtTheStoreAtOnce()
+	{
+		Sandbox.Run(typeof(HarvestJobsTests), nameof(ManyKindsBody));
+	}
+
+	void ManyKindsBody()
+	{
+		Sandbox.NewGame();
+		PeopleManager people = GameWorld.GetInstance().GetPeopleManager();
+		people.CreatePeople(2); // seventeen villagers
+		Play.Seconds(2);
+		string[] kinds = { "Wood", "Water", "Stone", "Berries", "Mushroom", "Carrot", "Wheat", "Pumpkin", "Fish",
+			"Plank", "Bread", "Stew", "PumpkinPie", "Axe", "BluntAxe", "Spade", "Scythe" };
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			people.GetAllPeople()[i].SetCaryingResource(kinds[i], 1); // as a finished harvest hands it over
+		}
+		WaitUntil(() => Store.GetInstance().GetPendingResources().Count == kinds.Length, 120); // the seventeenth shares a spot
+	}
+
+	[Fact]
 	public void AHarvestPaysTheResourceOfTheSeasonItWasStartedIn()
 	{
 		Sandbox.Run(typeof(HarvestJobsTests), nameof(SeasonBody));
