@@ -141,8 +141,8 @@ public class ScavengableBuilding : Building
                 Jet.Singleton<GameAlertManager>.Instance().AddAlert("Alert_ScavengeComplete", this);
             }
 
-            // Harvest is only reached while scavenging is still running, so CompleteScavenging is
-            // not triggered from this path.
+            // Completes the scavenge in the frame its time runs out, as a finished harvest is: the
+            // scavenger carries the reward to the store and the ruin is removed.
             Harvest();
         }
         else
