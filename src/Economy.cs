@@ -148,14 +148,17 @@ public class Economy : Jet.Singleton<Economy>
     get { return m_Xp; }
     set
     {
-      // Lowering XP resets the level to 1 so that RefreshXpLevel climbs back up from the bottom.
-      // Because originalLevel is then 1, any level above 1 counts as a level-up when the world is
-      // fully loaded.
+      // Lowering XP sets the level to the one the new XP reaches, so that RefreshXpLevel sees no
+      // level-up.
       if (value < m_Xp)
       {
         // If we are deleting something, reset the XPlevel and let it
         // recalc without firing of messages.
         m_XpLevel = 1;
+        while (value >= GetXpForLevel((int)m_XpLevel + 1))
+        {
+          ++m_XpLevel;
+        }
       }
 
       if (value < 0) value = 0; // Not allowing <0 at the moment
@@ -209,8 +212,8 @@ public class Economy : Jet.Singleton<Economy>
 
     bool calculateLevel = false;
     // The level goes up one step at a time until the XP no longer reaches the next threshold. A
-    // large XP gain can therefore cross several levels within one call, but only the final level's
-    // reward is granted below.
+    // large XP gain can therefore cross several levels within one call; each level's reward is
+    // granted below, and the level-up menu shows the final one.
     while (!calculateLevel)
     {
       int reqForNextLevel = GetXpForLevel((int)m_XpLevel + 1);
@@ -244,6 +247,10 @@ public class Economy : Jet.Singleton<Economy>
             ResourceBundle reward = ExperienceDatabase.Instance().GetReward(newMajorLevel);
             // awardXp is false, so the level-up reward's resources cannot feed XP back into this
             // calculation while it is still running.
+            for (int level = originalLevel + 1; level < newMajorLevel; ++level)
+            {
+              AwardResources(ExperienceDatabase.Instance().GetReward(level), false /*awardXp*/);
+            }
             AwardResources(reward, false /*awardXp*/);
             MenuLayerHUDLevelUp.SetRewards(reward);
             MenuRoot.Instance().StartMenu("LevelUp", false /* force */);
@@ -1148,6 +1155,7 @@ public class Economy : Jet.Singleton<Economy>
           m_MissingResourceIcon.SetPixel(x,y, Color.cyan);
         }
       }
+      m_MissingResourceIcon.Apply();
     }
     return m_MissingResourceIcon;
   }
