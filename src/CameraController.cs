@@ -219,6 +219,10 @@ public class CameraController : MonoBehaviour
 		int width = LODManager.Instance().GetRenderBufferWidth();
 		int height = LODManager.Instance().GetRenderBufferHeight();
 		
+		if (m_RT != null)
+		{
+			Destroy(m_RT);
+		}
 		m_RT = new RenderTexture(width, height, 24);
 		m_RT.antiAliasing = LODManager.Instance().GetRenderTargetAntiAliasing();
 		m_Camera.targetTexture = m_RT;
@@ -254,6 +258,10 @@ public class CameraController : MonoBehaviour
 		{
 			transform.localPosition = m_PreCameraShakePosition + Random.insideUnitSphere * m_CameraShakeMaxOffset;
 			m_CameraShakeTimeLeft -= Time.deltaTime;
+			if (m_CameraShakeTimeLeft <= 0.0f)
+			{
+				transform.localPosition = m_PreCameraShakePosition;
+			}
 		}
 	}
 
@@ -366,9 +374,9 @@ public class CameraController : MonoBehaviour
 		Building building = GameWorld.GetInstance().FindBuildingByID("CampFire");
 		if (building)
 		{
-			Vector3 vec = building.transform.position;
+			Vector3 vec = m_Camera.WorldToScreenPoint(building.transform.position);
 			snapScreenPos.x = vec.x;
-			snapScreenPos.y = building.transform.position.z;
+			snapScreenPos.y = vec.y;
 			SetFocusOnLocation(true, building.transform.position, true);
 		}
 
@@ -1172,7 +1180,7 @@ public class CameraController : MonoBehaviour
 	private void SetAudioListenerHeight(float ratio)
 	{
 		Vector3 vec = m_AudioListenerObject.transform.localPosition;
-		vec.z = -10f + 45f * (1f - m_ZoomRatio);
+		vec.z = -10f + 45f * (1f - ratio);
 		m_AudioListenerObject.transform.localPosition = vec;
 	}
 

@@ -107,12 +107,12 @@ public class CampFireVFX : MonoBehaviour
 			{
 				for(int x = 0; x <= (numCols-1); ++x) 
 				{
-					// Row stride is c_GridWidth here while the vertex loops write c_GridWidth+1
-					// per row, so the two layouts must be changed together.
-					int i0 = (y*c_GridWidth)+x;
-					int i1 = (y*c_GridWidth)+(x+1);
-					int i2 = ((y+1)*c_GridWidth)+x;
-					int i3 = ((y+1)*c_GridWidth)+(x+1);
+					// Row stride is c_GridWidth+1, as the vertex loops write per row, so the two
+					// layouts must be changed together.
+					int i0 = (y*(c_GridWidth+1))+x;
+					int i1 = (y*(c_GridWidth+1))+(x+1);
+					int i2 = ((y+1)*(c_GridWidth+1))+x;
+					int i3 = ((y+1)*(c_GridWidth+1))+(x+1);
 					
 					newIndices.Add(i1);
 					newIndices.Add(i3);

@@ -45,6 +45,7 @@ public class FishingBoat : MonoBehaviour
 
     BoatWaypoint m_Waypoint = null;
     BoatWaypoint m_PrevWP = null;
+    BoatWaypoint m_EarlierWP = null;
 
 
 
@@ -121,6 +122,8 @@ public class FishingBoat : MonoBehaviour
 
                 m_State = BoatState.eAtFishingSpot;
                 transform.position = spot.transform.position;
+                m_DriftTarget = spot.transform.position;
+                m_DriftIdleTimer = 1f;
                 
             }
         }
@@ -205,12 +208,15 @@ public class FishingBoat : MonoBehaviour
                     m_State = BoatState.eReturningToShore;
                     m_Waypoint = null;
                     m_PrevWP = null;
+                    m_EarlierWP = null;
                 }
                 else
                 {
                     m_Waypoint = null;
                     m_PrevWP = null;
+                    m_EarlierWP = null;
                     Vector3 delta = m_DriftTarget - transform.position;
+                    delta.y = 0;
                     // Speed grows with distance. For example, at 2 units away with dt 0.02, speed
                     // is 0.02 × (0.01 + 0.1) = 0.0022 per frame.
                     float speed = Time.deltaTime * (0.01f + (delta.magnitude * 0.05f));
@@ -305,8 +311,12 @@ public class FishingBoat : MonoBehaviour
         BoatWaypoint clearedWP = null;
         if (m_Waypoint != null)
         {
-            // Remembers the current waypoint so the global search below skips it when picking the
-            // next one.
+            // Remembers the current waypoint, and the one before it, so the global search below
+            // skips both when picking the next one.
+            if (m_PrevWP != m_Waypoint)
+            {
+                m_EarlierWP = m_PrevWP;
+            }
             m_PrevWP = m_Waypoint;
 
             Vector3 wpdelta = m_Waypoint.transform.position - transform.position;
@@ -350,7 +360,7 @@ public class FishingBoat : MonoBehaviour
 
                     }
 
-                    if (m_PrevWP == BoatWaypoint.s_AllWaypoints[i])
+                    if (m_PrevWP == BoatWaypoint.s_AllWaypoints[i] || m_EarlierWP == BoatWaypoint.s_AllWaypoints[i])
                     {
                         continue;
                     }

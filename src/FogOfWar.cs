@@ -111,8 +111,8 @@ public class FogOfWar : MonoBehaviour
 				m_offset.y += 1f;
 			}
 			m_Mat.mainTextureOffset = m_offset;
-			// Turns the drift direction by 1 degree per second about the Y axis.
-			m_ScrollDir = Quaternion.Euler(0f, 1f * Time.deltaTime, 0f) * m_ScrollDir;
+			// Turns the drift direction by 1 degree per second in the texture plane (about the Z axis).
+			m_ScrollDir = Quaternion.Euler(0f, 0f, 1f * Time.deltaTime) * m_ScrollDir;
 		}
 	}
 }

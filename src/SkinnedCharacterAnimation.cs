@@ -22,7 +22,7 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 		public bool m_ShouldHideProps = true;
 		
 		private AnimationRemap(){m_RemapID = AnimationMappings.AnimationID.Invalid; m_SyncSpeed = 1f;}
-		//this is how we replace the animations. Last one takes precedence
+		//this is how we replace the animations. A second remap of the same ID is refused
 	};
 	
 	// Use this for initialization
@@ -37,7 +37,7 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 			//If we have a remap, it gets added to the id map
 			if(m_Remaps[i].m_RemapID != AnimationMappings.AnimationID.Invalid)
 			{
-				if(m_RemapsByID.ContainsKey(""))
+				if(m_RemapsByID.ContainsKey(AnimationMappings.GetAnimationName(m_Remaps[i].m_RemapID)))
 				{
 					Debug.LogError(("ALREADY HAVE ANIMATION REMAP FOR " + m_Remaps[i].m_RemapID + "  " +  gameObject.name));
 				}

@@ -15,7 +15,7 @@ public class SlaveCamera : MonoBehaviour
 			m_Registered = true;
 		}
 
-		if(m_UseControllersRT)
+		if(m_UseControllersRT && CameraController.GetInstance() != null)
 		{
 			// Copied every frame so this camera follows any change to the controller's render
 			// texture.

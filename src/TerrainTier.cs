@@ -62,7 +62,7 @@ public class TerrainTier : MonoBehaviour {
 
 			// Every sub-material slot is filled with the same season material so that meshes with
 			// more than one slot change completely.
-			Material[] materials = m_Renderer.materials;
+			Material[] materials = m_Renderer.sharedMaterials;
 			for (int i = 0; i < materials.Length; ++i) {
 				materials [i] = m_Renderer.material;
 			}

@@ -261,7 +261,6 @@ public class WaterPlane : MonoBehaviour
 			{
 				m_ProcessingVerts = true;
 				m_NumVertsProcessed = 0;
-				m_Timer = 0;
 			}
 		}
 	}
@@ -285,10 +284,14 @@ public class WaterPlane : MonoBehaviour
 
 	bool ProcessWaves(float delta)
 	{
-		// The accumulated frame time advances the wave phase, so passes spread over several frames
-		// still move the phase by the real elapsed time.
-		m_Wave += delta;
-		m_Wave2 = Mathf.Cos(m_Wave);
+		// The phase advances once, as a pass starts, by the frame time accumulated since the last
+		// pass started, so it follows real time and a pass spread over several frames keeps one phase.
+		if(m_NumVertsProcessed == 0)
+		{
+			m_Wave += delta;
+			m_Wave2 = Mathf.Cos(m_Wave);
+			m_Timer = 0;
+		}
 		
 		if(m_verts == null || m_normals == null)
 		{

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -363,6 +364,11 @@ public class CampJobsTests
 		Building store = Store.GetInstance();
 		float calmSea = WaterPlane.GetInstance().m_DesiredWaveHeight;
 		Assert.False(weather.IsWeatherEventActive());
+		// The waves' phase follows the time that passes.
+		FieldInfo wave = typeof(WaterPlane).GetField("m_Wave", BindingFlags.NonPublic | BindingFlags.Instance);
+		float phase = (float)wave.GetValue(WaterPlane.GetInstance());
+		Play.Seconds(10);
+		Assert.InRange((float)wave.GetValue(WaterPlane.GetInstance()) - phase, 9.5f, 10.5f);
 
 		// Spring's only event is rain.
 		Play.FastForward(Mathf.CeilToInt(weather.GetTimeUntilNextWeatherEvent()) - 1);

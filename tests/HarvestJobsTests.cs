@@ -53,10 +53,12 @@ public class HarvestJobsTests
 	[Fact]
 	public void FishingTakesTheCrewOutByBoatAndYieldsFish()
 	{
-		Sandbox.Run(typeof(HarvestJobsTests), nameof(FishingBody));
+		string folder = Path.Combine(Path.GetTempPath(), "camp-tests", Guid.NewGuid().ToString("N"));
+		Sandbox.Run(typeof(HarvestJobsTests), nameof(FishingBody), folder);
+		Sandbox.Run(typeof(HarvestJobsTests), nameof(FishingReloadBody), folder);
 	}
 
-	void FishingBody()
+	void FishingBody(string folder)
 	{
 		Sandbox.NewGame();
 		ReachXp(150); // level 3: fishing unlocks
@@ -80,6 +82,18 @@ public class HarvestJobsTests
 		Assert.Equal(165, spot.GetHarvestTimeLeft());
 		WaitUntil(() => boat.GetState() == FishingBoat.BoatState.eAtFishingSpot, 30);
 		WaitUntil(() => Workers(spot).Exists(p => p.IsAtAllocatedBuilding()), 10);
+		// A copy of the game saved while the boat is out, for the reload below.
+		GameWorld.GetInstance().ForceSaveNow();
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(Application.persistentDataPath))
+		{
+			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+		}
+		// Two waypoints joined to nothing just behind the boat: it takes them on its way home and
+		// then goes on, not back and forth between them.
+		Vector3 behind = new Vector3(boat.transform.position.x, 0, boat.transform.position.z - 0.5f);
+		new GameObject("WaypointA", typeof(BoatWaypoint)).transform.position = behind;
+		new GameObject("WaypointB", typeof(BoatWaypoint)).transform.position = behind + new Vector3(0, 0, -1);
 		Play.FastForward(165);
 
 		// The boat rows back; until it is on shore no new fishing trip is offered.
@@ -94,6 +108,20 @@ public class HarvestJobsTests
 		}
 		ClaimAtStore("Fish");
 		Assert.Equal(6, eco.GetResourceAmount("Fish"));
+	}
+
+	/// <summary>A game loaded while its boat is out puts the boat at the spot, where it waits before it drifts.</summary>
+	void FishingReloadBody(string folder)
+	{
+		GameConfig.TUTORIAL_ENABLED = false;
+		Application.SetPersistentDataPath(folder);
+		Sandbox.Boot();
+		FishingSpot spot = Play.Find<FishingSpot>("FishingSpot");
+		FishingBoat boat = FishingBoat.GetInstance();
+		Play.Frames(5);
+		Assert.Equal(FishingBoat.BoatState.eAtFishingSpot, boat.GetState());
+		Vector3 offset = boat.transform.position - spot.transform.position;
+		Assert.True(new Vector2(offset.x, offset.z).magnitude < 0.01f, "the boat left the spot at once: " + offset);
 	}
 
 	[Fact]

@@ -62,6 +62,11 @@ namespace UnityEngine
             set { m_Materials = value != null ? (Material[])value.Clone() : null; }
         }
 
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])Slots().Clone(); }
+        }
+
         // World-space bounds of the mesh on the same object (a point at the object's position when there is none).
         public Bounds bounds
         {
