@@ -122,8 +122,8 @@ public class MenuLayerDailyRewardsPopup : MenuLayerMessageBox
 			{
 				Debug.LogError("Daily reward data is not a crate and has no coins or premium");
 				item.m_Icon.SetTexture("SVG/PNG/ResourceIcon_Coins.png");
-				item.m_Amount.SetText( rewardData.m_Coins.ToString());
 				rewardData.m_Coins = 10;
+				item.m_Amount.SetText( rewardData.m_Coins.ToString());
 			}
 
 			// Days before rewardDay are ticked and dimmed to half opacity, and later days are

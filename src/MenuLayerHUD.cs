@@ -157,6 +157,7 @@ public class MenuLayerHUD : MenuLayerHUDBase
 	private int m_CoinsValue = -1;
 	private int m_PremiumValue = -1;
 	private int m_PeopleValue = -1;
+	private int m_PeopleTotalValue = -1;
 
 	/// <summary>
 	/// World point in front of the camera under the XP panel, refreshed every focused Process; read
@@ -362,11 +363,11 @@ public class MenuLayerHUD : MenuLayerHUDBase
 		int availablePeople = GameWorld.GetInstance().GetPeopleManager().GetAvailablePeopleCount();
 		int totalPeople = GameWorld.GetInstance().GetPeopleManager().GetPopulationCount();
 
-		// Redraws only when the available count changes, so a change in total population alone
-		// leaves the "available / total" text stale.
-		if(m_PeopleValue != availablePeople)
+		// Redraws when the available count or the total population changes.
+		if(m_PeopleValue != availablePeople || m_PeopleTotalValue != totalPeople)
 		{
 			m_PeopleValue = availablePeople;
+			m_PeopleTotalValue = totalPeople;
 			m_PeopleText.SetText(string.Format("{0} / {1}", availablePeople, totalPeople));
 		}
 

@@ -284,10 +284,8 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
 
     public void SelectTab(int tabIndex, bool resetPosition)
     {
-        // Any index below 0 or above the number of categories falls back to the first tab. An
-        // index equal to the count passes this check, and the bounds test below then sends it to
-        // the empty category.
-        if (tabIndex < 0 || tabIndex > m_CategoryIDs.Count)
+        // Any index below 0 or with no category in the data falls back to the first tab.
+        if (tabIndex < 0 || tabIndex >= m_CategoryIDs.Count)
             tabIndex = 0;
 
         if (m_SelectedTabIndex != tabIndex)

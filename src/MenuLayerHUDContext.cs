@@ -410,8 +410,8 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
 
     private void SetContextButtons(List<ContextButton> contextButtons)
     {
-        SetOptionsXOffset();
         m_ContextButtons = contextButtons;
+        SetOptionsXOffset();
         for (int i = 0; i < m_SvgContextButtons.Count; ++i)
         {
             if (i >= contextButtons.Count)

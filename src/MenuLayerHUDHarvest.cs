@@ -349,8 +349,8 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
                         }
                     case MenuAction.eConsumable:
                         {
-                            // Uses the displayed name text, which holds whatever SetName last
-                            // tagged, either the consumable id or "Water".
+                            // Uses the resource id SetName last gave, either the consumable id or
+                            // "Water".
                             TechTree.Instance().ShowResourceSourcePopup(m_Consumable.GetName());
                             MenuRoot.Instance().GetMenuVars().MenuEvent = 0;
                             break;
@@ -575,6 +575,7 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
         public SVGText m_Quantity;
         public SVGImage m_Icon;
         public SVGText m_ResourceName;
+        private string m_ResourceId = string.Empty;
 
         public HarvestItem(SVGResource svgResource, string rootName)
         {
@@ -613,12 +614,14 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
 
         public void SetName(string name)
         {
+            m_ResourceId = name;
             m_ResourceName.SetTextTag(name);
         }
 
+        /// <summary>The resource id last given to SetName (the text shows its phrase).</summary>
         public string GetName()
         {
-            return m_ResourceName.GetText();
+            return m_ResourceId;
         }
 
         public void SetIcon(string resourceID)

@@ -1352,7 +1352,7 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 		{
 			m_TimeBeforeAnotherCharacterMessageBubble = UnityEngine.Random.Range(SettingsDatabase.Instance().GetFloatSetting("CHARACTER_MESSAGE_MIN_INTERVAL_SECONDS_TOLVL6"), SettingsDatabase.Instance().GetFloatSetting("CHARACTER_MESSAGE_MAX_INTERVAL_SECONDS_TOLVL6"));
 		}
-        else if (Economy.Instance().XpLevelTruncated <= 8)
+        else if (Economy.Instance().XpLevelTruncated <= 10)
         {
             m_TimeBeforeAnotherCharacterMessageBubble = UnityEngine.Random.Range(SettingsDatabase.Instance().GetFloatSetting("CHARACTER_MESSAGE_MIN_INTERVAL_SECONDS_TOLVL10"), SettingsDatabase.Instance().GetFloatSetting("CHARACTER_MESSAGE_MAX_INTERVAL_SECONDS_TOLVL10"));
         }
@@ -1512,7 +1512,8 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 
 			if(!taken)
 			{
-				if(m_CampFireNotification.m_Root.HitTest(GetSVGPos()))
+				// A hidden notification takes no taps.
+				if(m_CampFireNotification.m_Root.IsVisible() && m_CampFireNotification.m_Root.HitTest(GetSVGPos()))
 				{
 					if(CampFire.GetInstance() != null)
 					{

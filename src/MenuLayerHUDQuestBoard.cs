@@ -275,9 +275,9 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
                 {
                     int pos = nAction - (int)MenuAction.eDiscard0;
                     
-                    // Stores the visible slot for the popup callback. DiscardSelectedQuest uses it
-                    // directly as an m_Quests index, not through GetVirtualIndex.
-                    m_DiscardQuest = pos;
+                    // The scroll panel maps the visible slot to the m_Quests index, which is
+                    // stored for the popup callback.
+                    m_DiscardQuest = m_ScrollPanel.GetVirtualIndex(pos);
                     string sBody = Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase("WarnDiscardQuest");
                     // The cooldown setting is in seconds and is shown in whole minutes. For
                     // example, 90 s shows as 1.
@@ -441,7 +441,7 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
 
     private void DiscardSelectedQuest(MenuLayerGenericPopup.PopupData data)
     {
-        // Uses the slot stored when the discard popup was opened.
+        // Uses the index stored when the discard popup was opened.
         QuestType quest = m_Quests[m_DiscardQuest].m_QuestData;
         m_Quests[m_DiscardQuest].m_ToBeRemoved = true;
         quest.Cancel();

@@ -135,11 +135,11 @@ public class MenuLayerHUDRepair : MenuLayerYZMenu
 
                 case MenuAction.eStartRepair:
                 {
+                    // The event is cleared either way, so a tap without enough workers does not
+                    // start the repair later on its own.
+                    MenuRoot.Instance().GetMenuVars().MenuEvent = 0;
                     if(m_EnoughPeople)
                     {
-                        // The event is cleared only on success. A tap without enough workers is
-                        // not cleared here.
-                        MenuRoot.Instance().GetMenuVars().MenuEvent = 0;
                         MenuRoot.Instance().StartMenu(m_PreviousMenu, false); // Close this screen.
                         // Called after StartMenu. This depends on ExitPage not having cleared
                         // s_Building yet at this point.

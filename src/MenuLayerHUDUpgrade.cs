@@ -314,8 +314,8 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
                 m_CoinCost.SetFillColour(GameConfig.COLOR_OK);
             }
 
-            // The current level's render is loaded into the m_FutureRender image.
-            current.LoadBuildingRender(m_FutureRender);
+            current.LoadBuildingRender(m_CurrentRender);
+            next.LoadBuildingRender(m_FutureRender);
 
             // The bonus is truncated to an int. The "+N" text is hidden when N is 0 or less, and
             // the whole row is hidden when no bonus image is set.

@@ -106,9 +106,7 @@ public class MenuLayerLoadScreen : MenuLayer
             }
             else
             {
-                // Fading out also uses m_FadeInSpeed, so at 2.0 a full fade takes 0.5 s either
-                // way.
-                m_CurrentState -= Time.deltaTime * m_FadeInSpeed;
+                m_CurrentState -= Time.deltaTime * m_FadeOutSpeed;
                 if (m_CurrentState < m_DesiredAlpha)
                     m_CurrentState = m_DesiredAlpha;
             }

@@ -226,7 +226,7 @@ public class MenuLayerMessage : Jet.Menus.MenuLayer
         if (parse.Length > 2)
         {
 
-            timer = float.Parse(parse[2]);
+            timer = float.Parse(parse[2], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         MenuLayerMessage.QueueMessage(phrase, loc, timer);

@@ -76,6 +76,7 @@ public class MenuLayerRecyclePopup : MenuLayerMessageBox
             switch(action)
             {
                 case MenuAction.eExit:
+                    MenuRoot.Instance().RemovePopup("MenuLayerRecyclePopup");
                     MenuRoot.Instance().GetMenuVars().MenuEvent = 0;
                     break;
 

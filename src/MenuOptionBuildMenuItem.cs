@@ -146,6 +146,7 @@ public class MenuOptionBuildMenuItem : MenuOption
         {
             m_Coins.SetText("0");
             m_Time.SetText("0");
+            m_Description.SetText(string.Empty);
         }
 
         TechTree.UpgradePotential upgradePotential = TechTree.Instance().GetUpgradePotential(databaseID);

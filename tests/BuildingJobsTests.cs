@@ -142,6 +142,35 @@ public class BuildingJobsTests
 	}
 
 	[Fact]
+	public void ATabWithNoCategoryInTheDataShowsTheFirstCategory()
+	{
+		Sandbox.Run(typeof(BuildingJobsTests), nameof(FewerCategoriesBody));
+	}
+
+	void FewerCategoriesBody()
+	{
+		// Build menu data with one category, fewer than the menu's tabs.
+		((Newtonsoft.Json.Linq.JArray)Jet.Singleton<ObjectDatabase>.Instance().BuildMenuData()["Categories"]).RemoveAt(1);
+		NewGame(0);
+		OpenMenuTab(0);
+		string camp = MenuLayerHUDBuildMenu.GetCurrentCategoryData().ToString();
+		System.IO.TextWriter console = System.Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.Console.SetOut(log);
+		try
+		{
+			Play.Button(ProductionTab);
+			Play.Seconds(0.5f);
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		Assert.DoesNotContain("[Exception]", log.ToString());
+		Assert.Equal(camp, MenuLayerHUDBuildMenu.GetCurrentCategoryData().ToString());
+	}
+
+	[Fact]
 	public void ShortOfResourcesTheExchangePopupConvertsPremiumOrSendsToTheStore()
 	{
 		Sandbox.Run(typeof(BuildingJobsTests), nameof(ExchangeBody));

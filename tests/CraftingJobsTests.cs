@@ -188,6 +188,9 @@ public class CraftingJobsTests
 		Assert.Equal("+" + (int)next.m_UpgradeBonusAmount, view.FindText("Benefit_Count").GetText());
 		Assert.Equal("+" + (int)(next.m_HP - store.GetMaxHP()), view.FindText("Health_Increase").GetText());
 		Assert.True(view.Find("Upgrade_Null").IsVisible());
+		// The current and the next level's render are shown (the store's levels share one).
+		Assert.NotEmpty(view.FindImage("Current_Image").GetTexturePath());
+		Assert.Equal(view.FindImage("Current_Image").GetTexturePath(), view.FindImage("Future_Image").GetTexturePath());
 
 		Play.Button(502);
 		Assert.Equal(Building.BuildState.eBuildState_Upgrading, store.GetBuildState());

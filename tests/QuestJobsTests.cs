@@ -307,6 +307,77 @@ public class QuestJobsTests
 		Assert.Equal(GameConfig.MAX_ACTIVE_QUESTS, quests.GetActiveQuests().Count);
 	}
 
+	[Fact]
+	public void ADiscardOnTheScrolledBoardCancelsTheQuestOnThatCard()
+	{
+		Sandbox.Run(typeof(QuestJobsTests), nameof(ScrolledDiscardBody));
+	}
+
+	void ScrolledDiscardBody()
+	{
+		Sandbox.NewGame();
+		QuestManager quests = QuestManager.Instance();
+		Economy.Instance().Xp = Economy.Instance().GetXpForLevel(3);
+		Play.Button(701);
+		Play.Tap(CampFire.GetInstance());
+		Play.Frames(30);
+		// With the board open, the timed berries quest runs out into a cooldown and the cooldown
+		// into a new berries quest: the board keeps the old card, so it holds one card more than rows.
+		QuestType berries = quests.GetActiveQuests().First(q => q.Data.m_Id == "GatherBerries");
+		Play.FastForward(berries.ExpiresAt - PlayerProfile.Instance().GetGameTime());
+		Play.FastForward(SettingsDatabase.Instance().GetIntSetting("QUEST_COOLDOWN_TIME_SEC"));
+		Play.Seconds(2);
+		Assert.Equal("Quests", MenuRoot.Instance().GetCurrentMenuName());
+		List<MenuOptionQuestCard.Data> cards = MenuLayerHUDQuestBoard.GetSortedQuests();
+		Assert.Equal(GameConfig.MAX_ACTIVE_QUESTS + 1, cards.Count);
+
+		// Scroll the list up by one card, then discard the card in the top slot (the second quest).
+		Jet.Menus.MenuLayer board = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDQuestBoard");
+		Vector3 from = board.SVGSpaceToScreenSpace(new Vector2(600, 700));
+		Vector3 to = board.SVGSpaceToScreenSpace(new Vector2(600, 550));
+		Play.Drag(new Vector3(from.x * Screen.width, from.y * Screen.height, 0), new Vector3(to.x * Screen.width, to.y * Screen.height, 0));
+		QuestType top = cards[0].m_QuestData, second = cards[1].m_QuestData;
+		Play.Button(1020);
+		Play.Button(10001);
+		Play.Frames(30);
+		Assert.DoesNotContain(second, quests.GetActiveQuests());
+		Assert.Contains(top, quests.GetActiveQuests());
+	}
+
+	[Fact]
+	public void TheCampFireNotificationHiddenByAFinishedUpgradeTakesNoTap()
+	{
+		Sandbox.Run(typeof(QuestJobsTests), nameof(HiddenNotificationBody));
+	}
+
+	void HiddenNotificationBody()
+	{
+		Sandbox.NewGame();
+		Play.Seconds(4);
+		CampFire camp = CampFire.GetInstance();
+		Jet.SVG.SVGEntity note = Play.View("MenuLayerHUDProgressIndicators", "CampFire_Notification_NULL");
+		Assert.True(note.IsVisible());
+		// The camp fire's finished upgrade waits to be collected: the notification gives way.
+		camp.StartUpgrade(2);
+		for (int i = 0; i < 50 && camp.GetBuildState() != Building.BuildState.eBuildState_UpgradeCompleteWaitingForHarvest; i++)
+		{
+			Play.FastForward(60);
+		}
+		Play.Seconds(4);
+		Assert.False(note.IsVisible());
+
+		// A tap where it was (above the upgrade's own item) lands on empty ground.
+		Vector3 at = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDProgressIndicators").SVGSpaceToScreenSpace(note.GetPosition() + new Vector2(0, -40));
+		Input.SetMousePosition(new Vector3(at.x * Screen.width, at.y * Screen.height, 0));
+		Input.SetMouseButton(0, true);
+		EngineHost.Step();
+		Input.SetMouseButton(0, false);
+		Play.Frames(30);
+		Assert.Equal("HUD", MenuRoot.Instance().GetCurrentMenuName());
+		Assert.Null(GameWorld.GetInstance().GetSelectedBuilding());
+		Assert.Equal(Building.BuildState.eBuildState_UpgradeCompleteWaitingForHarvest, camp.GetBuildState());
+	}
+
 	// ---------------------------------------------------------------------------------------
 	// Level-up
 	// ---------------------------------------------------------------------------------------
