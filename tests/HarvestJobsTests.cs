@@ -115,7 +115,12 @@ public class HarvestJobsTests
 	{
 		GameConfig.TUTORIAL_ENABLED = false;
 		Application.SetPersistentDataPath(folder);
-		Sandbox.Boot();
+		new GameObject("Game").AddComponent<Game>();
+		// Frames run until the loaded spot has the boat put out to it, then a few more.
+		for (int i = 0; i < 3000 && (FishingBoat.GetInstance() == null || FishingBoat.GetInstance().GetState() != FishingBoat.BoatState.eAtFishingSpot); i++)
+		{
+			EngineHost.Step();
+		}
 		FishingSpot spot = Play.Find<FishingSpot>("FishingSpot");
 		FishingBoat boat = FishingBoat.GetInstance();
 		Play.Frames(5);
