@@ -189,11 +189,7 @@ public class CampJobsTests
 
 		GameWorld.GetInstance().CancelCurrentSelection();
 		Play.Frames(3);
-		Input.SetMousePosition(Play.ViewElementScreenPos("MenuLayerHUD", "HUD_notificationBG"));
-		Input.SetMouseButton(0, true);
-		Play.Frames(1);
-		Input.SetMouseButton(0, false);
-		Play.Frames(3);
+		Play.TapScreen(Play.ViewElementScreenPos("MenuLayerHUD", "HUD_notificationBG"));
 		Assert.Same(workshop, GameWorld.GetInstance().GetSelectedBuilding());
 		Assert.Equal(Building.BuildState.eBuildState_Idle, workshop.GetBuildState());
 	}

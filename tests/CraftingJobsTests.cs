@@ -426,8 +426,8 @@ public class CraftingJobsTests
 	{
 		MenuLayer layer = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDCrafting");
 		SVGResource view = layer.GetSVGResource();
-		Vector3 card = ScreenPos(layer, view.Find("Recipe" + row).Find<SVGEntity>("RecipeIcon"));
-		Play.Drag(card, card + new Vector3(-60, 30, 0), ScreenPos(layer, view.Find("Queue0")));
+		Vector3 card = Play.ScreenPos(layer, view.Find("Recipe" + row).Find<SVGEntity>("RecipeIcon"));
+		Play.Drag(card, card + new Vector3(-60, 30, 0), Play.ScreenPos(layer, view.Find("Queue0")));
 		Play.Frames(5);
 	}
 
@@ -449,13 +449,5 @@ public class CraftingJobsTests
 		MenuLayerHUDProgressIndicators.HarvestItem item = items.Find(i => i.m_Building == building);
 		Assert.NotNull(item);
 		Play.TapView(layer, item.m_Button);
-	}
-
-	static Vector3 ScreenPos(MenuLayer layer, SVGEntity element)
-	{
-		Vector2 min, max;
-		element.GetBounds(out min, out max);
-		Vector3 fraction = layer.SVGSpaceToScreenSpace((min + max) * 0.5f);
-		return new Vector3(fraction.x * Screen.width, fraction.y * Screen.height, 0);
 	}
 }

@@ -27,7 +27,12 @@ public static class Play
 	/// <summary>A tap on the screen position of a world point.</summary>
 	public static void TapWorld(Vector3 worldPosition)
 	{
-		Vector3 screen = CameraController.GetInstance().GetCamera().WorldToScreenPoint(worldPosition);
+		TapScreen(CameraController.GetInstance().GetCamera().WorldToScreenPoint(worldPosition));
+	}
+
+	/// <summary>A tap at a screen position (pixels).</summary>
+	public static void TapScreen(Vector3 screen)
+	{
 		Input.SetMousePosition(screen);
 		Input.SetMouseButton(0, true);
 		EngineHost.Step();
@@ -67,9 +72,20 @@ public static class Play
 	public static Vector3 ViewElementScreenPos(string layerClass, string element)
 	{
 		Jet.Menus.MenuLayer layer = MenuRoot.Instance().GetMenuLayer(layerClass);
+		return ScreenPos(layer, layer.GetSVGResource().Find(element));
+	}
+
+	public static Vector3 ScreenPos(Jet.Menus.MenuLayer layer, Jet.SVG.SVGEntity element)
+	{
 		Vector2 min, max;
-		layer.GetSVGResource().Find(element).GetBounds(out min, out max);
-		Vector3 fraction = layer.SVGSpaceToScreenSpace((min + max) * 0.5f);
+		element.GetBounds(out min, out max);
+		return ScreenPos(layer, (min + max) * 0.5f);
+	}
+
+	/// <summary>The screen position (pixels) of a point in a menu layer's view space.</summary>
+	public static Vector3 ScreenPos(Jet.Menus.MenuLayer layer, Vector2 svgPos)
+	{
+		Vector3 fraction = layer.SVGSpaceToScreenSpace(svgPos);
 		return new Vector3(fraction.x * Screen.width, fraction.y * Screen.height, 0);
 	}
 
@@ -110,14 +126,7 @@ public static class Play
 	/// <summary>A tap on a given view element of a menu layer (at the centre of its rect).</summary>
 	public static void TapView(Jet.Menus.MenuLayer layer, Jet.SVG.SVGEntity element)
 	{
-		Vector2 min, max;
-		element.GetBounds(out min, out max);
-		Vector3 fraction = layer.SVGSpaceToScreenSpace((min + max) * 0.5f);
-		Input.SetMousePosition(new Vector3(fraction.x * Screen.width, fraction.y * Screen.height, 0));
-		Input.SetMouseButton(0, true);
-		EngineHost.Step();
-		Input.SetMouseButton(0, false);
-		EngineHost.Step(3);
+		TapScreen(ScreenPos(layer, element));
 	}
 
 	/// <summary>

@@ -333,9 +333,7 @@ public class QuestJobsTests
 
 		// Scroll the list up by one card, then discard the card in the top slot (the second quest).
 		Jet.Menus.MenuLayer board = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDQuestBoard");
-		Vector3 from = board.SVGSpaceToScreenSpace(new Vector2(600, 700));
-		Vector3 to = board.SVGSpaceToScreenSpace(new Vector2(600, 550));
-		Play.Drag(new Vector3(from.x * Screen.width, from.y * Screen.height, 0), new Vector3(to.x * Screen.width, to.y * Screen.height, 0));
+		Play.Drag(Play.ScreenPos(board, new Vector2(600, 700)), Play.ScreenPos(board, new Vector2(600, 550)));
 		QuestType top = cards[0].m_QuestData, second = cards[1].m_QuestData;
 		Play.Button(1020);
 		Play.Button(10001);
@@ -367,12 +365,8 @@ public class QuestJobsTests
 		Assert.False(note.IsVisible());
 
 		// A tap where it was (above the upgrade's own item) lands on empty ground.
-		Vector3 at = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDProgressIndicators").SVGSpaceToScreenSpace(note.GetPosition() + new Vector2(0, -40));
-		Input.SetMousePosition(new Vector3(at.x * Screen.width, at.y * Screen.height, 0));
-		Input.SetMouseButton(0, true);
-		EngineHost.Step();
-		Input.SetMouseButton(0, false);
-		Play.Frames(30);
+		Play.TapScreen(Play.ScreenPos(MenuRoot.Instance().GetMenuLayer("MenuLayerHUDProgressIndicators"), note.GetPosition() + new Vector2(0, -40)));
+		Play.Frames(27);
 		Assert.Equal("HUD", MenuRoot.Instance().GetCurrentMenuName());
 		Assert.Null(GameWorld.GetInstance().GetSelectedBuilding());
 		Assert.Equal(Building.BuildState.eBuildState_UpgradeCompleteWaitingForHarvest, camp.GetBuildState());
@@ -466,8 +460,7 @@ public class QuestJobsTests
 		Play.HudWidget("Achievements_Button");
 		Assert.Equal("Achievements", MenuRoot.Instance().GetCurrentMenuName());
 		Play.Frames(20);
-		Vector3 row = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDAchievements").SVGSpaceToScreenSpace(new Vector2(700, 570));
-		row = new Vector3(row.x * Screen.width, row.y * Screen.height, 0);
+		Vector3 row = Play.ScreenPos(MenuRoot.Instance().GetMenuLayer("MenuLayerHUDAchievements"), new Vector2(700, 570));
 		Play.Drag(row, row + new Vector3(0, 60, 0), row + new Vector3(0, 140, 0));
 		int slot = all.IndexOf(water) - 1;
 		Assert.True(slot >= 0 && slot < 5);

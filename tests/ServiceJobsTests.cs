@@ -274,11 +274,7 @@ public class ServiceJobsTests
 		Assert.True(PlayerProfile.Instance().IsC4LoginAvailable());
 
 		// A tap outside the page's border closes it.
-		Input.SetMousePosition(new Vector3(2, 2, 0));
-		Input.SetMouseButton(0, true);
-		Play.Frames(1);
-		Input.SetMouseButton(0, false);
-		Play.Frames(3);
+		Play.TapScreen(new Vector3(2, 2, 0));
 		Assert.Null(UnityEngine.Object.FindObjectOfType<UniWebView>());
 	}
 
