@@ -277,10 +277,10 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
 
         // Keeps the available count and the rows' enabled state live while open (clamped to the
         // five rows as in EnterPage).
-        int availablePeople = GameWorld.GetInstance().GetPeopleManager().GetAvailablePeopleCount();
+        int availablePeople = Mathf.Min(GameWorld.GetInstance().GetPeopleManager().GetAvailablePeopleCount(), m_People.Count);
         if (availablePeople != m_AvailablePeople)
         {
-            m_AvailablePeople = Mathf.Min(availablePeople, m_People.Count);
+            m_AvailablePeople = availablePeople;
             UpdatePeople();
         }
 
