@@ -38,9 +38,9 @@ public class AchievementData
 		// missing column reads as 0.
 		for (int i = 0; i < 3; i++)
 		{
-			int num = i + 1;
-			this.m_Counts[i] = entry.GetInteger(num + "_STAR_TARGET", 0);
-			this.m_Rewards[i] = entry.GetInteger(num + "_STAR_PREMIUM", 0);
+			int star = i + 1;
+			this.m_Counts[i] = entry.GetInteger(star + "_STAR_TARGET", 0);
+			this.m_Rewards[i] = entry.GetInteger(star + "_STAR_PREMIUM", 0);
 			this.m_Claimed[i] = false;
 		}
 		// Every instance stays registered for "statup"; the handler only flags reporting when the
@@ -50,8 +50,8 @@ public class AchievementData
 
 	private void OnStatUpdated(object data)
 	{
-		string text = data as string;
-		if (text != null && text == this.m_StatID)
+		string statId = data as string;
+		if (statId != null && statId == this.m_StatID)
 		{
 			this.m_NeedsReporting = true;
 		}
@@ -61,8 +61,8 @@ public class AchievementData
 	{
 		for (int i = 0; i < 3; i++)
 		{
-			int num = i + 1;
-			saveData[num + "Claimed"] = this.m_Claimed[i];
+			int star = i + 1;
+			saveData[star + "Claimed"] = this.m_Claimed[i];
 		}
 	}
 
@@ -73,11 +73,11 @@ public class AchievementData
 	{
 		for (int i = 0; i < 3; i++)
 		{
-			int num = i + 1;
-			JToken jToken = saveData[num + "Claimed"];
-			if (jToken != null)
+			int star = i + 1;
+			JToken claimed = saveData[star + "Claimed"];
+			if (claimed != null)
 			{
-				this.m_Claimed[i] = (bool)jToken;
+				this.m_Claimed[i] = (bool)claimed;
 			}
 		}
 	}
@@ -144,22 +144,22 @@ public class AchievementData
 	public float GetCompletionRatio()
 	{
 		int count = this.GetCount();
-		int num = 0;
-		int num2 = 0;
+		int previousTarget = 0;
+		int nextTarget = 0;
 		for (int i = 0; i < 3; i++)
 		{
 			if (!this.m_Claimed[i])
 			{
-				num2 = this.m_Counts[i];
+				nextTarget = this.m_Counts[i];
 				break;
 			}
-			num = this.m_Counts[i];
+			previousTarget = this.m_Counts[i];
 		}
 		// When all stars are claimed the loop never breaks, so the divisor comes from the last
 		// target minus itself; Clamp01 then decides the result.
-		float x = (float)(count - num);
-		float y = (float)(num2 - num);
-		return Mathf.Clamp01(x / y);
+		float progress = (float)(count - previousTarget);
+		float bandSize = (float)(nextTarget - previousTarget);
+		return Mathf.Clamp01(progress / bandSize);
 	}
 
 	public float GetAchievementCompitionPercentage()
