@@ -21,11 +21,11 @@ public class AchievementData
 
 	public bool m_NeedsReporting = true;
 
-	public int[] m_Counts = new int[3];
+	public int[] m_Counts = new int[m_MaxStars];
 
-	public int[] m_Rewards = new int[3];
+	public int[] m_Rewards = new int[m_MaxStars];
 
-	public bool[] m_Claimed = new bool[3];
+	public bool[] m_Claimed = new bool[m_MaxStars];
 
 	public AchievementData(CSVDatabase.CSVRow entry)
 	{
@@ -36,7 +36,7 @@ public class AchievementData
 		this.m_AmazonID = entry.GetString("AMAZON_ID");
 		// Columns are 1-based ("1_STAR_TARGET" .. "3_STAR_TARGET") while arrays are 0-based; a
 		// missing column reads as 0.
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < m_MaxStars; i++)
 		{
 			int star = i + 1;
 			this.m_Counts[i] = entry.GetInteger(star + "_STAR_TARGET", 0);
@@ -59,7 +59,7 @@ public class AchievementData
 
 	public virtual void Serialize(ref JObject saveData)
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < m_MaxStars; i++)
 		{
 			int star = i + 1;
 			saveData[star + "Claimed"] = this.m_Claimed[i];
@@ -71,7 +71,7 @@ public class AchievementData
 	/// </summary>
 	public virtual void DeSerialize(JToken saveData)
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < m_MaxStars; i++)
 		{
 			int star = i + 1;
 			JToken claimed = saveData[star + "Claimed"];
@@ -115,7 +115,7 @@ public class AchievementData
 	/// </summary>
 	public int GetTarget()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < m_MaxStars; i++)
 		{
 			if (!this.m_Claimed[i])
 			{
@@ -127,7 +127,7 @@ public class AchievementData
 
 	public int GetNextReward()
 	{
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < m_MaxStars; i++)
 		{
 			if (!this.m_Claimed[i])
 			{
@@ -146,7 +146,7 @@ public class AchievementData
 		int count = this.GetCount();
 		int previousTarget = 0;
 		int nextTarget = 0;
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < m_MaxStars; i++)
 		{
 			if (!this.m_Claimed[i])
 			{
@@ -178,7 +178,7 @@ public class AchievementData
 	{
 		if (this.IsWaitingToClaimStar())
 		{
-			for (int i = 0; i < 3; i++)
+			for (int i = 0; i < m_MaxStars; i++)
 			{
 				if (!this.m_Claimed[i])
 				{
