@@ -28,8 +28,8 @@ public class QuestTypeBuild : QuestType
 			int count = TechTree.Instance().GetBuildingCount(m_TargetBuilding);
 			if (count >= m_TargetQuantity)
 			{
-				Building ob = GameWorld.GetInstance().FindBuildingByID( m_TargetBuilding );
-				if (ob != null && !ob.IsInBuildOrUpgradeState() )
+				Building building = GameWorld.GetInstance().FindBuildingByID( m_TargetBuilding );
+				if (building != null && !building.IsInBuildOrUpgradeState() )
 				{
 					m_State = QuestState.Complete;
 				}
