@@ -316,36 +316,36 @@ public class AdvertisingManager : Singleton<AdvertisingManager>
         switch (result)
         {
             case Advertisements.ShowResult.Finished:
-                AnalyticsEvent ev2;
+                AnalyticsEvent showEvent;
                 UnityEngine.Debug.Log("The ad was successfully shown.");
                 m_NumUnclaimedRewards++;
                 ev.SetParameter("adStatus", "Finished");
 
                 //Analytics rewardedAd delivered
-                ev2 = new AnalyticsEvent("adShow");
-                ev2.SetParameter("adProvider", "UNITY ADS");
-                ev2.SetParameter("adProviderVersion", "?");
-                ev2.SetParameter("adSdkVersion", "5.3.4f1");
-                ev2.SetParameter("adType", "rewardedVideoZone");
-                ev2.SetParameter("adStatus", "Show");
-                ev2.SetParameter("adPoint", "Rewarded");
-                Singleton<Analytics>.Instance().RecordEvent(ev2);
+                showEvent = new AnalyticsEvent("adShow");
+                showEvent.SetParameter("adProvider", "UNITY ADS");
+                showEvent.SetParameter("adProviderVersion", "?");
+                showEvent.SetParameter("adSdkVersion", "5.3.4f1");
+                showEvent.SetParameter("adType", "rewardedVideoZone");
+                showEvent.SetParameter("adStatus", "Show");
+                showEvent.SetParameter("adPoint", "Rewarded");
+                Singleton<Analytics>.Instance().RecordEvent(showEvent);
 
                 break;
             case Advertisements.ShowResult.Skipped:
                 UnityEngine.Debug.Log("The ad was skipped before reaching the end.");
                 ev.SetParameter("adStatus", "Skipped");
 
-                AnalyticsEvent ev3 = new AnalyticsEvent("adClosed");
-                ev3.SetParameter("adProvider", "UNITY ADS");
-                ev3.SetParameter("adProviderVersion", "?");
-                ev3.SetParameter("adSdkVersion", "5.3.4f1");
-                ev3.SetParameter("adType", "rewardedVideoZone");
-                ev3.SetParameter("adClicked", false);
-                ev3.SetParameter("adEcpm",  0);
-                ev3.SetParameter("adLeftApplication", false);
-                ev3.SetParameter("adStatus", "ShowResult.Skipped");
-                Singleton<Analytics>.Instance().RecordEvent(ev3);
+                AnalyticsEvent closedEvent = new AnalyticsEvent("adClosed");
+                closedEvent.SetParameter("adProvider", "UNITY ADS");
+                closedEvent.SetParameter("adProviderVersion", "?");
+                closedEvent.SetParameter("adSdkVersion", "5.3.4f1");
+                closedEvent.SetParameter("adType", "rewardedVideoZone");
+                closedEvent.SetParameter("adClicked", false);
+                closedEvent.SetParameter("adEcpm",  0);
+                closedEvent.SetParameter("adLeftApplication", false);
+                closedEvent.SetParameter("adStatus", "ShowResult.Skipped");
+                Singleton<Analytics>.Instance().RecordEvent(closedEvent);
                 break;
             case Advertisements.ShowResult.Failed:
                 UnityEngine.Debug.LogError("The ad failed to be shown.");
