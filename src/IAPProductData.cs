@@ -46,15 +46,14 @@ public class IAPProductData
     {
 	    if (this.m_Product != null)
 	    {
-		    string text = this.m_Product.metadata.localizedTitle;
+		    string title = this.m_Product.metadata.localizedTitle;
 		    // Keeps only the text before the first "(", so "Gems (Game)" becomes "Gems".
-		    if (text.Contains("(") && text.Contains(")"))
+		    if (title.Contains("(") && title.Contains(")"))
 		    {
-			    int num = text.IndexOf('(');
-			    int num2 = text.IndexOf(')');
-			    text = text.Substring(0, num);
+			    int bracketIndex = title.IndexOf('(');
+			    title = title.Substring(0, bracketIndex);
 		    }
-		    return text.Trim();
+		    return title.Trim();
 	    }
 	    return Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase(this.m_ProductId);
     }
