@@ -153,12 +153,12 @@ public class QuestData
 	/// </summary>
 	private string GetBlurbTag()
 	{
-		string text = string.Format("{0}_{1}", this.m_Id, Jet.Singleton<WeatherManager>.Instance().GetCurrentSeasonTextTag());
-		if (string.IsNullOrEmpty(Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase(text)))
+		string seasonTag = string.Format("{0}_{1}", this.m_Id, Jet.Singleton<WeatherManager>.Instance().GetCurrentSeasonTextTag());
+		if (string.IsNullOrEmpty(Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase(seasonTag)))
 		{
 			return this.m_Id;
 		}
-		return text;
+		return seasonTag;
 	}
 
 	/// <summary>
@@ -168,11 +168,11 @@ public class QuestData
 	{
 		if (this.m_ItemNeeded.Contains("_"))
 		{
-			string[] array = this.m_ItemNeeded.Split(new char[]
+			string[] parts = this.m_ItemNeeded.Split(new char[]
 			{
 				'_'
 			});
-			return array[0];
+			return parts[0];
 		}
 		return this.m_ItemNeeded;
 	}
