@@ -66,10 +66,10 @@ public class QuestTypeTutorialAdMaterials : QuestType
 				{
 					// Assumes the popup was found; this phase is reached only after OnMenu saw the
 					// layer.
-					SVGEntity button1 = m_Popup.GetSVGResource().Find("AdvertButton");
+					SVGEntity advertButton = m_Popup.GetSVGResource().Find("AdvertButton");
 
 					MenuLayer2DSpotlight.GetInstance().SetLayerBehindMessages();
-					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(button1, false);
+					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(advertButton, false);
 
 					m_Phase = Phase.eWaitForLaunch;
 				}

@@ -60,10 +60,10 @@ public class QuestTypeTutorialAdSpeedUp : QuestType
 			case Phase.eHighlightButton:
 				{
 					// Relies on the popup layer having been found before OnMenu set this phase.
-					SVGEntity button1 = m_Popup.GetSVGResource().Find("AdvertButton");
+					SVGEntity advertButton = m_Popup.GetSVGResource().Find("AdvertButton");
 
 					MenuLayer2DSpotlight.GetInstance().SetLayerBehindMessages();
-					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(button1, false);
+					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(advertButton, false);
 
 					m_Phase = Phase.eWaitForLaunch;
 				}

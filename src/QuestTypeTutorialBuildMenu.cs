@@ -97,8 +97,8 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 						m_CharacterToFollow = m_AllAI[i];
 					}
 
-					Quaternion r = Quaternion.AngleAxis(angle * i, Vector3.up);
-					Vector3 targetLocation = m_FocalPoint + (r * Vector3.forward * 5.0f);
+					Quaternion rotation = Quaternion.AngleAxis(angle * i, Vector3.up);
+					Vector3 targetLocation = m_FocalPoint + (rotation * Vector3.forward * 5.0f);
 					m_AllAI[i].MoveToLocation(targetLocation);
 				}
 

@@ -61,16 +61,16 @@ public class QuestTypeTutorialRepairBuilding : QuestType
 			{
 				MenuLayer2DSpotlight.GetInstance().SetLetterBox(false);
 
-				Jet.SVG.SVGEntity ent = m_ContextMenu.FindContextButton("Repair");
+				Jet.SVG.SVGEntity repairButton = m_ContextMenu.FindContextButton("Repair");
 				// The spotlight needs the button's final position, so it waits until the context
 				// menu is fully open.
-				if(ent != null && m_ContextMenu.IsFullyOpen())
+				if(repairButton != null && m_ContextMenu.IsFullyOpen())
 				{
 					MenuLayer2DSpotlight.GetInstance().SetLayerBehindMessages ();
-					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(ent, false);
+					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(repairButton, false);
 					// The threshold from settings is put into the message text.
-					float perc = SettingsDatabase.Instance().GetFloatSetting("DamageBrokenBuildingThreshPercent");
-					string message = string.Format(MenuLayerMessage.GetPhrase("TutorialRepairBuilding2"), perc);
+					float thresholdPercent = SettingsDatabase.Instance().GetFloatSetting("DamageBrokenBuildingThreshPercent");
+					string message = string.Format(MenuLayerMessage.GetPhrase("TutorialRepairBuilding2"), thresholdPercent);
 
 					MenuLayerMessage.QueueMessage(message, MenuLayerMessage.Location.eTutorialRight, -1);
 					m_Phase = Phase.eWaitForReapir;

@@ -25,8 +25,8 @@ public class QuestTypeTutorialScavenging : QuestType
 			return;
 		}
 
-		ScavengableBuilding obstacle = GameWorld.GetInstance().GetSelectedBuilding() as ScavengableBuilding;
-		if(obstacle != null)
+		ScavengableBuilding scavengable = GameWorld.GetInstance().GetSelectedBuilding() as ScavengableBuilding;
+		if(scavengable != null)
 		{
 			MenuLayerMessage.QueueMessage(MenuLayerMessage.GetPhrase("TutorialScavenging"), MenuLayerMessage.Location.eTutorialBottom, -1);
 			m_State = QuestState.Claimed;

@@ -166,14 +166,14 @@ public class QuestTypeTutorialWeatherEvents : QuestType
 				List<Building> damageables = GameWorld.GetInstance().GetDamageableBuildings();
 				for (int i = 0; i < damageables.Count; i++)
 				{
-					Building b = damageables[i];
+					Building building = damageables[i];
 					// Only buildings above half health are changed. For example, a building with
 					// 80 of 100 HP takes 30 damage and ends at 50, while one at 40 is left alone.
-					if (b.GetHealthPercent() > 0.5f)
+					if (building.GetHealthPercent() > 0.5f)
 					{
-						float targetHP	= b.GetMaxHP() * 0.5f;
-						float hpToApply = b.GetHP() - targetHP;
-						b.ApplyDamage(hpToApply);
+						float targetHP	= building.GetMaxHP() * 0.5f;
+						float hpToApply = building.GetHP() - targetHP;
+						building.ApplyDamage(hpToApply);
 					}
 				}
 
