@@ -39,9 +39,9 @@ public class QuestTypeUpgrade : QuestType
 		{
 			// ITEM_NEEDED has the form "Building_Level", for example "Store_3" gives Store at
 			// level 3. If parsing fails, the error is logged and the defaults stay in place.
-			string[] commaSplit	= data.m_ItemNeeded.Split('_');
-			m_TargetBuilding	= commaSplit[0];
-			m_TargtLevel		= Int32.Parse(commaSplit[1]);
+			string[] parts		= data.m_ItemNeeded.Split('_');
+			m_TargetBuilding	= parts[0];
+			m_TargtLevel		= Int32.Parse(parts[1]);
 		}
 		catch
 		{
