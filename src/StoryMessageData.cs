@@ -14,16 +14,16 @@ public class StoryMessageData
 		this.m_BuildingFocus = entry.GetString("BuildingFocus");
 		// Reads MSG1, MSG2... and stops at the first empty cell, so later messages after a gap are
 		// dropped.
-		int num = 1;
+		int messageNumber = 1;
 		for (;;)
 		{
-			string text = entry.GetString("MSG" + num);
-			if (string.IsNullOrEmpty(text))
+			string message = entry.GetString("MSG" + messageNumber);
+			if (string.IsNullOrEmpty(message))
 			{
 				break;
 			}
-			this.m_Messages.Add(text);
-			num++;
+			this.m_Messages.Add(message);
+			messageNumber++;
 		}
 	}
 }
