@@ -126,7 +126,7 @@ public class QuestData
 		{
 			return fixedReward;
 		}
-		return Mathf.CeilToInt((float)level * perLevelReward);
+		return Mathf.CeilToInt(level * perLevelReward);
 	}
 
 	public string GetBlurbForQuantity(int qty)

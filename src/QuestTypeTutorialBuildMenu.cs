@@ -89,7 +89,7 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 
 				// Spreads people evenly on a circle of radius 5 around the focal point; with 4
 				// people they stand 90 degrees apart.
-				float angle = 360.0f / (float)people.Count;
+				float angle = 360.0f / people.Count;
 				for (int i = 0; i < m_AllAI.Count; ++i)
 				{
 					if(i == 0)
@@ -279,7 +279,7 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 	{
 		base.DeSerialize(data);
 
-		JToken subToken = data[(string) "Phase"];
+		JToken subToken = data["Phase"];
 		if (subToken != null)
 		{
 			// A saved phase before confirming placement restarts the lesson, because staging and

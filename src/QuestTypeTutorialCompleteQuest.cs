@@ -196,7 +196,7 @@ public class QuestTypeTutorialCompleteQuest : QuestType
 	{
 		base.DeSerialize(data);
 
-		JToken subToken = data[(string) "Phase"];
+		JToken subToken = data["Phase"];
 		if (subToken != null)
 		{
 			m_Phase = (Phase) (int)subToken;
