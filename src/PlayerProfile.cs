@@ -357,11 +357,11 @@ public class PlayerProfile : SaveGame
 			AudioManager.Instance().MuteSFX((bool)saveData["MuteSFX"]);
 		}
 
-		JToken tempToken = saveData["usrLang"];
-		if ((tempToken != null) && 
-            Enum.IsDefined(typeof(PlayerProfile.Language),tempToken.ToString()))
+		JToken languageToken = saveData["usrLang"];
+		if ((languageToken != null) && 
+            Enum.IsDefined(typeof(PlayerProfile.Language),languageToken.ToString()))
 		{
-			m_UserLanguage = (PlayerProfile.Language)Enum.Parse(typeof(PlayerProfile.Language),tempToken.ToString());
+			m_UserLanguage = (PlayerProfile.Language)Enum.Parse(typeof(PlayerProfile.Language),languageToken.ToString());
 		}
 
 		GameNotifications.DeSerialize(saveData);			
