@@ -215,12 +215,12 @@ public class StatsManager : Singleton<StatsManager>
 
 	private static void FromJson(JToken data, Dictionary<string, float> stats)
 	{
-		JObject obj = data as JObject;
-		if (obj == null)
+		JObject savedStats = data as JObject;
+		if (savedStats == null)
 		{
 			return;
 		}
-		foreach (KeyValuePair<string, JToken> stat in obj)
+		foreach (KeyValuePair<string, JToken> stat in savedStats)
 		{
 			stats[stat.Key] = (float)stat.Value;
 		}
