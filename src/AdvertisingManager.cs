@@ -148,7 +148,7 @@ public class AdvertisingManager : Singleton<AdvertisingManager>
 			
 			if(MenuRoot.Instance() != null)
 			{
-				MenuRoot.Instance().GetMenuVars().MenuEvent = 0;
+				MenuRoot.Instance().GetMenuVars().MenuEvent = (int)Jet.Menus.MenuEvent.MENU_NULL_EVENT;
 			}
 
 		}
