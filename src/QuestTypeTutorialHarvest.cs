@@ -177,8 +177,8 @@ public class QuestTypeTutorialHarvest : QuestType
 	// SpotlightResource
 	//-----------------------------------------------------------------------------
 	protected void SpotlightResource(){
-        Jet.SVG.SVGEntity options = m_HarvestLayer.GetSVGResource().Find("Reward");
+        Jet.SVG.SVGEntity reward = m_HarvestLayer.GetSVGResource().Find("Reward");
 		MenuLayer2DSpotlight.GetInstance().SetLayerBehindMessages();
-        MenuLayer2DSpotlight.GetInstance().ShowSpot2D( options, false ); 			
+        MenuLayer2DSpotlight.GetInstance().ShowSpot2D( reward, false ); 			
 	}
 }

@@ -52,9 +52,9 @@ public class QuestTypeTutorialIAPSpeedUp : QuestType
 		// this point.
 		case Phase.eHighlightTime:	
 				{
-					Jet.SVG.SVGEntity entity = m_Popup.GetSVGResource().Find("Popup_Null"); //Name/subname whatever
+					Jet.SVG.SVGEntity popup = m_Popup.GetSVGResource().Find("Popup_Null"); //Name/subname whatever
 					MenuLayer2DSpotlight.GetInstance().SetLayerBehindMessages(); //set so that this message queue is right above it
-					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(entity.GetWorldPosition(), 600, false);// move the spotlight - with scalar
+					MenuLayer2DSpotlight.GetInstance().ShowSpot2D(popup.GetWorldPosition(), 600, false);// move the spotlight - with scalar
 					// The message is queued only after the spotlight settles, so the text never
 					// shows while the spot is still moving.
 					if(MenuLayer2DSpotlight.GetInstance().IsInPosition())

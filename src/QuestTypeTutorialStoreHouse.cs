@@ -74,8 +74,8 @@ public class QuestTypeTutorialStoreHouse : QuestType
 				m_StoreMenu.ClearMenuActionWhitelist();
 				m_StoreMenu.WhitelistMenuAction(MenuLayerHUDStoreHouse.MenuAction.eRecycleClose);
 				MenuLayerMessage.QueueMessage(MenuLayerMessage.GetPhrase("TutorialStoreHouse1"), MenuLayerMessage.Location.eTutorialLeft, -1);
-				SVGEntity entity = m_StoreMenu.GetSVGResource().Find("InventorySpace");
-				MenuLayer2DSpotlight.GetInstance().ShowSpot2D(entity.GetWorldPosition(), 400, false);
+				SVGEntity inventorySpace = m_StoreMenu.GetSVGResource().Find("InventorySpace");
+				MenuLayer2DSpotlight.GetInstance().ShowSpot2D(inventorySpace.GetWorldPosition(), 400, false);
 				m_Phase = Phase.eHighlightCapacity;
 			}
 			break;
