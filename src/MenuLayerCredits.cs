@@ -263,9 +263,7 @@ public class MenuLayerCredits : MenuLayer
 	
 	public override bool Animate ()
 	{
-		bool result = base.Animate ();
-
-		return result;
+		return base.Animate ();
 	}
 
 	public override void Process()

@@ -167,8 +167,7 @@ public class MenuLayerDailyRewardsPopup : MenuLayerMessageBox
 
 	public override bool Animate ()
 	{
-		bool result = base.Animate ();
-		return result;
+		return base.Animate ();
 	}
 	
 	public override void Process()

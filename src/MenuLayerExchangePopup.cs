@@ -157,9 +157,7 @@ public class MenuLayerExchangePopup : MenuLayerMessageBox
 	
 	public override bool Animate ()
 	{
-		bool result = base.Animate ();
-
-		return result;
+		return base.Animate ();
 	}
 	
 	public override void Process()

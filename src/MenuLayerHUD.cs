@@ -315,9 +315,7 @@ public class MenuLayerHUD : MenuLayerHUDBase
 
 	public override bool Animate()
 	{
-        bool result = base.Animate();
-
-        return result;
+        return base.Animate();
 	}
 
 	private void UpdateDebugItems()

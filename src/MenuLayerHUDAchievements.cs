@@ -58,9 +58,7 @@ public class MenuLayerHUDAchievements : MenuLayerYZMenu
 
     public override bool Animate()
     {
-        bool returnValue = base.Animate();
-        
-        return returnValue;
+        return base.Animate();
     }
 
     public override void Process()

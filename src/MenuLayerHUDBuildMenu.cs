@@ -188,8 +188,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
 
     public override bool Instance()
     {
-        bool retVal = base.Instance();
-        return retVal;
+        return base.Instance();
     }
 
     public override bool Initialize()
@@ -449,9 +448,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
 
     public override bool Animate()
     {
-        bool retVal = base.Animate();
-
-        return retVal;
+        return base.Animate();
     }
 
     public override void Process()

@@ -168,9 +168,7 @@ public class MenuLayerHUDCampStatus : MenuLayerSlideOutMenu
 
     public override bool Animate()
     {
-        bool result = base.Animate(); 
-
-        return result;
+        return base.Animate();
     }
 
     public override void Process()

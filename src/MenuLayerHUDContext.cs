@@ -150,9 +150,7 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
 
     public override bool Animate() 
     {               
-        bool result = base.Animate();     
-
-        return result;
+        return base.Animate();
     }
 
 

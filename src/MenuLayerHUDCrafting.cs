@@ -216,8 +216,7 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
 
     public override bool Animate()
     {
-        bool rv = base.Animate();
-        return rv;
+        return base.Animate();
     }
 
     /// <summary>

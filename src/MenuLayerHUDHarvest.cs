@@ -159,9 +159,7 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
 
     public override bool Animate()
     {
-        bool ret = base.Animate();
-
-        return ret;
+        return base.Animate();
     }
 
     /// <summary>

@@ -485,9 +485,7 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 
 	public override bool Animate()
 	{
-		bool result = base.Animate();
-
-		return result;
+		return base.Animate();
 	}
 	
 	public override void Process()

@@ -71,8 +71,7 @@ public class MenuLayerHUDRepair : MenuLayerYZMenu
 
     public override bool Animate()
     {
-        bool bAnim = base.Animate();
-        return bAnim;
+        return base.Animate();
     }
 
     private void Refresh()

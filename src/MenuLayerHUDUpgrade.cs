@@ -192,8 +192,7 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
 
     public override bool Animate()
     {
-        bool animated = base.Animate();
-        return animated;
+        return base.Animate();
     }
 
     public override void Process()

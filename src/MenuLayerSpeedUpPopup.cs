@@ -136,9 +136,7 @@ public class MenuLayerSpeedUpPopup : MenuLayerMessageBox
 
     public override bool Animate()
     {
-        bool status = base.Animate();
-
-        return status;
+        return base.Animate();
     }
 
     public override void Process()

@@ -14,8 +14,7 @@ public class MenuLayerTemplatePopup : MenuLayerMessageBox
 
     public override bool Instance()
     {
-        bool status = base.Instance();
-        return status;
+        return base.Instance();
     }
 
     public override void EnterPage()
@@ -35,8 +34,7 @@ public class MenuLayerTemplatePopup : MenuLayerMessageBox
 
     public override bool Animate()
     {
-        bool status = base.Animate();
-        return status;
+        return base.Animate();
     }
 
     public override void Process()

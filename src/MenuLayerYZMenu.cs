@@ -41,8 +41,7 @@ public class MenuLayerYZMenu : MenuLayer
 
     public override bool Animate()
     {
-        bool status = base.Animate();
-        return status;
+        return base.Animate();
     }
 
     public override void Process()
