@@ -73,7 +73,7 @@ public class MenuLayerHUDAchievements : MenuLayerYZMenu
         
         // A nonzero menu event is a pending option press; it is cleared after handling so it acts
         // only once.
-        int optionIndex = (int) MenuRoot.Instance().GetMenuVars().MenuEvent;
+        int optionIndex = MenuRoot.Instance().GetMenuVars().MenuEvent;
         if(optionIndex != 0)
         {
             var eOption = (MenuAction) optionIndex;

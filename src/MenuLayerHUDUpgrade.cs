@@ -318,7 +318,7 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
 
             // The bonus is truncated to an int. The "+N" text is hidden when N is 0 or less, and
             // the whole row is hidden when no bonus image is set.
-            int bonus = (int)next.m_UpgradeBonusAmount;
+            int bonus = next.m_UpgradeBonusAmount;
 
             m_ResourceUpgrade.m_Quantity.SetText("+" + bonus.ToString());
             m_ResourceUpgrade.m_Icon.SetTexture(next.m_UpgradeBounsImage);
@@ -355,7 +355,7 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
             // SetQuanitiy makes the row visible again, so this SetVisible call has no lasting
             // effect on the people row.
             m_ResourcePeople.SetVisible(next.m_BuildCostPeople > 0);
-            m_ResourcePeople.SetQuanitiy(next.m_BuildCostPeople, (int) GameWorld.GetInstance().GetPeopleManager().GetAvailablePeopleCount());
+            m_ResourcePeople.SetQuanitiy(next.m_BuildCostPeople, GameWorld.GetInstance().GetPeopleManager().GetAvailablePeopleCount());
 
             // Hide all the slots first, so that slots left over from a level with more ingredients
             // don't stay on screen.
