@@ -305,7 +305,7 @@ public class MenuLayerHUD : MenuLayerHUDBase
 
 		// Exit is refused while sub-animation player 0, the notification widget, is still playing,
 		// so the open or close sequence is never cut short.
-		if(!GetSubAnimationPlayer(0).Finished())
+		if(!GetSubAnimationPlayer((int)AnimationPlayer.eNotificationWidget).Finished())
 		{
 			return false;
 		}

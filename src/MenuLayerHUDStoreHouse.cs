@@ -453,7 +453,7 @@ public class MenuLayerHUDStoreHouse : MenuLayerSlideOutMenu
         }
 
         // resources are laid out three to a row, so the virtual size counts rows
-        int virtualSize = Mathf.CeilToInt((float)m_StoredResources.Count/3f);
+        int virtualSize = Mathf.CeilToInt((float)m_StoredResources.Count/MenuOptionStoreRow.ITEMS_PER_ROW);
         
         // Example: 7 resources give a virtual size of 3 rows.
         m_ScrollPanel.SetVirtualSize(virtualSize);
