@@ -933,7 +933,7 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 		}
 	}
 
-	void ShowHarvestItem(Store.PendingResources p)
+	void ShowHarvestItem(Store.PendingResources pendingResources)
 	{
 		// Store.GetInstance() is not checked for null here; the only caller checks it first.
 		if( Store.GetInstance().IsShowingContextMenu() )
@@ -941,91 +941,91 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 			return;
 		}
 		
-		HarvestItem alreadyExists = null;
+		HarvestItem harvestItem = null;
 		
 		for (int n=0; n<m_HarvestItems.Count; ++n)
 		{
-			if(m_HarvestItems[n].m_StorePendingResources == p)
+			if(m_HarvestItems[n].m_StorePendingResources == pendingResources)
 			{
-				alreadyExists = m_HarvestItems[n];
+				harvestItem = m_HarvestItems[n];
 				break;
 			}
 		}
 		
 		// Only a newly taken pool item gets its icon set and is shown. If the pool is empty the
 		// item is skipped until one is freed.
-		if (alreadyExists == null && m_HarvestItemsPool.Count > 0)
+		if (harvestItem == null && m_HarvestItemsPool.Count > 0)
 		{
-			alreadyExists = m_HarvestItemsPool[0];
+			harvestItem = m_HarvestItemsPool[0];
 			m_HarvestItemsPool.RemoveAt(0);
-			m_HarvestItems.Add(alreadyExists);
+			m_HarvestItems.Add(harvestItem);
 			
-			alreadyExists.m_Building = null;
-			alreadyExists.m_StorePendingResources = p;
+			harvestItem.m_Building = null;
+			harvestItem.m_StorePendingResources = pendingResources;
 
-			Economy.Instance().SetHUDResourceIcon(alreadyExists.m_Icon, p.m_Resource);
+			Economy.Instance().SetHUDResourceIcon(harvestItem.m_Icon, pendingResources.m_Resource);
 
-			alreadyExists.Show();
+			harvestItem.Show();
 		}
 		
-		if (alreadyExists == null)
+		if (harvestItem == null)
 		{
 			return;
 		}
 
-		alreadyExists.m_Active = true;
-		alreadyExists.m_Root.SetVisible(true);
+		harvestItem.m_Active = true;
+		harvestItem.m_Root.SetVisible(true);
 		// Position, count and label are refreshed every frame for existing items as well.
-		alreadyExists.m_WorldPos = p.m_Position + new Vector3(0, 2, 0);
+		harvestItem.m_WorldPos = pendingResources.m_Position + new Vector3(0, 2, 0);
 
-		alreadyExists.m_Number.SetText(p.GetCount().ToString());
-		alreadyExists.m_Label.SetTextTag(p.m_Resource);
-		alreadyExists.RefreshBG();
+		harvestItem.m_Number.SetText(pendingResources.GetCount().ToString());
+		harvestItem.m_Label.SetTextTag(pendingResources.m_Resource);
+		harvestItem.RefreshBG();
 	}
 	
-	void ShowHarvestItem(Building b)
+	void ShowHarvestItem(Building building)
 	{
-		if ( b.IsShowingContextMenu() || b.IsDestroyed())
+		if ( building.IsShowingContextMenu() || building.IsDestroyed())
 		{
 			return;
 		}
 		
-		HarvestItem alreadyExists = null;
+		HarvestItem harvestItem = null;
 		
 		for (int n=0; n<m_HarvestItems.Count; ++n)
 		{
-			if(m_HarvestItems[n].m_Building == b)
+			if(m_HarvestItems[n].m_Building == building)
 			{
-				alreadyExists = m_HarvestItems[n];
+				harvestItem = m_HarvestItems[n];
 				break;
 			}
 		}
 		
-		if (alreadyExists == null && m_HarvestItemsPool.Count > 0)
+		if (harvestItem == null && m_HarvestItemsPool.Count > 0)
 		{
-			alreadyExists = m_HarvestItemsPool[0];
+			harvestItem = m_HarvestItemsPool[0];
 			m_HarvestItemsPool.RemoveAt(0);
-			m_HarvestItems.Add(alreadyExists);
+			m_HarvestItems.Add(harvestItem);
 		}
 		
-		if (alreadyExists == null)
+		if (harvestItem == null)
 		{
 			return;
 		}
 
-		alreadyExists.m_Root.SetVisible(true);
+		harvestItem.m_Root.SetVisible(true);
 
 		// The same item can switch from a store pending resource to a building, so the other owner
 		// is cleared.
-		alreadyExists.m_StorePendingResources = null;
-		alreadyExists.m_Building = b;
-		alreadyExists.m_WorldPos = b.transform.position + new Vector3(0, b.GetHeight());
+		harvestItem.m_StorePendingResources = null;
+		harvestItem.m_Building = building;
+		harvestItem.m_WorldPos = building.transform.position + new Vector3(0, building.GetHeight());
 		
-		alreadyExists.Show();
+		harvestItem.Show();
 		
-		alreadyExists.m_Active = true;
+		harvestItem.m_Active = true;
 
-		b.SetHarvestItem(alreadyExists);
+		building.SetHarvestItem(harvestItem);
 	}
 		
 	public static void ShowFloatAwayIcon(Building building, string resource, int amount = 0)
@@ -1178,12 +1178,12 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 		{
 			m_NumHealthBarsUsed = 0;
 
-			Building b = GameWorld.GetInstance().GetSelectedBuilding();
-			if( b != null )
+			Building selectedBuilding = GameWorld.GetInstance().GetSelectedBuilding();
+			if( selectedBuilding != null )
 			{
-				if(! b.IsInvicible() )
+				if(! selectedBuilding.IsInvicible() )
 				{
-					ShowHealthBar(b, true);
+					ShowHealthBar(selectedBuilding, true);
 				}
 			}
 		}
@@ -1196,21 +1196,21 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 		}
 	}
 	
-	void ShowHealthBar (Building b, bool selectedBuilding)
+	void ShowHealthBar (Building building, bool isSelected)
 	{
 		// Once every bar is in use, further damaged buildings get none this frame.
 		if (m_NumHealthBarsUsed < m_HealthBars.Count)
 		{
-			float percent = b.GetHealthPercent();
+			float percent = building.GetHealthPercent();
 
 			bool show = false;
 
 			// The selected building uses the hidden threshold, other buildings the green one; a
 			// building under repair always shows.
-			if(selectedBuilding)
-				show = percent < m_HealthBarDamageBarHiddenPercent || b.IsBeingRepaired();
+			if(isSelected)
+				show = percent < m_HealthBarDamageBarHiddenPercent || building.IsBeingRepaired();
 			else
-				show = percent < m_HealthBarDamageBarGreenPercent || b.IsBeingRepaired();
+				show = percent < m_HealthBarDamageBarGreenPercent || building.IsBeingRepaired();
 
 
 			if (show)
@@ -1221,8 +1221,8 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 				healthBar.m_Root.SetVisible(true);
 				healthBar.Show();
 
-				healthBar.m_Building = b;
-				healthBar.m_WorldPos = b.transform.position + new Vector3(0, b.GetProgressBarHeight());
+				healthBar.m_Building = building;
+				healthBar.m_WorldPos = building.transform.position + new Vector3(0, building.GetProgressBarHeight());
 			
 				// The colour goes green at or above the green threshold, orange at or above the
 				// orange one, red below that.
@@ -1242,7 +1242,7 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 				// The fill is scaled in x by the health fraction.
 				healthBar.m_BarAnimationScaleNull.SetScale(new Vector4(percent, 1.0f, 1.0f, 1.0f));
 				
-				healthBar.m_DamagedIcon.SetVisible(b.IsDestroyed() && !b.IsBeingRepaired());
+				healthBar.m_DamagedIcon.SetVisible(building.IsDestroyed() && !building.IsBeingRepaired());
 			}
 		}
 		
@@ -1266,20 +1266,20 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 		}
 		else
 		{
-			Building b = GameWorld.GetInstance().GetSelectedBuilding();
-			if( b != null )
+			Building selectedBuilding = GameWorld.GetInstance().GetSelectedBuilding();
+			if( selectedBuilding != null )
 			{
-				if( b.HasInProgressAction() )
+				if( selectedBuilding.HasInProgressAction() )
 				{
-					ShowProgressBar(b);
+					ShowProgressBar(selectedBuilding);
 				}
 			}
 		}
 	}
 	
-	void ShowProgressBar (Building b)
+	void ShowProgressBar (Building building)
 	{
-		if (b == null)
+		if (building == null)
 		{
 			return;
 		}
@@ -1288,7 +1288,7 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 		
 		for (int n=0; n<m_ProgressBars.Count; ++n)
 		{
-			if(m_ProgressBars[n].m_Building == b)
+			if(m_ProgressBars[n].m_Building == building)
 			{
 				progressBar = m_ProgressBars[n];
 				break;
@@ -1313,12 +1313,12 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 			progressBar.m_Root.SetVisible(true);
 			progressBar.Show();
 			
-			progressBar.m_Building = b;
-			progressBar.m_WorldPos = b.transform.position + new Vector3(0, b.GetProgressBarHeight());
+			progressBar.m_Building = building;
+			progressBar.m_WorldPos = building.transform.position + new Vector3(0, building.GetProgressBarHeight());
 			
 			progressBar.m_Active = true;
 
-			b.SetProgressBar(progressBar);
+			building.SetProgressBar(progressBar);
 		}
 	}
 	
