@@ -95,7 +95,7 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
     /// </summary>
     public override bool Instance()
     {
-        bool rv = base.Instance();
+        bool result = base.Instance();
 
         m_ScrollPanel = FindScrollPanel("Recipes");
 
@@ -106,38 +106,38 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
         int idx = 0;
         while (true)
         {
-            SVGEntity n = GetSVGResource().Find("Recipe" + idx);
-            if (n == null)
+            SVGEntity node = GetSVGResource().Find("Recipe" + idx);
+            if (node == null)
             {
                 break;
             }
-            RecipeCard r = new RecipeCard();
-            r.SetMenuData(n);
+            RecipeCard recipeCard = new RecipeCard();
+            recipeCard.SetMenuData(node);
             ++idx;
-            m_RecipeCards.Add(r);
+            m_RecipeCards.Add(recipeCard);
         }
 
         // queue items
         idx = 0;
         while (true)
         {
-            SVGEntity n = GetSVGResource().Find("Queue" + idx);
-            if (n == null)
+            SVGEntity node = GetSVGResource().Find("Queue" + idx);
+            if (node == null)
             {
                 break;
             }
-            QueueCard q = new QueueCard();
-            q.m_Root = n;
+            QueueCard queueCard = new QueueCard();
+            queueCard.m_Root = node;
             // Unlike the ingredient parts below, queue part names carry no index, because each
             // lookup is scoped to its own Queue node.
-            q.m_Instruction = n.Find<SVGText>("CraftInstruction");
-            q.m_Image = n.Find(n, "QueueIcon", typeof(SVGImage)) as SVGImage;
-            q.m_Qty = n.Find(n, "QueueQty", typeof(SVGText)) as SVGText;
-            q.m_Time = n.Find(n, "QueueTime", typeof(SVGText)) as SVGText;
-            q.m_PremiumIcon = n.Find(n, "PC_Icon", typeof(SVGImage)) as SVGImage;
-            q.m_PremiumCost = n.Find(n, "VAR:CraftSlotCost", typeof(SVGText)) as SVGText;
+            queueCard.m_Instruction = node.Find<SVGText>("CraftInstruction");
+            queueCard.m_Image = node.Find(node, "QueueIcon", typeof(SVGImage)) as SVGImage;
+            queueCard.m_Qty = node.Find(node, "QueueQty", typeof(SVGText)) as SVGText;
+            queueCard.m_Time = node.Find(node, "QueueTime", typeof(SVGText)) as SVGText;
+            queueCard.m_PremiumIcon = node.Find(node, "PC_Icon", typeof(SVGImage)) as SVGImage;
+            queueCard.m_PremiumCost = node.Find(node, "VAR:CraftSlotCost", typeof(SVGText)) as SVGText;
             ++idx;
-            m_QueueCards.Add(q);
+            m_QueueCards.Add(queueCard);
         }
         m_QueueTarget = GetSVGResource().Find("Queue");
 
@@ -145,18 +145,18 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
         idx = 0;
         while (true)
         {
-            SVGEntity n = GetSVGResource().Find("Ingredient" + idx);
-            if (n == null)
+            SVGEntity node = GetSVGResource().Find("Ingredient" + idx);
+            if (node == null)
             {
                 break;
             }
-            IngredientCard c = new IngredientCard();
-            c.m_Root = n;
-            c.m_Image = (n.Find(n, "IngredientIcon" + idx, typeof(SVGImage))) as SVGImage;
-            c.m_Qty = (n.Find(n, "IngredientQty" + idx, typeof(SVGText))) as SVGText;
-            c.m_Title = (n.Find(n, "IngredientTitle" + idx, typeof(SVGText))) as SVGText;
+            IngredientCard ingredientCard = new IngredientCard();
+            ingredientCard.m_Root = node;
+            ingredientCard.m_Image = (node.Find(node, "IngredientIcon" + idx, typeof(SVGImage))) as SVGImage;
+            ingredientCard.m_Qty = (node.Find(node, "IngredientQty" + idx, typeof(SVGText))) as SVGText;
+            ingredientCard.m_Title = (node.Find(node, "IngredientTitle" + idx, typeof(SVGText))) as SVGText;
             ++idx;
-            m_IngredientCards.Add(c);
+            m_IngredientCards.Add(ingredientCard);
         }
         m_DragCard = GetSVGResource().FindImage("DragCard");
         m_Title = GetSVGResource().FindText("BuildingName");
@@ -164,7 +164,7 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
         GetSVGResource().Find("HUD_BuildMenu_BG").SetShouldFlushText(true);
         GetSVGResource().Find("DialogTitle_BG1").SetShouldFlushText(true);
 
-        return rv;
+        return result;
     }
 
     /// <summary>
@@ -203,15 +203,15 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
 
     public override bool ExitPage(Jet.Menus.eMenuAction action = Jet.Menus.eMenuAction.eAction_Select)
     {
-        bool rv = base.ExitPage(action);
-        if (!rv)
+        bool exited = base.ExitPage(action);
+        if (!exited)
         {
             return false;
         }
         m_SelectedRecipe = null;
         m_IsShowing = false;
         m_CraftRequestedThisVisit = false;
-        return rv;
+        return exited;
     }
 
     public override bool Animate()
