@@ -345,10 +345,10 @@ public class MenuLayerHUD : MenuLayerHUDBase
 		{
 			// Shows progress within the current level rather than total XP. Example: Xp 1500,
 			// previous level 1000, next level 2000 gives "500" of "1,000".
-			int xp1 = Singleton<Economy>.Instance().Xp - Singleton<Economy>.Instance().XpForPreviousLevel;
-			int xp2 = Singleton<Economy>.Instance().XpForNextLevel - Singleton<Economy>.Instance().XpForPreviousLevel;
+			int xpIntoLevel = Singleton<Economy>.Instance().Xp - Singleton<Economy>.Instance().XpForPreviousLevel;
+			int xpForLevel = Singleton<Economy>.Instance().XpForNextLevel - Singleton<Economy>.Instance().XpForPreviousLevel;
 
-			m_XPText.SetText(string.Format(m_XPTemplate, xp1.ToString("N0", CultureInfo.InvariantCulture) , xp2.ToString("N0", CultureInfo.InvariantCulture)) );
+			m_XPText.SetText(string.Format(m_XPTemplate, xpIntoLevel.ToString("N0", CultureInfo.InvariantCulture) , xpForLevel.ToString("N0", CultureInfo.InvariantCulture)) );
 			m_XPLevelText.SetText(Singleton<Economy>.Instance().XpLevelTruncated.ToString());
 			
 			// XpLevel is fractional; its fractional part is the fill amount. Example: 7.25 fills

@@ -371,9 +371,9 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
 
         for (int i = 0; i < data.Count; i++)
         {
-            TechTree.UpgradePotential ua = TechTree.Instance().GetUpgradePotential(data[i].ToString());
+            TechTree.UpgradePotential upgradePotential = TechTree.Instance().GetUpgradePotential(data[i].ToString());
 
-            switch(ua.GetAvailability())
+            switch(upgradePotential.GetAvailability())
             {
                 case TechTree.UpgradePotential.Availability.eAvailableToBuild:
                     availableItems.Add(data[i]);
@@ -808,7 +808,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
                         MenuLayerHUDUpgrade upgradeScreen = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDUpgrade") as MenuLayerHUDUpgrade;
                         if (upgradeScreen != null)
                         {
-                            Building b = null;
+                            Building building = null;
                             List<Building> allBuildings = GameWorld.GetInstance().GetAllBuildings();
                             for (int i = 0; i < allBuildings.Count; i++)
                             {
@@ -816,16 +816,16 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
                                 // item's database ID. If there is none, nothing happens.
                                 if (allBuildings[i].GetDatabaseID() == buildMenuItem.m_CurrentObjectID)
                                 {
-                                    b = allBuildings[i];
+                                    building = allBuildings[i];
                                     break;
                                 }
                             }
 
-                            if (b != null)
+                            if (building != null)
                             {
-                                upgradeScreen.SetBuilding(b);
+                                upgradeScreen.SetBuilding(building);
                                 Hide();
-                                m_SelectedForUpgrade = b;
+                                m_SelectedForUpgrade = building;
                             }
                         }
                         MenuRoot.Instance().GetMenuVars().MenuEvent = 0;

@@ -102,13 +102,13 @@ public class MenuLayerHUDCampStatus : MenuLayerSlideOutMenu
         // 500.
         if( MenuRoot.Instance().IsIPadAspect() )
         {
-            Vector2 v = m_PeopleScrollRoot.GetSize();
-            v.y = v.y/0.77f;
-            m_PeopleScrollRoot.SetSize(v);
+            Vector2 size = m_PeopleScrollRoot.GetSize();
+            size.y = size.y/0.77f;
+            m_PeopleScrollRoot.SetSize(size);
 
-            v = m_StatsScrollRoot.GetSize();
-            v.y = v.y/0.69f;
-            m_StatsScrollRoot.SetSize(v);
+            size = m_StatsScrollRoot.GetSize();
+            size.y = size.y/0.69f;
+            m_StatsScrollRoot.SetSize(size);
 
             GetSVGResource().Find("Right:aligntop").SetScale(0.8f);
             GetSVGResource().Find("Right:alignbottom").SetScale(0.8f);

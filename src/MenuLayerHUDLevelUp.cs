@@ -64,9 +64,9 @@ public class MenuLayerHUDLevelUp : MenuLayerHUDBase
     {
         base.EnterPage();
 
-        AnalyticsEvent a = new AnalyticsEvent("levelUp");
-        a.SetParameter("levelUpName", "LEVEL " + Jet.Singleton<Economy>.Instance().XpLevelTruncated);
-        Singleton<Analytics>.Instance().RecordEvent(a);
+        AnalyticsEvent analyticsEvent = new AnalyticsEvent("levelUp");
+        analyticsEvent.SetParameter("levelUpName", "LEVEL " + Jet.Singleton<Economy>.Instance().XpLevelTruncated);
+        Singleton<Analytics>.Instance().RecordEvent(analyticsEvent);
 
         // Switched off again in ExitPage; an exit refused by the base leaves the celebration
         // running.

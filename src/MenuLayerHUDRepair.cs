@@ -42,10 +42,10 @@ public class MenuLayerHUDRepair : MenuLayerYZMenu
         return bOK;
     }
 
-    public static void ShowMenu(Building b)
+    public static void ShowMenu(Building building)
     {
         m_PreviousMenu = MenuRoot.Instance().GetCurrentMenuName();
-        s_Building = b;
+        s_Building = building;
         MenuRoot.Instance().StartMenu("Repair", false);
     }
 
