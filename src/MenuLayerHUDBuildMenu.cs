@@ -175,7 +175,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
 
     private Vector2 m_SelectedFromPosition = new Vector3();
 
-    public List<SVGEntity> m_TabBGSs = new List<SVGEntity>();
+    public List<SVGEntity> m_TabBGs = new List<SVGEntity>();
 
     private List<string> m_BuildingWhiteList = new List<string>();
 
@@ -232,8 +232,8 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
         m_SelectItemDetails.m_Frames.Add(GetSVGResource().Find("HUD_MedMeterFrame_001_Copy_Copy"));
         m_SelectItemDetails.m_Frames.Add(GetSVGResource().Find("HUD_MedMeterFrame_001_Copy_Copy_Copy"));
 
-        m_TabBGSs.Add(GetSVGResource().Find("CategoryBG01"));
-        m_TabBGSs.Add(GetSVGResource().Find("CategoryBG04"));
+        m_TabBGs.Add(GetSVGResource().Find("CategoryBG01"));
+        m_TabBGs.Add(GetSVGResource().Find("CategoryBG04"));
 
         m_OpenCloseButton = GetSVGResource().Find("OpenCloseButton");
         return base.Initialize();
@@ -585,9 +585,9 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
                 bool touchingTabs = false;
 
                 // A touch on a category background must not also select the item underneath it.
-                for (int i = 0; i < m_TabBGSs.Count(); i++)
+                for (int i = 0; i < m_TabBGs.Count(); i++)
                 {
-                    if (m_TabBGSs[i].HitTest(GetSVGPos(0, false)))
+                    if (m_TabBGs[i].HitTest(GetSVGPos(0, false)))
                     {
                         touchingTabs = true;
                     }

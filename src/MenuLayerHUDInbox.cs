@@ -33,7 +33,7 @@ public class MenuLayerHUDInbox : MenuLayerYZMenu
 
     };
     SVGEntity m_FBLogin;
-    SVGEntity m_FBGit;
+    SVGEntity m_FBGift;
     SVGEntity m_FBRequest;
     SVGEntity m_FBInvite;
     SVGEntity m_NoMessages;
@@ -63,7 +63,7 @@ public class MenuLayerHUDInbox : MenuLayerYZMenu
         GetSVGResource().Find("ScrollArea").SetClipBox(true, true);
 
         m_FBLogin = GetSVGResource().Find("FB_Login");
-        m_FBGit = GetSVGResource().Find("FB_Gift");
+        m_FBGift = GetSVGResource().Find("FB_Gift");
         m_FBRequest = GetSVGResource().Find("FB_Request");
         m_FBInvite = GetSVGResource().Find("FB_Invite");
 
@@ -131,7 +131,7 @@ public class MenuLayerHUDInbox : MenuLayerYZMenu
 
         // Disable options
         m_FBLogin.SetVisible(!FacebookManager.Instance().IsLoggedIn());
-        m_FBGit.SetOpacity(FacebookManager.Instance().IsLoggedIn() ? 1 : 0.5f);
+        m_FBGift.SetOpacity(FacebookManager.Instance().IsLoggedIn() ? 1 : 0.5f);
         m_FBRequest.SetOpacity(FacebookManager.Instance().IsLoggedIn() ? 1 : 0.5f);
         m_FBInvite.SetOpacity(FacebookManager.Instance().IsLoggedIn() ? 1 : 0.5f);
 
@@ -147,7 +147,7 @@ public class MenuLayerHUDInbox : MenuLayerYZMenu
         if (GameConfig.FB_ENABLED == false)
         {
             m_FBLogin.SetVisible(false);
-            m_FBGit.SetVisible(false);
+            m_FBGift.SetVisible(false);
             m_FBRequest.SetVisible(false);
             m_FBInvite.SetVisible(false);
         }

@@ -7,7 +7,7 @@ public class MenuLayerYZMenu : MenuLayer
     protected SVGEntity m_Root = null;
     protected float m_PopupShownTime = 0.0f;
     protected float m_PopupHiddenTime = 0.0f;
-    protected const float m_FadeOutAencTime = 0.25f;
+    protected const float m_FadeOutAndInTime = 0.25f;
 
     protected bool m_PopupsModifyOpacity = true;
 
@@ -26,7 +26,7 @@ public class MenuLayerYZMenu : MenuLayer
     {
         base.EnterPage();
         // Starts fully faded in, so the root does not fade up again when the page is entered.
-        m_PopupHiddenTime = m_FadeOutAencTime;
+        m_PopupHiddenTime = m_FadeOutAndInTime;
     }
 
     public override bool ExitPage( eMenuAction action = eMenuAction.eAction_Select )
@@ -58,14 +58,14 @@ public class MenuLayerYZMenu : MenuLayer
                 m_PopupShownTime += Time.deltaTime;
                 // Opacity is not clamped here and goes below 0 after 0.25 s, for example 0.5 s
                 // gives -1.
-                m_Root.SetOpacity(1.0f - (m_PopupShownTime / m_FadeOutAencTime));
+                m_Root.SetOpacity(1.0f - (m_PopupShownTime / m_FadeOutAndInTime));
                 m_PopupHiddenTime = 0.0f;
             }
             else
             {
                 m_PopupHiddenTime += Time.deltaTime;
                 // Rises from 0 to 1 over 0.25 s. At 0.1 s it is 0.4, then it is capped at 1.
-                float opacity = (m_PopupHiddenTime / m_FadeOutAencTime);
+                float opacity = (m_PopupHiddenTime / m_FadeOutAndInTime);
                 if (opacity > 1.0f)
                 {
                     opacity = 1.0f;
