@@ -314,22 +314,22 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 
 		for(int i=0;;i++)
 		{
-			SVGEntity healthBase = GetSVGResource().Find("HarvestItem" + i);
+			SVGEntity harvestBase = GetSVGResource().Find("HarvestItem" + i);
 
-			if (healthBase != null)
+			if (harvestBase != null)
 			{
 				HarvestItem harvestItem = new HarvestItem();
 
-				healthBase.SetVisible(false);
+				harvestBase.SetVisible(false);
 
-				harvestItem.m_Root = healthBase;
+				harvestItem.m_Root = harvestBase;
 
-				SVGImage icon = healthBase.Find(healthBase, "harvestIcon", typeof(SVGImage)) as SVGImage;
-				SVGText number = healthBase.Find(healthBase, "harvestNumber", typeof(SVGText)) as SVGText;
-				SVGText label = healthBase.Find(healthBase, "harvestLabel", typeof(SVGText)) as SVGText;
-				SVGEntity button = healthBase.Find(healthBase, "Button", typeof(SVGEntity));
-				SVGPanel bg = healthBase.Find(healthBase, "harvestBG", typeof(SVGPanel)) as SVGPanel;
-				SVGPanel numberBG = healthBase.Find(healthBase, "harvestNumberBG", typeof(SVGPanel)) as SVGPanel;
+				SVGImage icon = harvestBase.Find(harvestBase, "harvestIcon", typeof(SVGImage)) as SVGImage;
+				SVGText number = harvestBase.Find(harvestBase, "harvestNumber", typeof(SVGText)) as SVGText;
+				SVGText label = harvestBase.Find(harvestBase, "harvestLabel", typeof(SVGText)) as SVGText;
+				SVGEntity button = harvestBase.Find(harvestBase, "Button", typeof(SVGEntity));
+				SVGPanel bg = harvestBase.Find(harvestBase, "harvestBG", typeof(SVGPanel)) as SVGPanel;
+				SVGPanel numberBG = harvestBase.Find(harvestBase, "harvestNumberBG", typeof(SVGPanel)) as SVGPanel;
 				
 
 				harvestItem.m_Button = button;
@@ -355,25 +355,25 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 
 			if (claimBase != null)
 			{
-				FloatAway newRoot = new FloatAway();
+				FloatAway newFloatAway = new FloatAway();
 
 				claimBase.SetVisible(false);
 
-				newRoot.m_Root = claimBase;
+				newFloatAway.m_Root = claimBase;
 				
 				SVGImage icon = claimBase.Find(claimBase, "claimIcon", typeof(SVGImage)) as SVGImage;
 				SVGText number = claimBase.Find(claimBase, "claimNumber", typeof(SVGText)) as SVGText;
 				SVGText text = claimBase.Find(claimBase, "claimText", typeof(SVGText)) as SVGText;
 
-				newRoot.m_Icon = icon;
+				newFloatAway.m_Icon = icon;
 				// The claim and flying-resource pools are static, so they are shared by every
 				// instance and filled again on each Instance call.
-				newRoot.m_Number = number;
-				newRoot.m_Text = text;
+				newFloatAway.m_Number = number;
+				newFloatAway.m_Text = text;
 
-				newRoot.Hide();
+				newFloatAway.Hide();
 				
-				m_ClaimIconsPool.Add(newRoot);
+				m_ClaimIconsPool.Add(newFloatAway);
 			}
 			else
 			{
@@ -383,17 +383,17 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 
 		for(int i=0;;i++)
 		{
-			SVGEntity updateBase = GetSVGResource().Find("FlyingResource" + i);
+			SVGEntity resourceBase = GetSVGResource().Find("FlyingResource" + i);
 			
-			if (updateBase != null)
+			if (resourceBase != null)
 			{
 				FlyingResource newFlyingResource = new FlyingResource();
 				
-				updateBase.SetVisible(false);
+				resourceBase.SetVisible(false);
 				
-				newFlyingResource.m_Root = updateBase;
+				newFlyingResource.m_Root = resourceBase;
 				
-				newFlyingResource.m_Image = updateBase.Find(updateBase, "FlyingResourceIcon", typeof(SVGImage)) as SVGImage;
+				newFlyingResource.m_Image = resourceBase.Find(resourceBase, "FlyingResourceIcon", typeof(SVGImage)) as SVGImage;
 				
 				newFlyingResource.Hide();
 				
@@ -1390,13 +1390,13 @@ public class MenuLayerHUDProgressIndicators : MenuLayerHUDBase
 			{
 				// Passes the current person in, so the people manager can take it into account
 				// when choosing the next one.
-				PeopleManager.Person character = GameWorld.GetInstance().GetPeopleManager().GetMessageBubblePerson(m_CharacterMessageBubble.m_Person);
+				PeopleManager.Person person = GameWorld.GetInstance().GetPeopleManager().GetMessageBubblePerson(m_CharacterMessageBubble.m_Person);
 				
-				if (character != null)
+				if (person != null)
 				{
 					m_TimeUntilCharacterMessageBubbleExpires = SettingsDatabase.Instance().GetFloatSetting("CHARACTER_MESSAGE_TIMEOUT_SECONDS");
 					
-					m_CharacterMessageBubble.m_Person = character;
+					m_CharacterMessageBubble.m_Person = person;
 					m_CharacterMessageBubble.m_Active = true;
 					m_CharacterMessageBubble.m_Root.SetVisible(true);
 
