@@ -44,9 +44,7 @@ public class MenuLayerLoadScreen : MenuLayer
 
     override public bool Instance()
     {
-        bool bReturnValue = base.Instance();
-
-        return (bReturnValue);
+        return base.Instance();
     }
 
     override public bool Initialize()
@@ -83,9 +81,7 @@ public class MenuLayerLoadScreen : MenuLayer
 
     override public bool Animate()
     {
-        bool bReturnValue = base.Animate();
-
-        return (bReturnValue);
+        return base.Animate();
     }
 
     override public void Process()

@@ -54,9 +54,7 @@ public class MenuLayerRecyclePopup : MenuLayerMessageBox
 
     override public bool Animate()
     {
-        bool bReturnValue = base.Animate();
-
-        return (bReturnValue);
+        return base.Animate();
     }
 
     override public void Process()

@@ -63,9 +63,7 @@ public class MenuLayerSeasonChangedPopup : MenuLayerMessageBox
 
     override public bool Animate()
     {
-        bool bReturnValue = base.Animate();
-
-        return (bReturnValue);
+        return base.Animate();
     }
 
     override public void Process()
