@@ -25,14 +25,14 @@ public class MenuOptionAchievementItem : MenuOption
         base.SetMenuData( layer, svg, element );
 
         string name = element.GetAttribute( "name" );
-        SVGEntity root = m_SVGEntity.Find( m_SVGEntity, name, typeof( SVGEntity ) ) as SVGEntity;
+        SVGEntity root = m_SVGEntity.Find( m_SVGEntity, name, typeof( SVGEntity ) );
 
         m_Title = root.Find(root, "AchievementTitle", typeof(SVGText)) as SVGText;
         m_Description = root.Find(root, "AchievementDescription", typeof(SVGText)) as SVGText;
         m_Count = root.Find(root, "VAR:Progress", typeof(SVGText)) as SVGText;
         m_Reward = root.Find(root, "VAR:Reward", typeof(SVGText)) as SVGText;
-        m_ProgressBar = root.Find(root, "Progress_Null", typeof(SVGEntity)) as SVGEntity;
-        m_ClaimButton = root.Find(root, "Claim_Null", typeof(SVGEntity)) as SVGEntity;
+        m_ProgressBar = root.Find(root, "Progress_Null", typeof(SVGEntity));
+        m_ClaimButton = root.Find(root, "Claim_Null", typeof(SVGEntity));
         m_CountFill = root.Find(root, "ProgressFill", typeof(SVGPanel)) as SVGPanel;
         m_CountBackground = root.Find<SVGEntity>("ProgressBG");
 
@@ -40,7 +40,7 @@ public class MenuOptionAchievementItem : MenuOption
         {
             // Star entities are named from 1, so Star1 goes into slot 0.
             int index = i + 1;
-            m_Stars[i] = root.Find(root, "Star" + index, typeof(SVGEntity)) as SVGEntity;
+            m_Stars[i] = root.Find(root, "Star" + index, typeof(SVGEntity));
         }
     }
 

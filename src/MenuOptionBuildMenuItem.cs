@@ -34,7 +34,7 @@ public class MenuOptionBuildMenuItem : MenuOption
         base.SetMenuData(layer, svg, element);
 
         string name = element.GetAttribute("name");
-        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity)) as SVGEntity;
+        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
 
         m_Root = root;
         m_Image = m_SVGEntity.Find(root, "ItemImage", typeof(SVGImage)) as SVGImage;

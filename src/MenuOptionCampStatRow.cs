@@ -41,7 +41,7 @@ public class MenuOptionCampStatRow : MenuOption
         base.SetMenuData(layer, svg, element);
 
         string name = element.GetAttribute("name");
-        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity)) as SVGEntity;
+        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
 
         m_Root = root;
 

@@ -33,7 +33,7 @@ public class MenuOptionQuestCard : MenuOption
         base.SetMenuData(layer, svg, element);
         string name = element.GetAttribute("name");
 
-        SVGEntity root = (SVGEntity)m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
+        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
         // Y offsets from the quest data are added to this design-time Y.
         m_DefaultYPos = root.GetPosition().y;
         m_Card.SetMenuData(root);

@@ -26,7 +26,7 @@ public class MenuOptionRecipeCard : MenuOption
         base.SetMenuData(layer, svg, element);
         string name = element.GetAttribute("name");
 
-        m_Root = (SVGEntity)m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
+        m_Root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
 
         m_RecipeCard.SetMenuData(m_Root);
     }

@@ -28,14 +28,14 @@ public class MenuOptionStoreRow : MenuOption
         base.SetMenuData(layer, svg, element);
         string name = element.GetAttribute("name");
 
-        SVGEntity root = (SVGEntity)m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
+        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
 
         m_Root = root;
         
         for(int i = 0 ; i < ITEMS_PER_ROW ; i++)
         {
             // Child entities are named Item0, Item1, Item2 in the row's SVG.
-            SVGEntity item = root.Find(root, "Item" + i, typeof(SVGEntity)) as SVGEntity;
+            SVGEntity item = root.Find(root, "Item" + i, typeof(SVGEntity));
             StoreHouseItem storeHouseItem = new StoreHouseItem(item);
 
             m_Items[i] = storeHouseItem ;

@@ -28,7 +28,7 @@ public class MenuOptionToolShedRow : MenuOption
         base.SetMenuData(layer, svg, element);
         string name = element.GetAttribute("name");
 
-        SVGEntity root = (SVGEntity)m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
+        SVGEntity root = m_SVGEntity.Find(m_SVGEntity, name, typeof(SVGEntity));
 
         m_Root = root;
 
