@@ -853,7 +853,7 @@ public class MenuLayerHUD : MenuLayerHUDBase
 
 	#region process
 
-	private void OnNotificaionUpdate(object o)
+	private void OnNotificaionUpdate(object data)
 	{
 		// While the HUD is the current menu the recount waits for the next widget update, so
 		// several events in a frame cost one recount. In any other menu, or with the HUD hidden,

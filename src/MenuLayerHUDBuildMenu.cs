@@ -275,7 +275,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
         m_SelectItemDetails.m_Root.SetVisible(false);
     }
 
-    public void OnBuildingSelected(object o)
+    public void OnBuildingSelected(object data)
     {
         Hide();
         ReleaseSelectedItem();
