@@ -426,7 +426,7 @@ public class MenuLayerHUDCrafting : MenuLayerSlideOutMenu
                         m_SelectedFromPosition = GetSVGPos(0);
                         // Keeps the grab point under the finger, so the drag card does not jump to
                         // centre on the touch.
-                        m_TouchOffset = (Vector2)m_RecipeCards[i].m_Root.GetWorldPosition() - new Vector2(position.x, position.y);
+                        m_TouchOffset = m_RecipeCards[i].m_Root.GetWorldPosition() - new Vector2(position.x, position.y);
                         MenuOptionRecipeCard card = m_ScrollPanel.GetMenuOptions<MenuOptionRecipeCard>()[i];
                         if (!card.m_RecipeCard.m_IsLocked)
                         {
