@@ -500,18 +500,18 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
         m_Reward.SetName(m_HarvestAction.GetResourceId(Singleton<WeatherManager>.Instance().GetCurrentSeason()));
 
         // var string
-        string buttonTextTable;
+        string buttonText;
 
         // check if people are idle
 		if( amount == 0 )
 		{
 			if( m_AvailablePeople == 0 )
 			{
-				buttonTextTable = DictionaryManager.Instance().GetDictionary().GetPhrase( "NoPeopleAvailable" ) ;
+				buttonText = DictionaryManager.Instance().GetDictionary().GetPhrase( "NoPeopleAvailable" ) ;
 			}
 			else
 			{
-				buttonTextTable = DictionaryManager.Instance().GetDictionary().GetPhrase( "NoPeopleSelected" ) ;
+				buttonText = DictionaryManager.Instance().GetDictionary().GetPhrase( "NoPeopleSelected" ) ;
 			}
 
         	m_Reward.SetIcon(m_HarvestAction.GetResourceId(Singleton<WeatherManager>.Instance().GetCurrentSeason()));
@@ -525,12 +525,12 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
 				string countStr = DictionaryManager.Instance().GetDictionary().GetPhrase( "SendXPeople" ) ;
 
 				// The phrase is a format string expecting the count as {0}.
-				buttonTextTable = string.Format( countStr, amount ) ;
+				buttonText = string.Format( countStr, amount ) ;
 			}
 			else
 			{
 				// send 1 person
-				buttonTextTable = DictionaryManager.Instance().GetDictionary().GetPhrase( "Send1Person" ) ;
+				buttonText = DictionaryManager.Instance().GetDictionary().GetPhrase( "Send1Person" ) ;
 			}
 
 			// set quantity
@@ -541,7 +541,7 @@ public class MenuLayerHUDHarvest : MenuLayerSlideOutMenu
 	        m_Reward.SetIcon(m_HarvestAction.GetResourceId(Singleton<WeatherManager>.Instance().GetCurrentSeason()));
 		}
 		
-		m_ButtonText.SetText( buttonTextTable ) ;
+		m_ButtonText.SetText( buttonText ) ;
 
         MenuLayerHUDProgressIndicators.HarvestItem.RefreshBG( m_ButtonText, m_ButtonBG ) ;
     }
