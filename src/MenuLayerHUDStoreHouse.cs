@@ -191,10 +191,10 @@ public class MenuLayerHUDStoreHouse : MenuLayerSlideOutMenu
     private void HandleMenuActions() {
         // The event is zeroed in every handled case so it fires only once. Events not matched by
         // the switch are left in MenuEvent.
-        int act = MenuRoot.Instance().GetMenuVars().MenuEvent;
-        if(act != 0)
+        int menuEvent = MenuRoot.Instance().GetMenuVars().MenuEvent;
+        if(menuEvent != 0)
         {
-            MenuAction action = (MenuAction)act;
+            MenuAction action = (MenuAction)menuEvent;
 
             if(m_MenuActionWhitelist.Count > 0 && !m_MenuActionWhitelist.Contains(action))
             {
@@ -287,11 +287,11 @@ public class MenuLayerHUDStoreHouse : MenuLayerSlideOutMenu
             //scroll through the resource cards to check if they are being clicked. this function only checks if the resource card is pressed, recycling is handled in a separate function
             #region Scrolling
 
-            TouchData[] touch = CameraController.GetInstance().GetTouchData();
-            int num_touch = CameraController.GetInstance().GetNumTouches();
+            TouchData[] touches = CameraController.GetInstance().GetTouchData();
+            int numTouches = CameraController.GetInstance().GetNumTouches();
             //touching check
-            if (num_touch > 0) {
-                TouchData touch0 = touch[0];
+            if (numTouches > 0) {
+                TouchData touch0 = touches[0];
                 if (touch0.touchThisFrame) {
                     // Touches on the tab strip never select an item.
                     if(!m_Tabs.HitTest(GetSVGPos(0)))
@@ -334,9 +334,9 @@ public class MenuLayerHUDStoreHouse : MenuLayerSlideOutMenu
                     }
                 }
             }
-            else if (touch[0].releaseThisFrame && m_ItemWasSelected)
+            else if (touches[0].releaseThisFrame && m_ItemWasSelected)
             {
-                Vector2 diff = new Vector2(touch[0].position.x, touch[0].position.y) - m_TouchDownPosition;
+                Vector2 diff = new Vector2(touches[0].position.x, touches[0].position.y) - m_TouchDownPosition;
                 // Counts as a tap only if the finger moved less than about 70.7 units (the square
                 // root of 5000). Larger movement is treated as a scroll.
                 if (diff.sqrMagnitude < 5000)

@@ -120,10 +120,10 @@ public class MenuLayerHUDToolShed : MenuLayerSlideOutMenu
     }
 
     private void HandleMenuActions() {
-        int act = MenuRoot.Instance().GetMenuVars().MenuEvent;
-        if(act != 0)
+        int menuEvent = MenuRoot.Instance().GetMenuVars().MenuEvent;
+        if(menuEvent != 0)
         {
-            MenuAction action = (MenuAction)act;
+            MenuAction action = (MenuAction)menuEvent;
 
             // With a non-empty whitelist, unlisted events are consumed and dropped. Events that do
             // match the whitelist but are not eExit stay in MenuEvent.
