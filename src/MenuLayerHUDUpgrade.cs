@@ -316,8 +316,8 @@ public class MenuLayerHUDUpgrade : MenuLayerSlideOutMenu
             current.LoadBuildingRender(m_CurrentRender);
             next.LoadBuildingRender(m_FutureRender);
 
-            // The bonus is truncated to an int. The "+N" text is hidden when N is 0 or less, and
-            // the whole row is hidden when no bonus image is set.
+            // The "+N" text is hidden when N is 0 or less, and the whole row is hidden when no
+            // bonus image is set.
             int bonus = next.m_UpgradeBonusAmount;
 
             m_ResourceUpgrade.m_Quantity.SetText("+" + bonus.ToString());
