@@ -38,7 +38,7 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
         eDiscard8,
     }
 
-    private int m_DiscardQuest = 0;
+    private int m_DiscardQuestIndex = 0;
     /// <summary>
     /// One QuestCard per SVG node "Quest0".."Quest8". This is the on-screen slot count, not the
     /// quest count.
@@ -125,7 +125,7 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
             bool bRefreshNeeded = false;
             float fLeaveScreenSpeed = 4.0f;
             float fMoveInto4CornerSpeed = 5.0f;
-            bool bGrabbedFreshData = false;
+            bool bCardBeingRemoved = false;
             float fListItemHeight = 3.0f;
             float fListSpacing = m_ScrollPanel.GetSpacing().y;
             float fVertOffset = 0.0f;
@@ -135,7 +135,7 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
             {
                 if(m_Quests[i].m_ToBeRemoved)
                 {
-                    bGrabbedFreshData = true;
+                    bCardBeingRemoved = true;
                     // At speed 4 a card slides off in about 0.25 s.
                     m_Quests[i].m_RemovalRatio += Time.deltaTime * fLeaveScreenSpeed;
                     if(m_Quests[i].m_RemovalRatio >= 1.0f)
@@ -186,7 +186,7 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
 
             // Rebuilding while a card is mid-removal would disturb indices that are still
             // animating, so the refresh waits until no card is marked for removal.
-            if(m_ListRefreshRequired && !bGrabbedFreshData)
+            if(m_ListRefreshRequired && !bCardBeingRemoved)
             {
                 RefreshQuests();
             }
@@ -277,7 +277,7 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
                     
                     // The scroll panel maps the visible slot to the m_Quests index, which is
                     // stored for the popup callback.
-                    m_DiscardQuest = m_ScrollPanel.GetVirtualIndex(pos);
+                    m_DiscardQuestIndex = m_ScrollPanel.GetVirtualIndex(pos);
                     string sBody = Jet.SVG.DictionaryManager.Instance().GetDictionary().GetPhrase("WarnDiscardQuest");
                     // The cooldown setting is in seconds and is shown in whole minutes. For
                     // example, 90 s shows as 1.
@@ -442,8 +442,8 @@ public class MenuLayerHUDQuestBoard : MenuLayerSlideOutMenu
     private void DiscardSelectedQuest(MenuLayerGenericPopup.PopupData data)
     {
         // Uses the index stored when the discard popup was opened.
-        QuestType quest = m_Quests[m_DiscardQuest].m_QuestData;
-        m_Quests[m_DiscardQuest].m_ToBeRemoved = true;
+        QuestType quest = m_Quests[m_DiscardQuestIndex].m_QuestData;
+        m_Quests[m_DiscardQuestIndex].m_ToBeRemoved = true;
         quest.Cancel();
     }
 
