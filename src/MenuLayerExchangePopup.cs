@@ -85,7 +85,7 @@ public class MenuLayerExchangePopup : MenuLayerMessageBox
 	private List<ExchangeResource> m_Items = new List<ExchangeResource>(); 
 
 	private	SVGEntity m_Items_Null;
-	private SVGEntity m_SpeedUpButton;
+	private SVGEntity m_ExchangeButton;
 	private SVGEntity m_AdvertButton;
 
 	private bool m_AdvertOptionEnabled = true;
@@ -104,7 +104,7 @@ public class MenuLayerExchangePopup : MenuLayerMessageBox
 
 		m_Exchange = GetSVGResource().FindText("Exchange" );
 		m_Items_Null = GetSVGResource().Find( "Items_Null" );
-		m_SpeedUpButton = GetSVGResource().Find("Exchange_Null" );
+		m_ExchangeButton = GetSVGResource().Find("Exchange_Null" );
 		m_AdvertButton = GetSVGResource().Find("AdvertButton" );
 
 		return result;
@@ -120,11 +120,11 @@ public class MenuLayerExchangePopup : MenuLayerMessageBox
 		{
 			// With the ad button showing, the exchange button is placed at the mirrored x
 			// position; otherwise it is centred.
-			m_SpeedUpButton.SetPositionX(-m_AdvertButton.GetPosition().x);
+			m_ExchangeButton.SetPositionX(-m_AdvertButton.GetPosition().x);
 		}
 		else
 		{
-			m_SpeedUpButton.SetPositionX(0);
+			m_ExchangeButton.SetPositionX(0);
 		}
 	}
 
