@@ -852,7 +852,7 @@ public class MenuLayerHUDBuildMenu : MenuLayerHUDBase
         m_BuildingWhiteList.Clear();
     }
 
-    public void WhitelistMeunAction(MenuAction action)
+    public void WhitelistMenuAction(MenuAction action)
     {
         m_MenuActionWhitelist.Add(action);
     }

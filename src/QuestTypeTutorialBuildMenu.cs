@@ -141,7 +141,7 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 					case BuildPhase.eStartPhase:
 					{
 						m_BuildMenu.ClearMenuActionWhitelist();
-						m_BuildMenu.WhitelistMeunAction(MenuLayerHUDBuildMenu.MenuAction.eOpen);
+						m_BuildMenu.WhitelistMenuAction(MenuLayerHUDBuildMenu.MenuAction.eOpen);
 
 						MenuLayer2DSpotlight.GetInstance().HideSpot(false);
 						QuestManager.Instance().SetElementVisibility(UIElement.eBuild_OpenClose, true);
@@ -166,7 +166,7 @@ public class QuestTypeTutorialBuildMenu : QuestTypeTutorial
 							MenuLayer2DSpotlight.GetInstance().ShowSpot3D(m_FocalPoint, 10.0f);
 
 							m_BuildMenu.ClearMenuActionWhitelist();
-							m_BuildMenu.WhitelistMeunAction(MenuLayerHUDBuildMenu.MenuAction.eUpdateItem0);
+							m_BuildMenu.WhitelistMenuAction(MenuLayerHUDBuildMenu.MenuAction.eUpdateItem0);
 
 							m_BuildMenu.GetSubAnimationPlayer().StopLooping();
 							m_TutorialLayer.GetSubAnimationPlayer().StopLooping();
