@@ -73,10 +73,10 @@ public class MenuLayerHUDAchievements : MenuLayerYZMenu
         
         // A nonzero menu event is a pending option press; it is cleared after handling so it acts
         // only once.
-        int optionIndex = MenuRoot.Instance().GetMenuVars().MenuEvent;
-        if(optionIndex != 0)
+        int menuEvent = MenuRoot.Instance().GetMenuVars().MenuEvent;
+        if(menuEvent != 0)
         {
-            var eOption = (MenuAction) optionIndex;
+            var eOption = (MenuAction) menuEvent;
             switch(eOption)
             {
                 case MenuAction.eExit:
@@ -90,7 +90,7 @@ public class MenuLayerHUDAchievements : MenuLayerYZMenu
                 case MenuAction.eClaim4:
                     // Claim buttons map to the visible rows, so 1512 gives offset 2, and the
                     // scroll panel turns that into the achievement's index in the full list.
-                    int optionOffset = optionIndex - (int) MenuAction.eClaim0;
+                    int optionOffset = menuEvent - (int) MenuAction.eClaim0;
                     int realIndex = m_ScrollPanel.GetVirtualIndex(optionOffset);
                     
                     ReadOnlyCollection<AchievementData> achievements = AchievementsDatabase.Instance().GetAchievements();
