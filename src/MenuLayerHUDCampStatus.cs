@@ -322,7 +322,7 @@ public class MenuLayerHUDCampStatus : MenuLayerSlideOutMenu
                     float wellBeing     = StatsManager.Instance().GetWellBeing();
                     // The level image is chosen from the raw well-being value. Clamping to 0 to
                     // 100 affects only the displayed number.
-                    CampFireDatabase.CampFireLevel CampFireLevel = CampFireDatabase.Instance().GetLevelData( wellBeing );
+                    CampFireDatabase.CampFireLevel campFireLevel = CampFireDatabase.Instance().GetLevelData( wellBeing );
 
                     if( wellBeing < 0 )
                     {
@@ -336,7 +336,7 @@ public class MenuLayerHUDCampStatus : MenuLayerSlideOutMenu
 
                     // The value is rounded for display, so 49.6 shows as "50%".
                     m_WellBeingNumber.SetText( ((int)System.Math.Round(wellBeing)).ToString() + "%" );
-                    m_WellBeingImage.SetTextureFromPath( CampFireLevel.m_UIImage );
+                    m_WellBeingImage.SetTextureFromPath( campFireLevel.m_UIImage );
 
                     PopulateStatsScroller();
                     
