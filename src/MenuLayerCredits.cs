@@ -285,13 +285,13 @@ public class MenuLayerCredits : MenuLayer
 		}
 
 		// Process our scrolling
-		float TopY = m_ScrollRoot.GetPosition().y;
+		float scrollY = m_ScrollRoot.GetPosition().y;
 		// Scrolls at 100 units per second, so the speed does not depend on frame rate.
-		TopY -= Time.deltaTime * 100.0f;
+		scrollY -= Time.deltaTime * 100.0f;
 		// Once the last row has passed the top edge, the list jumps back below the bottom and
 		// scrolls again.
-		if( TopY + m_ContentOffset < MenuLayer.m_TopY ) TopY = MenuLayer.m_BotY + m_titleHeight * 2.0f;
-		m_ScrollRoot.SetPositionY( TopY );
+		if( scrollY + m_ContentOffset < MenuLayer.m_TopY ) scrollY = MenuLayer.m_BotY + m_titleHeight * 2.0f;
+		m_ScrollRoot.SetPositionY( scrollY );
 	}
 	
 	public override void Render(float Delta)

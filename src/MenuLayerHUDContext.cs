@@ -102,7 +102,7 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
     //
     public override bool Instance()
     {
-        bool Result = base.Instance();
+        bool result = base.Instance();
 
         m_Root = GetSVGResource().Find("ContextMenu_Root_NULL");
         m_BuildingName = GetSVGResource().FindText ("BuildingName");
@@ -122,7 +122,7 @@ public class MenuLayerHUDContext : MenuLayerHUDBase
         // the localised name.
         EventManager.Instance().RegisterForEvent(new CallBackManager.CallBackDelegate(OnLanguageSelect), "langSel");
 
-        return Result;
+        return result;
     }
 
     public override void EnterPage()
