@@ -41,56 +41,56 @@ public class FogOfWar : MonoBehaviour
 	{
 		// Default fade rate: from fully clear to opaque in 0.1 s. When fog is below the min XP
 		// level or unlocked, it fades out at 0.1 per second, taking 10 s.
-		float num = 10f;
-		bool flag = true;
+		float fadeRate = 10f;
+		bool fogShown = true;
 		if (Singleton<Economy>.IsInstanced())
 		{
 			if (Singleton<Economy>.Instance().XpLevelTruncated >= m_UnlockXPLevel)
 			{
-				flag = false;
+				fogShown = false;
 			}
 			else
 			{
-				flag = Singleton<Economy>.Instance().XpLevelTruncated >= m_MinXPLevel;
+				fogShown = Singleton<Economy>.Instance().XpLevelTruncated >= m_MinXPLevel;
 			}
-			if (!flag)
+			if (!fogShown)
 			{
-				num = 0.1f;
+				fadeRate = 0.1f;
 			}
 		}
 		// Credits override XP: fog clears fast regardless of level.
 		if (CameraController.GetInstance() != null && CameraController.GetInstance().GetCreditsOverride())
 		{
-			flag = false;
-			num = 10f;
+			fogShown = false;
+			fadeRate = 10f;
 		}
-		float num2 = m_Interp;
-		if (flag)
+		float interp = m_Interp;
+		if (fogShown)
 		{
-			num2 += Time.deltaTime * num;
+			interp += Time.deltaTime * fadeRate;
 		}
 		else
 		{
-			num2 -= Time.deltaTime * num;
+			interp -= Time.deltaTime * fadeRate;
 		}
-		num2 = Mathf.Clamp(num2, 0f, 1f);
-		if (num2 != m_Interp)
+		interp = Mathf.Clamp(interp, 0f, 1f);
+		if (interp != m_Interp)
 		{
-			m_Interp = num2;
+			m_Interp = interp;
 			if (m_Interp > 0f)
 			{
 				m_Mat.color = new Color(1f, 1f, 1f, m_Interp);
 				m_Renderer.enabled = true;
 				// The collider stays on above 0.25 alpha even while fading out, so taps stay
 				// blocked until the fog is mostly gone.
-				m_Collider.enabled = ((m_Interp > 0.25f) ? true : flag);
+				m_Collider.enabled = ((m_Interp > 0.25f) ? true : fogShown);
 			}
 			else
 			{
 				m_Renderer.enabled = false;
 			}
 		}
-		if (flag)
+		if (fogShown)
 		{
 			m_offset += m_ScrollDir * m_ScrollSpeed * Time.deltaTime;
 			// Keep the offset within -1..1; a step of one whole texture repeat looks identical.
