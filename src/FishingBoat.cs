@@ -171,14 +171,14 @@ public class FishingBoat : MonoBehaviour
 
             case BoatState.eReturningToShore :
 
-                Vector3 p2 = m_DefaultPosition;
+                Vector3 shorePosition = m_DefaultPosition;
                 // The shore position is flattened to y 0 because the bobbing code below sets the
                 // height each frame.
-                p2.y = 0.0f;
-                if (MoveTowardsPoint(p2) == true)
+                shorePosition.y = 0.0f;
+                if (MoveTowardsPoint(shorePosition) == true)
                 {
                     m_State = BoatState.eOnShore;
-                    transform.position = p2;
+                    transform.position = shorePosition;
                 }
                 break;
 
@@ -189,9 +189,9 @@ public class FishingBoat : MonoBehaviour
                     break;
                 }
 
-                Vector3 p = spot.transform.position;
-                p.y = 0.0f;
-                if (MoveTowardsPoint(p) == true)
+                Vector3 spotPosition = spot.transform.position;
+                spotPosition.y = 0.0f;
+                if (MoveTowardsPoint(spotPosition) == true)
                 {
                     m_State = BoatState.eAtFishingSpot;
 
@@ -263,10 +263,10 @@ public class FishingBoat : MonoBehaviour
         euler.z = Mathf.Sin(Time.timeSinceLevelLoad * 2f) * 3f;
         transform.localRotation = Quaternion.Euler(euler);
 
-        Vector3 pos2 = transform.position;
+        Vector3 bobPosition = transform.position;
         // Height bobs between 0.1 and 0.4 regardless of water or terrain.
-        pos2.y = 0.1f + (Mathf.Abs(Mathf.Sin(Time.timeSinceLevelLoad))) * 0.3f;
-        transform.position = pos2;
+        bobPosition.y = 0.1f + (Mathf.Abs(Mathf.Sin(Time.timeSinceLevelLoad))) * 0.3f;
+        transform.position = bobPosition;
 
 
 

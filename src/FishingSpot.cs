@@ -30,7 +30,7 @@ public class FishingSpot : HarvestableBuilding
         }
     }
 
-    private static int pos = 0;
+    private static int s_VisitSpotIndex = 0;
 
     /// <summary>
     /// Cycles through five fixed standing spots shared by every fishing spot; after the fifth the
@@ -38,9 +38,9 @@ public class FishingSpot : HarvestableBuilding
     /// </summary>
     public override Vector3 GetLocationForAIToVisit()
     {
-        pos++;
+        s_VisitSpotIndex++;
 
-        switch (pos)
+        switch (s_VisitSpotIndex)
         {
             case 0:
                 return new Vector3(36.91f, 0.4f, -33.66f);
@@ -54,7 +54,7 @@ public class FishingSpot : HarvestableBuilding
                 return new Vector3(34.603f, 0.4f, -34.595f);
         }
 
-        pos = -1;
+        s_VisitSpotIndex = -1;
         return GetLocationForAIToVisit();
     }
 
