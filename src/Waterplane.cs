@@ -102,8 +102,8 @@ public class WaterPlane : MonoBehaviour
 				{
 					// h is passed as the u coordinate and written as the pixel x, so texture x
 					// follows world x from m_BR to m_TL, matching positionToUV.
-					float val = GetHeightForUV((float)h / size, (float)w / size);
-					m_Texture.SetPixel(h, w, new Color(val, val, val));
+					float shade = GetHeightForUV((float)h / size, (float)w / size);
+					m_Texture.SetPixel(h, w, new Color(shade, shade, shade));
 				}
 			}
 			Blur blur = new Blur();
@@ -306,8 +306,8 @@ public class WaterPlane : MonoBehaviour
 
 		bool processfinished = false;
 		Vector3 currentNormal = new Vector3(0, 1, 0);
-		Vector3 a = new Vector3();
-		Vector3 b = new Vector3();
+		Vector3 edge1 = new Vector3();
+		Vector3 edge2 = new Vector3();
 
 		// At most 1000 triangles (3000 vertices) are processed per frame; a larger mesh is spread
 		// over several frames and m_NumVertsProcessed carries the position between calls.
@@ -321,9 +321,9 @@ public class WaterPlane : MonoBehaviour
 			ProcessVertex(ref m_verts[m_NumVertsProcessed + 1], m_NumVertsProcessed + 1);
 			ProcessVertex(ref m_verts[m_NumVertsProcessed + 2], m_NumVertsProcessed + 2);
 
-			a = m_verts[m_NumVertsProcessed + 0] - m_verts[m_NumVertsProcessed + 1];
-			b = m_verts[m_NumVertsProcessed + 0] - m_verts[m_NumVertsProcessed + 2];
-			currentNormal = Vector3.Cross(a, b);
+			edge1 = m_verts[m_NumVertsProcessed + 0] - m_verts[m_NumVertsProcessed + 1];
+			edge2 = m_verts[m_NumVertsProcessed + 0] - m_verts[m_NumVertsProcessed + 2];
+			currentNormal = Vector3.Cross(edge1, edge2);
 			
 			// index is incremented before the switch, so case 0 is never reached: the y scale
 			// cycles B, C, D, then one unscaled triangle where index resets to 0.
@@ -379,9 +379,7 @@ public class WaterPlane : MonoBehaviour
 		// Two sine waves, one along x and one along z; the z wave's speed is scaled by cos of the
 		// phase, so its speed itself oscillates. With height 0.07 the surface stays within -0.14
 		// to 0.14.
-		float Height = (Mathf.Sin(m_Wave * m_WaveSpeedX + vert.x * m_WaveFreq) + Mathf.Sin(m_Wave * (m_WaveSpeedZ * m_Wave2) + vert.z * m_WaveFreq2)) * m_WaveHeight;
-		
-		vert.y = Height;
+		vert.y = (Mathf.Sin(m_Wave * m_WaveSpeedX + vert.x * m_WaveFreq) + Mathf.Sin(m_Wave * (m_WaveSpeedZ * m_Wave2) + vert.z * m_WaveFreq2)) * m_WaveHeight;
 	}
 
 	public void GetNearestVertex(Vector3 pos, ref Vector3 vert, ref Vector3 normal)
