@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs of issue 9: place, build, move, sell and remove buildings; speed up and exchange with
+/// Place, build, move, sell and remove buildings; speed up and exchange with
 /// premium; select a building and use its context buttons. Plus the economy, tech tree and plot
 /// marker rules they rest on.
 /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// Daily rewards, scavenging, alerts and notifications, camp status and population, weather and
-/// seasons (issue 13).
+/// seasons.
 /// </summary>
 public class CampJobsTests
 {

@@ -5,7 +5,7 @@ using Jet.SVG;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs of issue 11: crafting, upgrading, damage and repair.</summary>
+/// <summary>Crafting, upgrading, damage and repair.</summary>
 public class CraftingJobsTests
 {
 	[Fact]

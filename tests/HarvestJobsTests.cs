@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs of issue 10: harvesting (field, water source), fishing, carrying to the store and claiming,
+/// Harvesting (field, water source), fishing, carrying to the store and claiming,
 /// the storehouse and the tool shed.
 /// </summary>
 public class HarvestJobsTests
@@ -330,7 +330,7 @@ public class HarvestJobsTests
 		Assert.Equal(3, Workers(field).Count);
 	}
 
-	// From the world-actors issue: a villager allocated to a harvest walks there and carries the
+	// A villager allocated to a harvest walks there and carries the
 	// yield to the store.
 	[Fact]
 	public void AVillagerWalksToItsHarvestAndCarriesTheYieldToTheStore()
@@ -362,7 +362,7 @@ public class HarvestJobsTests
 		Assert.True(Store.GetInstance().IsCharacterAtBuilding(character), "the carrier is not at the store");
 	}
 
-	// From the data-layer issue: a harvest action's time per crew size (and season bonus).
+	// A harvest action's time per crew size (and season bonus).
 	[Fact]
 	public void AHarvestActionsTimeFollowsTheCrewSizeAndTheSeason()
 	{

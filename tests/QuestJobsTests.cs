@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs of issue 12: the tutorial, the quest board, level-up and achievements, each driven as a
+/// The tutorial, the quest board, level-up and achievements, each driven as a
 /// player does in a running game; and the quest rules they rest on.
 /// </summary>
 public class QuestJobsTests

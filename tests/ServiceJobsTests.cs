@@ -10,7 +10,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// Jobs of issue 14: the store and purchases, rewarded adverts, settings and language, inbox and
+/// The store and purchases, rewarded adverts, settings and language, inbox and
 /// sign-in, the rate-app prompt, saving and loading.
 /// </summary>
 public class ServiceJobsTests
