@@ -192,9 +192,9 @@ public class CampFireVFX : MonoBehaviour
 			// Gives 1 at the centre and 0 at the edge of the circle, e.g. a vertex 0.27 out on a
 			// 0.54 radius gives 0.5.
 			float radius = Mathf.Clamp(1.0f - (m_DistFromCentre[i] / (halfCircle)),0.0f,1.0f);
-			float val = MathUtils.Easing.EaseInOut(radius,MathUtils.EasingType.Quadratic);
+			float falloff = MathUtils.Easing.EaseInOut(radius,MathUtils.EasingType.Quadratic);
 			
-			float height = Mathf.Lerp(0,m_Height , val);
+			float height = Mathf.Lerp(0,m_Height , falloff);
 			float rate = Mathf.Abs(Mathf.Sin(i + Time.realtimeSinceStartup));
 
 			float perlin = Mathf.PerlinNoise(rate, Time.realtimeSinceStartup);
@@ -205,19 +205,19 @@ public class CampFireVFX : MonoBehaviour
 			}
 			else
 			{
-				m_Verts[i].y = (height + (val*perlin*m_Variance));
+				m_Verts[i].y = (height + (falloff*perlin*m_Variance));
 				m_Verts[i].x = (m_CleanVerts[i].x + (radius * m_SideBySide) * Perlin(Time.realtimeSinceStartup * (i/(float)c_MaxVerts),Time.realtimeSinceStartup));
 				m_Verts[i].z = (m_CleanVerts[i].z + (radius * m_SideBySide) * Perlin(Time.realtimeSinceStartup * (i/(float)c_MaxVerts),-Time.realtimeSinceStartup));
 			}
 			
 			if(m_EnableWind)
 			{
-				m_Verts[i] += (m_WindDir * m_WindScale * val * Mathf.PerlinNoise(Time.realtimeSinceStartup, Time.realtimeSinceStartup));
+				m_Verts[i] += (m_WindDir * m_WindScale * falloff * Mathf.PerlinNoise(Time.realtimeSinceStartup, Time.realtimeSinceStartup));
 			}
 			
 			m_Normals[i] = (m_Verts[i]).normalized;
 			
-			m_VColour[i] = Color.Lerp(m_TopColour,m_BaseColour,val);
+			m_VColour[i] = Color.Lerp(m_TopColour,m_BaseColour,falloff);
 		}
 		
 		// Only reached after the last vertex, so the mesh is marked for upload once per full pass.
@@ -230,9 +230,7 @@ public class CampFireVFX : MonoBehaviour
 	/// </summary>
 	float Perlin(float x, float y)
 	{
-		float val = Mathf.PerlinNoise(x,y);
-		
-		return ((val - 0.5f) * 2.0f);
+		return ((Mathf.PerlinNoise(x,y) - 0.5f) * 2.0f);
 	}
 	
 	
@@ -273,7 +271,7 @@ public class CampFireVFX : MonoBehaviour
 				GameObject particlePrefab = Resources.Load (m_CurrentParticlePrefabID) as GameObject;
 				if(particlePrefab != null)
 				{
-					m_CurrentParticleInstance = (GameObject)Instantiate(particlePrefab);
+					m_CurrentParticleInstance = Instantiate(particlePrefab);
 					m_CurrentParticleInstance.transform.parent = transform;
 					m_CurrentParticleInstance.transform.localPosition = new Vector3();
 				}
@@ -406,7 +404,7 @@ public class CampFireVFX : MonoBehaviour
 				Destroy(m_BoostVFX);
 				m_BoostVFX = null;
 			}
-			m_BoostVFX = (GameObject)Instantiate(BoostVFXPrefab);
+			m_BoostVFX = Instantiate(BoostVFXPrefab);
 			m_BoostVFX.transform.parent = transform;
 			m_BoostVFX.transform.localPosition = new Vector3();
 		}
@@ -422,7 +420,7 @@ public class CampFireVFX : MonoBehaviour
 				Destroy(m_SmallBoost);
 				m_SmallBoost = null;
 			}
-			m_SmallBoost = (GameObject)Instantiate(BoostVFXPrefab);
+			m_SmallBoost = Instantiate(BoostVFXPrefab);
 			m_SmallBoost.transform.parent = transform;
 			m_SmallBoost.transform.localPosition = new Vector3();
 		}
