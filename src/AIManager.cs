@@ -144,7 +144,7 @@ public class AIManager
     private AICharacter Spawn(string path, Vector3 position)
     {
         GameObject prefab = Resources.Load(path) as GameObject;
-        GameObject obj = prefab != null ? Object.Instantiate(prefab) as GameObject : new GameObject(path);
+        GameObject obj = prefab != null ? Object.Instantiate(prefab) : new GameObject(path);
         obj.transform.position = position;
 
         AICharacter character = obj.GetComponent<AICharacter>();

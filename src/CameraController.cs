@@ -200,7 +200,7 @@ public class CameraController : MonoBehaviour
 	void Start()
 	{
 		//camera
-		m_Camera = GetComponent<Camera>() as Camera;
+		m_Camera = GetComponent<Camera>();
 		//rt
 		CreateRenderTarget();
 		//orintation

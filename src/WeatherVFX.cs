@@ -89,7 +89,7 @@ public class WeatherVFX : MonoBehaviour
 			//Spawn our new VFX and assign it as a child.
 			if(vfx != null)
 			{
-				m_WeatherVFX = GameObject.Instantiate(vfx) as GameObject;
+				m_WeatherVFX = GameObject.Instantiate(vfx);
 				m_WeatherVFX.transform.parent = transform;
 				m_WeatherVFX.transform.localPosition = new Vector3();
 			}
