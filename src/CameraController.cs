@@ -374,9 +374,9 @@ public class CameraController : MonoBehaviour
 		Building building = GameWorld.GetInstance().FindBuildingByID("CampFire");
 		if (building)
 		{
-			Vector3 vec = m_Camera.WorldToScreenPoint(building.transform.position);
-			snapScreenPos.x = vec.x;
-			snapScreenPos.y = vec.y;
+			Vector3 buildingScreenPos = m_Camera.WorldToScreenPoint(building.transform.position);
+			snapScreenPos.x = buildingScreenPos.x;
+			snapScreenPos.y = buildingScreenPos.y;
 			SetFocusOnLocation(true, building.transform.position, true);
 		}
 
@@ -1105,23 +1105,23 @@ public class CameraController : MonoBehaviour
 
 		// The base step is 2.5 screen heights per second, scaled by the frame time. At 1080px high
 		// and 60 fps that is 1080 * 2.5 / 60 = 45px this frame.
-		float pixelsPerSecondWalkSpeed = m_Camera.pixelHeight * speedMultipler * Time.deltaTime;
-		float oneThirdWidth = m_Camera.pixelWidth;
+		float stepPixels = m_Camera.pixelHeight * speedMultipler * Time.deltaTime;
+		float fullSpeedDistance = m_Camera.pixelWidth;
 
 		// shorter distances than the screen width scale the speed down, longer lengths we do full speed
-		if (moveDistance < oneThirdWidth)
+		if (moveDistance < fullSpeedDistance)
 		{
 			// scale down walk distance
-			pixelsPerSecondWalkSpeed = pixelsPerSecondWalkSpeed * (moveDistance / oneThirdWidth);
+			stepPixels = stepPixels * (moveDistance / fullSpeedDistance);
 		}
 		// cap at full distance, dont overshoot
-		if (pixelsPerSecondWalkSpeed > moveDistance)
+		if (stepPixels > moveDistance)
 		{
-			pixelsPerSecondWalkSpeed = moveDistance;
+			stepPixels = moveDistance;
 		}
 
 		// adjust vector to new desired pixels movement per second 
-		pixelsToMove = pixelsToMove.normalized * pixelsPerSecondWalkSpeed;
+		pixelsToMove = pixelsToMove.normalized * stepPixels;
 
 		// Due to how the camera elevation works, dragging camera really is a instaneous swipe of the building onto the centre of the screen, 
 		// we want to move it onto centre and end
@@ -1179,9 +1179,9 @@ public class CameraController : MonoBehaviour
 
 	private void SetAudioListenerHeight(float ratio)
 	{
-		Vector3 vec = m_AudioListenerObject.transform.localPosition;
-		vec.z = -10f + 45f * (1f - ratio);
-		m_AudioListenerObject.transform.localPosition = vec;
+		Vector3 listenerPos = m_AudioListenerObject.transform.localPosition;
+		listenerPos.z = -10f + 45f * (1f - ratio);
+		m_AudioListenerObject.transform.localPosition = listenerPos;
 	}
 
 	public void SetFocusOnCharacter(AICharacter ch)
