@@ -39,11 +39,11 @@ public class CharacterStateReturnResourceToStore : CharacterStateAtBuilding
     /// entry so it is re-added at the new spot. The camp fire is only checked when there is no
     /// store.
     /// </summary>
-    private void OnBuildingMoved(object o = null)
+    private void OnBuildingMoved(object payload = null)
     {
-        if (o != null)
+        if (payload != null)
         {
-            Building building = o as Building;
+            Building building = payload as Building;
             if(building != null)
             {
                 if (Store.GetInstance() != null)
@@ -103,9 +103,9 @@ public class CharacterStateReturnResourceToStore : CharacterStateAtBuilding
                     EventManager.Instance().TriggerEvent("hvstret");
                     if (Store.GetInstance() != null)
                     {
-                        Store.PendingResources pend = Store.GetInstance().AddToPendingResource(m_Character.GetPerson());
-                        if (pend != null)
-                            m_Character.MoveToLocation(pend.m_Position + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f)));
+                        Store.PendingResources pending = Store.GetInstance().AddToPendingResource(m_Character.GetPerson());
+                        if (pending != null)
+                            m_Character.MoveToLocation(pending.m_Position + new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-1f, 1f)));
                     }
                     else
                     {
