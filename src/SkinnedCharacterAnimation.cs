@@ -12,7 +12,7 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 
 	private Animation m_Animation;
 	private string m_CurrentClipName = System.String.Empty;
-	private Dictionary<string,AnimationRemap> m_RemapsByID  = new Dictionary<string, AnimationRemap>();
+	private Dictionary<string,AnimationRemap> m_RemapsByName  = new Dictionary<string, AnimationRemap>();
 	
 	[System.Serializable]public class AnimationRemap
 	{
@@ -37,7 +37,7 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 			//If we have a remap, it gets added to the id map
 			if(m_Remaps[i].m_RemapID != AnimationMappings.AnimationID.Invalid)
 			{
-				if(m_RemapsByID.ContainsKey(AnimationMappings.GetAnimationName(m_Remaps[i].m_RemapID)))
+				if(m_RemapsByName.ContainsKey(AnimationMappings.GetAnimationName(m_Remaps[i].m_RemapID)))
 				{
 					Debug.LogError(("ALREADY HAVE ANIMATION REMAP FOR " + m_Remaps[i].m_RemapID + "  " +  gameObject.name));
 				}
@@ -46,7 +46,7 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 					m_Animation.AddClip(m_Remaps[i].m_SkinnedAnimationClip,AnimationMappings.GetAnimationName(m_Remaps[i].m_RemapID));					
 					// Keyed by animation name rather than ID, so GetCurrentRemap and GetSyncSpeed
 					// can look up by the name of the clip being played.
-					m_RemapsByID[AnimationMappings.GetAnimationName(m_Remaps[i].m_RemapID)] = m_Remaps[i];
+					m_RemapsByName[AnimationMappings.GetAnimationName(m_Remaps[i].m_RemapID)] = m_Remaps[i];
 				}
 			}
 		}
@@ -95,9 +95,9 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 
 	public AnimationRemap GetCurrentRemap()
 	{
-		if(m_RemapsByID.ContainsKey(m_CurrentClipName))
+		if(m_RemapsByName.ContainsKey(m_CurrentClipName))
 		{
-			return m_RemapsByID[m_CurrentClipName];
+			return m_RemapsByName[m_CurrentClipName];
 		}
 		return null;
 	}
@@ -173,9 +173,9 @@ public class SkinnedCharacterAnimation : MonoBehaviour
 	}	
 	float GetSyncSpeed(string animationName)
 	{
-		if(m_RemapsByID.ContainsKey(animationName))
+		if(m_RemapsByName.ContainsKey(animationName))
 		{
-			return m_RemapsByID[animationName].m_SyncSpeed;
+			return m_RemapsByName[animationName].m_SyncSpeed;
 		}
 		return 1;
 	}
