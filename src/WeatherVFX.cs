@@ -152,7 +152,7 @@ public class WeatherVFX : MonoBehaviour
 		Vector3 pos = GameWorld.GetInstance().GetTerrainPosUnderTouch(new Vector2(xPos,zPos));
 		pos.y = pos.y + 0.1f;
 
-		Vector3 camPos = new Vector3(0,1,0);
+		Vector3 upVector = new Vector3(0,1,0);
 		
 		//Spawn a billboard at the point.
 		string textureName = "RainSplash";
@@ -166,7 +166,7 @@ public class WeatherVFX : MonoBehaviour
 		                                                                0.1f+UnityEngine.Random.value*fadeOutTime, 
 		                                                                maxAnimFrame, 
 		                                                                1, 
-		                                                                camPos, 
+		                                                                upVector, 
 		                                                                false,
 		                                                                Color.white);
 		
