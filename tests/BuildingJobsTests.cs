@@ -10,9 +10,9 @@ using Xunit;
 public class BuildingJobsTests
 {
 	// Build menu tab buttons and context buttons (view actions).
-	const int OpenBuildMenu = 201;
-	const int CampTab = 210;
-	const int ProductionTab = 213;
+	const int OpenBuildMenu = (int)MenuLayerHUDBuildMenu.MenuAction.eOpen;
+	const int CampTab = (int)MenuLayerHUDBuildMenu.MenuAction.eTabBG1;
+	const int ProductionTab = (int)MenuLayerHUDBuildMenu.MenuAction.eTabBG2;
 	const int ContextSlot0 = 301;
 	const int PopupExit = 10000;
 	const int PopupConfirm = 10001;

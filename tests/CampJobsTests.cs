@@ -208,8 +208,8 @@ public class CampJobsTests
 		HarvestableBuilding rocks = Play.Find<HarvestableBuilding>("Rocks");
 		Play.Tap(rocks);
 		Play.Seconds(1);
-		Play.Button(603);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eOne);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		Assert.True(rocks.IsHarvesting());
 
 		GameNotifications notifications = PlayerProfile.Instance().GameNotifications;

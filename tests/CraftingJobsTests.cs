@@ -35,7 +35,7 @@ public class CraftingJobsTests
 
 		int xp = economy.Xp;
 		float crafted = StatsManager.Instance().GetStat("ItemCrafted");
-		Play.Button(820); // the finished queue slot
+		Play.Button((int)MenuLayerHUDCrafting.MenuAction.eQueue0); // the finished queue slot
 		Assert.Equal(2, economy.GetResourceAmount("Bread"));
 		Assert.Empty(kitchen.GetCraftingTasks());
 		Assert.Equal(crafted + 2, StatsManager.Instance().GetStat("ItemCrafted"));
@@ -74,14 +74,14 @@ public class CraftingJobsTests
 		OpenCrafting(kitchen);
 		Assert.Equal(2, kitchen.CraftingSlotsUnlocked);
 
-		Play.Button(822); // the first locked slot
+		Play.Button((int)MenuLayerHUDCrafting.MenuAction.eQueue2); // the first locked slot
 		Assert.True(MenuRoot.Instance().IsPopupShown());
 		Play.Button(10001); // yes
 		Play.Frames(10);
 		Assert.Equal(3, kitchen.CraftingSlotsUnlocked);
 		Assert.Equal(80, Economy.Instance().Premium);
 
-		Play.Button(823);
+		Play.Button((int)MenuLayerHUDCrafting.MenuAction.eQueue3);
 		Play.Button(10001);
 		Play.Frames(10);
 		Assert.Equal(4, kitchen.CraftingSlotsUnlocked);
@@ -111,7 +111,7 @@ public class CraftingJobsTests
 		Economy economy = Economy.Instance();
 		economy.ModifyResourceAmount("Wood", economy.GetStoreCapacity() - economy.GetStoreUsed(), false);
 		Assert.True(economy.IsStoreFull());
-		Play.Button(801); // leave the menu
+		Play.Button((int)MenuLayerHUDCrafting.MenuAction.eExit); // leave the menu
 		Play.Frames(10);
 		TapHarvestItem(workshop);
 		Assert.Equal(1, economy.GetResourceAmount("FishingRod"));
@@ -134,7 +134,7 @@ public class CraftingJobsTests
 		Economy.Instance().ModifyResourceAmount("Wheat", 9, false);
 		Economy.Instance().Premium = 100;
 		OpenCrafting(kitchen);
-		Play.Button(822); // a third slot
+		Play.Button((int)MenuLayerHUDCrafting.MenuAction.eQueue2); // a third slot
 		Play.Button(10001);
 		Play.Frames(10);
 		DragRecipeToQueue(0);
@@ -192,7 +192,7 @@ public class CraftingJobsTests
 		Assert.NotEmpty(view.FindImage("Current_Image").GetTexturePath());
 		Assert.Equal(view.FindImage("Current_Image").GetTexturePath(), view.FindImage("Future_Image").GetTexturePath());
 
-		Play.Button(502);
+		Play.Button((int)MenuLayerHUDUpgrade.MenuAction.eUpgrade);
 		Assert.Equal(Building.BuildState.eBuildState_Upgrading, store.GetBuildState());
 		Assert.Equal(coins - next.m_BuildCostCoins, economy.Coins);
 		Assert.Equal(wood - 20, economy.GetResourceAmount("Wood"));
@@ -226,8 +226,8 @@ public class CraftingJobsTests
 	void AnUpgradeWithAMissingPrerequisiteIsShownAndRefusedBody()
 	{
 		CraftingBuilding kitchen = StartGameAtLevel(500); // level 5; the kitchen's level 2 also needs a level 2 campfire
-		Play.Button(201);
-		Play.Button(213); // production tab
+		Play.Button((int)MenuLayerHUDBuildMenu.MenuAction.eOpen);
+		Play.Button((int)MenuLayerHUDBuildMenu.MenuAction.eTabBG2); // production tab
 		Play.Frames(30);
 		MenuLayer layer = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDBuildMenu");
 		SVGEntity row = BuildMenuRow("Kitchen");
@@ -257,7 +257,7 @@ public class CraftingJobsTests
 		OpenUpgradeFromBuildMenu(1, "Workshop");
 		SVGResource view = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDUpgrade").GetSVGResource();
 		string planks = DictionaryManager.GetPhraseFromDefultDictionary("Plank");
-		Play.Button(510 + new[] { 0, 1, 2, 3 }.First(i => view.FindText("Item" + i + "_Title").GetText() == planks));
+		Play.Button((int)MenuLayerHUDUpgrade.MenuAction.eIngredient0 + new[] { 0, 1, 2, 3 }.First(i => view.FindText("Item" + i + "_Title").GetText() == planks));
 		Play.Frames(5);
 		Assert.True(MenuRoot.Instance().IsPopupShown());
 		SVGResource popup = MenuRoot.Instance().GetMenuLayer("MenuLayerGenericPopup").GetSVGResource();
@@ -346,10 +346,10 @@ public class CraftingJobsTests
 	/// <summary>Opens the build menu on a tab and taps the upgrade button of a building's row (it must be shown).</summary>
 	static void OpenUpgradeFromBuildMenu(int tab, string building)
 	{
-		Play.Button(201);
+		Play.Button((int)MenuLayerHUDBuildMenu.MenuAction.eOpen);
 		if (tab == 1)
 		{
-			Play.Button(213);
+			Play.Button((int)MenuLayerHUDBuildMenu.MenuAction.eTabBG2);
 		}
 		Play.Frames(30);
 		MenuLayer layer = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDBuildMenu");

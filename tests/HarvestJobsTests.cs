@@ -30,8 +30,8 @@ public class HarvestJobsTests
 
 		Play.Tap(field); // its only action opens the harvest menu
 		Assert.Equal("Harvest", MenuRoot.Instance().GetCurrentMenuName());
-		Play.Button(604); // two people
-		Play.Button(602); // harvest
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eTwo); // two people
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest); // harvest
 
 		Assert.Equal("HUD", MenuRoot.Instance().GetCurrentMenuName());
 		Assert.Equal(water - 4, eco.GetResourceAmount("Water")); // WaterQ2
@@ -75,8 +75,8 @@ public class HarvestJobsTests
 		}
 		Play.Tap(spot);
 		Assert.Equal("Harvest", MenuRoot.Instance().GetCurrentMenuName());
-		Play.Button(604);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eTwo);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 
 		Assert.Equal(berries - 2, eco.GetResourceAmount("Berries")); // the consumable
 		Assert.Equal(165, spot.GetHarvestTimeLeft());
@@ -150,7 +150,7 @@ public class HarvestJobsTests
 
 		Play.TapView(menu, stone.Find<Jet.SVG.SVGImage>("Item0_Icon"));
 		WaitUntil(menu.IsShowingRecyclePopout, 2);
-		Play.Button(406);
+		Play.Button((int)MenuLayerHUDStoreHouse.MenuAction.eRecycleConfirm);
 		Assert.Equal(9, eco.GetResourceAmount("Stone"));
 		Assert.Equal("9", menu.GetResourceCard("Stone").Find<Jet.SVG.SVGText>("Item0_Count").GetText());
 
@@ -194,8 +194,8 @@ public class HarvestJobsTests
 		HarvestableBuilding well = Play.Find<HarvestableBuilding>("Well");
 
 		Play.Tap(well);
-		Play.Button(605); // three people, 4 water each
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eThree); // three people, 4 water each
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		WaitUntil(() => Workers(well).Exists(p => p.IsAtAllocatedBuilding()), 60);
 		Play.FastForward(96);
 		WaitUntil(() => PendingCount("Water") == 12, 60);
@@ -240,8 +240,8 @@ public class HarvestJobsTests
 		ReachXp(50);
 		HarvestableBuilding field = Play.Find<HarvestableBuilding>("Field");
 		Play.Tap(field);
-		Play.Button(603);
-		Play.Button(602); // spring: carrots
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eOne);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest); // spring: carrots
 		Play.FastForward(7 * 86400); // summer comes while the worker walks there (the harvest waits)
 		Assert.Equal(WeatherManager.Season.eSummer, WeatherManager.Instance().GetCurrentSeason());
 		Assert.True(field.IsHarvesting());
@@ -269,8 +269,8 @@ public class HarvestJobsTests
 
 		eco.ModifyResourceAmount("Spade", -1, false);
 		Play.Tap(field);
-		Play.Button(603);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eOne);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerGenericPopup"), "no popup about the missing spade");
 		Assert.False(field.IsHarvesting());
 		Assert.Equal(15, eco.GetResourceAmount("Water"));
@@ -282,8 +282,8 @@ public class HarvestJobsTests
 		Play.TapWorld(new Vector3(0, 0, -15)); // bare ground: deselect
 		Play.Seconds(1);
 		Play.Tap(field);
-		Play.Button(603);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eOne);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerExchangePopup"), "no exchange offered for the missing water");
 		Assert.False(field.IsHarvesting());
 		Assert.Equal(1, eco.GetResourceAmount("Water"));
@@ -310,8 +310,8 @@ public class HarvestJobsTests
 			{
 				Play.Button(301); // chop wood
 			}
-			Play.Button(607);
-			Play.Button(602);
+			Play.Button((int)MenuLayerHUDHarvest.MenuAction.eFive);
+			Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		}
 		HarvestableBuilding well = Play.Find<HarvestableBuilding>("Well");
 		WaitUntil(() => Workers(well).Exists(p => p.IsAtAllocatedBuilding()), 60);
@@ -324,8 +324,8 @@ public class HarvestJobsTests
 		Play.Seconds(1);
 		ClaimAtStore("Water"); // the water carriers are free again, the menu still open
 		Assert.Equal("Harvest", MenuRoot.Instance().GetCurrentMenuName());
-		Play.Button(605);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eThree);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		Assert.True(field.IsHarvesting(), "the freed people could not be chosen");
 		Assert.Equal(3, Workers(field).Count);
 	}
@@ -345,8 +345,8 @@ public class HarvestJobsTests
 		int returned = 0;
 		EventManager.Instance().RegisterForEvent(o => returned++, "hvstret");
 		Play.Tap(well);
-		Play.Button(603);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eOne);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		PeopleManager.Person person = Workers(well)[0];
 		AICharacter character = person.m_AICharacter;
 		Assert.False(person.IsAtAllocatedBuilding());

@@ -64,7 +64,7 @@ public class QuestJobsTests
 		Until(() => quests.GetElementVisibility(UIElement.eBuild_OpenClose), 600, "the build button is unlocked");
 		Play.Frames(5);
 		Assert.True(Play.View("MenuLayerHUDBuildMenu", "OpenCloseButton").IsVisible());
-		Play.Button(201);
+		Play.Button((int)MenuLayerHUDBuildMenu.MenuAction.eOpen);
 		Play.Frames(30);
 		Assert.True(Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible());
 		Assert.Equal(new[] { "CampFire" }, MenuLayerHUDBuildMenu.GetCurrentCategoryData().Select(t => t.ToString()));
@@ -82,8 +82,8 @@ public class QuestJobsTests
 		Play.Frames(30);
 		Assert.Equal("Harvest", MenuRoot.Instance().GetCurrentMenuName());
 		Assert.True(Play.View("MenuLayer2DSpotlight", "Spotlight").IsVisible());
-		Play.Button(607);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eFive);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		Until(() => quests.IsTutorialQuestComplete("TutorialHarvestWater"), 120, "the harvest step ends");
 		Assert.True(quests.GetElementVisibility(UIElement.eHUD_Achievements) && quests.GetElementVisibility(UIElement.eHUD_Inbox));
 
@@ -116,7 +116,7 @@ public class QuestJobsTests
 		Until(() => MenuRoot.Instance().GetCurrentMenuName() == "Quests", 60, "the board opens");
 		Play.Frames(60);
 		Assert.Equal("QuestWelcome", MenuLayerHUDQuestBoard.GetSortedQuests()[0].m_QuestData.Data.m_Id);
-		Play.Button(1010);
+		Play.Button((int)MenuLayerHUDQuestBoard.MenuAction.eClaim0);
 		for (int i = 0; i < 40 && !quests.IsTutorialQuestComplete("TutorialCompleteQuest"); i++)
 		{
 			Play.Frames(10);
@@ -267,7 +267,7 @@ public class QuestJobsTests
 		int coins = economy.Coins;
 		int premium = economy.Premium;
 		int xp = economy.Xp;
-		Play.Button(1010 + cards.IndexOf(berries));
+		Play.Button((int)MenuLayerHUDQuestBoard.MenuAction.eClaim0 + cards.IndexOf(berries));
 		Play.Seconds(3);
 		Assert.Equal(QuestType.QuestState.Claimed, berries.State);
 		Assert.Equal(new[] { coins + 10, premium + 1, xp + 12, 0 }, new[] { economy.Coins, economy.Premium, economy.Xp, economy.GetResourceAmount("Berries") });
@@ -278,7 +278,7 @@ public class QuestJobsTests
 		cards = MenuLayerHUDQuestBoard.GetSortedQuests().Select(d => d.m_QuestData).ToList();
 		QuestType stone = cards.First(q => q.Data.m_Id == "GatherStone");
 		int index = quests.GetActiveQuests().IndexOf(stone);
-		Play.Button(1020 + cards.IndexOf(stone));
+		Play.Button((int)MenuLayerHUDQuestBoard.MenuAction.eDiscard0 + cards.IndexOf(stone));
 		Assert.True(MenuRoot.Instance().IsPopupShown("MenuLayerGenericPopup"));
 		Play.Button(10001);
 		Play.Frames(30);
@@ -288,7 +288,7 @@ public class QuestJobsTests
 		Assert.Equal(1, (int)StatsManager.Instance().GetStat("QuestCanceled"));
 		Assert.DoesNotContain(stone, MenuLayerHUDQuestBoard.GetSortedQuests().Select(d => d.m_QuestData));
 		Assert.DoesNotContain(cooldown, MenuLayerHUDQuestBoard.GetSortedQuests().Select(d => d.m_QuestData));
-		Play.Button(1001);
+		Play.Button((int)MenuLayerHUDQuestBoard.MenuAction.eExit);
 		Play.Seconds(12);
 		File.WriteAllLines(Path.Combine(folder, "board.txt"), quests.GetActiveQuests().Select(q => q.Data.m_Id + ":" + q.State + ":" + q.ExpiresAt + ":" + q.CreatedAtLevel));
 	}
@@ -335,7 +335,7 @@ public class QuestJobsTests
 		Jet.Menus.MenuLayer board = MenuRoot.Instance().GetMenuLayer("MenuLayerHUDQuestBoard");
 		Play.Drag(Play.ScreenPos(board, new Vector2(600, 700)), Play.ScreenPos(board, new Vector2(600, 550)));
 		QuestType top = cards[0].m_QuestData, second = cards[1].m_QuestData;
-		Play.Button(1020);
+		Play.Button((int)MenuLayerHUDQuestBoard.MenuAction.eDiscard0);
 		Play.Button(10001);
 		Play.Frames(30);
 		Assert.DoesNotContain(second, quests.GetActiveQuests());
@@ -446,8 +446,8 @@ public class QuestJobsTests
 		HarvestableBuilding well = Play.Find<HarvestableBuilding>("Well");
 		Play.Tap(well);
 		Play.Frames(30);
-		Play.Button(607);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eFive);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 		for (int i = 0; i < 100 && (well.IsHarvesting() || !water.IsWaitingToClaimStar()); i++)
 		{
 			Play.FastForward(60);

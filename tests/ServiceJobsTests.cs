@@ -413,8 +413,8 @@ public class ServiceJobsTests
 			Play.Button(301);
 			Play.Frames(10);
 		}
-		Play.Button(603);
-		Play.Button(602);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eOne);
+		Play.Button((int)MenuLayerHUDHarvest.MenuAction.eHarvest);
 	}
 
 
