@@ -144,13 +144,13 @@ public class AIManager
     private AICharacter Spawn(string path, Vector3 position)
     {
         GameObject prefab = Resources.Load(path) as GameObject;
-        GameObject obj = prefab != null ? Object.Instantiate(prefab) : new GameObject(path);
-        obj.transform.position = position;
+        GameObject spawned = prefab != null ? Object.Instantiate(prefab) : new GameObject(path);
+        spawned.transform.position = position;
 
-        AICharacter character = obj.GetComponent<AICharacter>();
+        AICharacter character = spawned.GetComponent<AICharacter>();
         if (character == null)
         {
-            character = obj.AddComponent<AICharacter>();
+            character = spawned.AddComponent<AICharacter>();
         }
         m_Characters.Add(character);
         return character;

@@ -163,24 +163,24 @@ public class Game : MonoBehaviour
 
 	private GameObject AddObject(string name, Transform parent, Vector3 position, params System.Type[] components)
 	{
-		GameObject obj = new GameObject(name);
-		obj.transform.parent = parent;
-		obj.transform.position = position;
+		GameObject sceneObject = new GameObject(name);
+		sceneObject.transform.parent = parent;
+		sceneObject.transform.position = position;
 		foreach (System.Type component in components)
 		{
-			obj.AddComponent(component);
+			sceneObject.AddComponent(component);
 		}
-		return obj;
+		return sceneObject;
 	}
 
 	private GameObject AddBox(string name, Transform parent, Vector3 centre, Vector3 size, params System.Type[] components)
 	{
-		GameObject obj = AddObject(name, parent, centre);
-		obj.AddComponent<BoxCollider>().size = size;
+		GameObject sceneObject = AddObject(name, parent, centre);
+		sceneObject.AddComponent<BoxCollider>().size = size;
 		foreach (System.Type component in components)
 		{
-			obj.AddComponent(component);
+			sceneObject.AddComponent(component);
 		}
-		return obj;
+		return sceneObject;
 	}
 }
