@@ -279,8 +279,8 @@ public class CampFireVFX : MonoBehaviour
 				// when the prefab changes.
 				if(m_PreviousParticleInstance != null)
 				{
-					ParticleSystem[] particleEmissionStopper = m_PreviousParticleInstance.GetComponentsInChildren<ParticleSystem>();
-					foreach(var system in particleEmissionStopper)
+					ParticleSystem[] previousParticleSystems = m_PreviousParticleInstance.GetComponentsInChildren<ParticleSystem>();
+					foreach(var system in previousParticleSystems)
 					{
 						var emission = system.emission;
 						emission.enabled = false;
