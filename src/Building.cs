@@ -629,8 +629,8 @@ public class Building : MonoBehaviour
                                 if (!hasRequiredItem)
                                 {
                                     string template = DictionaryManager.Instance().GetDictionary().GetPhrase("NeedRemoveTool");
-                                    string needllEtem = DictionaryManager.Instance().GetDictionary().GetPhrase(elevData.m_RemovalTool);
-                                    MenuLayerHUDProgressIndicators.ShowFloatAwayText(this, string.Format(template, needllEtem), MenuLayerHUDProgressIndicators.FloatAwayStyle.eErrorMessage);
+                                    string toolName = DictionaryManager.Instance().GetDictionary().GetPhrase(elevData.m_RemovalTool);
+                                    MenuLayerHUDProgressIndicators.ShowFloatAwayText(this, string.Format(template, toolName), MenuLayerHUDProgressIndicators.FloatAwayStyle.eErrorMessage);
                                 }
                             }
                         }

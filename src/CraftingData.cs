@@ -61,29 +61,29 @@ public class CraftingData
 	{
 		get
 		{
-			float num = 0f;
+			float seasonBonus = 0f;
 			if (Jet.Singleton<WeatherManager>.Instance().GetNumSeasonChanges() > 0)
 			{
 				WeatherManager.Season currentSeason = Jet.Singleton<WeatherManager>.Instance().GetCurrentSeason();
 				switch (currentSeason)
 				{
 				case WeatherManager.Season.eSpring:
-					num = this.m_SpringTimeBonusPercent;
+					seasonBonus = this.m_SpringTimeBonusPercent;
 					break;
 				case WeatherManager.Season.eSummer:
-					num = this.m_SummerTimeBonusPercent;
+					seasonBonus = this.m_SummerTimeBonusPercent;
 					break;
 				case WeatherManager.Season.eAutumn:
-					num = this.m_AutumnTimeBonusPercent;
+					seasonBonus = this.m_AutumnTimeBonusPercent;
 					break;
 				case WeatherManager.Season.eWinter:
-					num = this.m_WinterTimeBonusPercent;
+					seasonBonus = this.m_WinterTimeBonusPercent;
 					break;
 				}
 			}
-			float num2 = (float)this.m_TimeInSec;
-			num2 -= num2 * num;
-			return (int)num2;
+			float seconds = (float)this.m_TimeInSec;
+			seconds -= seconds * seasonBonus;
+			return (int)seconds;
 		}
 	}
 

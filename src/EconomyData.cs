@@ -208,17 +208,17 @@ public class EconomyLevelData
 	/// </summary>
 	public string GetLocalisedDescription()
 	{
-		var current = Jet.SVG.DictionaryManager.GetPhraseFromDefultDictionary(this.m_Id + "_Description");
+		var description = Jet.SVG.DictionaryManager.GetPhraseFromDefultDictionary(this.m_Id + "_Description");
 
-		if (current == null)
+		if (description == null)
 		{
-			current = Jet.SVG.DictionaryManager.GetPhraseFromDefultDictionary("PlaceholderBuildingDescription");
-			var str = Jet.SVG.DictionaryManager.GetPhraseFromDefultDictionary(this.m_Id);
-			if (str == null) str = this.m_Id;
-			return string.Format(current, str);
+			description = Jet.SVG.DictionaryManager.GetPhraseFromDefultDictionary("PlaceholderBuildingDescription");
+			var buildingName = Jet.SVG.DictionaryManager.GetPhraseFromDefultDictionary(this.m_Id);
+			if (buildingName == null) buildingName = this.m_Id;
+			return string.Format(description, buildingName);
 		}
 
-		return current;
+		return description;
 	}
 
 	public void AddTierData(EconomyLevelData data)

@@ -132,20 +132,20 @@ public class HarvestAction
 	/// </summary>
 	public void Parse(CSVDatabase.CSVRow entry)
 	{
-		int num = 1;
+		int people = 1;
 		for (;;)
 		{
-			float number = entry.GetNumber("Q" + num, 0f);
-			float num2 = entry.GetNumber("Mins" + num, 0f) * 60f;
-			int integer = entry.GetInteger("WaterQ" + num, 0);
-			if (num2 == 0f || number == 0f)
+			float amount = entry.GetNumber("Q" + people, 0f);
+			float seconds = entry.GetNumber("Mins" + people, 0f) * 60f;
+			int waterCost = entry.GetInteger("WaterQ" + people, 0);
+			if (seconds == 0f || amount == 0f)
 			{
 				break;
 			}
-			this.m_Amounts.Add(number);
-			this.m_Time.Add(num2);
-			this.m_WaterCost.Add(integer);
-			num++;
+			this.m_Amounts.Add(amount);
+			this.m_Time.Add(seconds);
+			this.m_WaterCost.Add(waterCost);
+			people++;
 		}
 		// Index order spring, summer, autumn, winter must match the Season enum values used to
 		// index these arrays.
@@ -179,30 +179,30 @@ public class HarvestAction
 		{
 			return 10f;
 		}
-		float num = 0f;
+		float seasonBonus = 0f;
 		if (Jet.Singleton<WeatherManager>.Instance().GetNumSeasonChanges() > 0)
 		{
 			WeatherManager.Season currentSeason = Jet.Singleton<WeatherManager>.Instance().GetCurrentSeason();
 			switch (currentSeason)
 			{
 			case WeatherManager.Season.eSpring:
-				num = this.m_SpringTimeBonusPercent;
+				seasonBonus = this.m_SpringTimeBonusPercent;
 				break;
 			case WeatherManager.Season.eSummer:
-				num = this.m_SummerTimeBonusPercent;
+				seasonBonus = this.m_SummerTimeBonusPercent;
 				break;
 			case WeatherManager.Season.eAutumn:
-				num = this.m_AutumnTimeBonusPercent;
+				seasonBonus = this.m_AutumnTimeBonusPercent;
 				break;
 			case WeatherManager.Season.eWinter:
-				num = this.m_WinterTimeBonusPercent;
+				seasonBonus = this.m_WinterTimeBonusPercent;
 				break;
 			}
 		}
-		float num2 = this.m_Time[numberOfPeople - 1];
+		float seconds = this.m_Time[numberOfPeople - 1];
 		// Same seasonal reduction as crafting, e.g. 300 s with a 10% bonus gives 270 s.
-		num2 -= num2 * num;
-		return num2;
+		seconds -= seconds * seasonBonus;
+		return seconds;
 	}
 
 	public float GetAmountOnComplete(int numberOfPeople)

@@ -113,10 +113,10 @@ public class SettingsDatabase : Singleton<SettingsDatabase>
 		{
 			return false;
 		}
-		bool flag;
-		if (bool.TryParse(value, out flag))
+		bool boolValue;
+		if (bool.TryParse(value, out boolValue))
 		{
-			return flag;
+			return boolValue;
 		}
 		float number;
 		if (float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
