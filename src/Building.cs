@@ -1893,7 +1893,7 @@ public class Building : MonoBehaviour
         int elevCost = GetEconomyData().m_BuildCostCoins;
         // The refund is rounded up. Example: a build cost of 150 coins at 0.5 gives 75, and a cost
         // of 5 at 0.5 gives 3.
-        int coins = (int)Mathf.CeilToInt(elevCost * refundMult);
+        int coins = Mathf.CeilToInt(elevCost * refundMult);
         if (coins > 0f)
         {
             Economy.Instance().Coins += coins;
@@ -2702,7 +2702,7 @@ public class Building : MonoBehaviour
         }
         // Repair time scales with the share of health that is missing. Example: a full repair time
         // of 600 s at 25% health needs 450 s.
-        float repairTimeSecs = (float)GetEconomyData().m_RepairTimeSeconds;
+        float repairTimeSecs = GetEconomyData().m_RepairTimeSeconds;
         float scale = 1f - GetHealthPercent();
         int output = (int)(repairTimeSecs * scale);
         return output;

@@ -39,7 +39,7 @@ public class CraftingTask
         m_Workers = assignedWorkers;
         m_TimeToComplete = data.TimeInSeconds;
 
-        m_TimeLastUpdated = (int)PlayerProfile.Instance().GetGameTime();
+        m_TimeLastUpdated = PlayerProfile.Instance().GetGameTime();
         m_TimeElapsed = 0;
 
     }
