@@ -2591,9 +2591,7 @@ public class Building : MonoBehaviour
     {
         if (m_IsBeingRepaired)
         {
-            int repairTime = m_RepairTime;
-            int timeLeft = repairTime - m_RepairTimeElapsed;
-            return timeLeft;
+            return m_RepairTime - m_RepairTimeElapsed;
         }
         return 0;
     }
@@ -2614,8 +2612,7 @@ public class Building : MonoBehaviour
             {
                 timeTotal = elevDataCur.m_BuildTimeSeconds;
             }
-            int timeLeft = timeTotal - timeElapsed;
-            return timeLeft;
+            return timeTotal - timeElapsed;
         }
         return 0;
     }
@@ -2636,8 +2633,7 @@ public class Building : MonoBehaviour
             {
                 timeTotal = elevDataCur.m_BuildTimeSeconds;
             }
-            int timeLeft = timeTotal - timeElapsed;
-            return timeLeft;
+            return timeTotal - timeElapsed;
         }
         return 0;
     }
@@ -2649,8 +2645,7 @@ public class Building : MonoBehaviour
             EconomyLevelData elevDataCur = GetEconomyData();
             int timeElapsed = m_RemoveTimeElaped;
             int timeTotal = elevDataCur.m_RemovalTimeSecs;
-            int timeLeft = timeTotal - timeElapsed;
-            return timeLeft;
+            return timeTotal - timeElapsed;
         }
         return 0;
     }
@@ -2704,8 +2699,7 @@ public class Building : MonoBehaviour
         // of 600 s at 25% health needs 450 s.
         float repairTimeSecs = GetEconomyData().m_RepairTimeSeconds;
         float scale = 1f - GetHealthPercent();
-        int output = (int)(repairTimeSecs * scale);
-        return output;
+        return (int)(repairTimeSecs * scale);
     }
 
     public bool IsDestroyed() { return m_IsDestroyed; }

@@ -347,8 +347,7 @@ public class CraftingBuilding : Building
             // build results
             int timeElapsed = firstTask.m_TimeElapsed;
             int timeToComplete = firstTask.m_TimeToComplete;
-            int timeToDisplay = firstTask.GetTimeRemaining();
-            return timeToDisplay;
+            return firstTask.GetTimeRemaining();
         }
         return 0;
     }

@@ -782,8 +782,7 @@ public class Economy : Jet.Singleton<Economy>
     {
       // This resource CANNOT be crafted nor harvested! (like Sunlight) - Check debug info window for these resources to be 
       // able to price and add them to the recipe list, with crafting times that make sense.
-      float assumedSecondsToCreateNonCraftableResource = SettingsDatabase.Instance().GetFloatSetting("SECONDS_ASSUMED_NON_CRAFTABLE_RESOURCE");
-      return assumedSecondsToCreateNonCraftableResource;
+      return SettingsDatabase.Instance().GetFloatSetting("SECONDS_ASSUMED_NON_CRAFTABLE_RESOURCE");
     }
   }
     

@@ -309,8 +309,7 @@ public class ScavengableBuilding : Building
         {
             int count = m_ScavengeTimeElapsed;
             int max = m_ScavengeTimeToComplete;
-            int sec = m_ScavengeTimeToComplete - m_ScavengeTimeElapsed;
-            return sec;
+            return m_ScavengeTimeToComplete - m_ScavengeTimeElapsed;
         }
         return 0;
     }
