@@ -47,7 +47,7 @@ public class CraftingBuilding : Building
 		{
 			// Purchased slots plus the economy's base slots, capped at 4; e.g. 3 base plus 2
 			// bought still gives 4.
-			return System.Math.Min(m_CraftingSlotsPurchased + GetEconomyData().m_CraftingSlots, 4);
+			return System.Math.Min(m_CraftingSlotsPurchased + GetEconomyData().m_CraftingSlots, GameConfig.MAX_CRAFTING_SLOTS);
 		}
 	}
 
@@ -62,7 +62,7 @@ public class CraftingBuilding : Building
 
 	public bool CanPurchaseACraftingSlot()
 	{
-		return (CraftingSlotsUnlocked < 4);
+		return (CraftingSlotsUnlocked < GameConfig.MAX_CRAFTING_SLOTS);
 	}
 
 	public int CraftingSlotsPurcahsed

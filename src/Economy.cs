@@ -370,7 +370,7 @@ public class Economy : Jet.Singleton<Economy>
 
   public int GetWater()
   {
-    return GetResourceAmount("Water");
+    return GetResourceAmount(GameConfig.RESOURCE_ID_WATER);
   }
 
   public void ModifyResourceAmount(string resourceId, int amount, bool awardXp)
@@ -1238,7 +1238,7 @@ public class Economy : Jet.Singleton<Economy>
   public void TopUpResources(HarvestAction action, int peopleAllocated)
   {
     TopUpResource(action.ConsumableId, action.ConsumableAmount);
-    TopUpResource("Water", action.GetWaterRequired(peopleAllocated));
+    TopUpResource(GameConfig.RESOURCE_ID_WATER, action.GetWaterRequired(peopleAllocated));
   }
 
   public void TopUpResources(CraftingData recipe)

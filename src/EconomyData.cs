@@ -262,7 +262,7 @@ public class EconomyLevelData
 		}
 		else
 		{
-			image.SetTextureFromPath("SVG/PNG/BuildingRenders/TestCube_3x3", false, default(Vector2));
+			image.SetTextureFromPath(GameConfig.BUILDING_FALLBACK_ICON_PATH, false, default(Vector2));
 		}
 	}
 }

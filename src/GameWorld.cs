@@ -240,7 +240,7 @@ public class GameWorld : MonoBehaviour
 
     public static string GameDefaultSavePath()
     {
-        return Application.persistentDataPath + "/GameWorldSave9.dat";
+        return Application.persistentDataPath + "/" + GameConfig.GAME_WORLD_DEFAULT_FILE_NAME;
     }
 
     public void LoadDefaultWorld()
@@ -399,7 +399,7 @@ public class GameWorld : MonoBehaviour
                 // At most five buildings are spawned per frame, so a large camp streams in over
                 // several frames without stalling. For example, 23 buildings take 5 frames
                 // (5+5+5+5+3).
-                for (int b = 0; b < 5; ++b)
+                for (int b = 0; b < GameConfig.BUILDINGS_TO_LOAD_PER_FRAME; ++b)
                 {
                     if (m_NumJsonBuildingsLoaded < bArray.Count)
                     {

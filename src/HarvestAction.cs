@@ -177,7 +177,7 @@ public class HarvestAction
 		// During the tutorial harvest quest a five-person crew always takes 10 seconds.
 		if (QuestManager.Instance().IsTutorialHarvestQuestActive() && numberOfPeople == 5)
 		{
-			return 10f;
+			return GameConfig.TUTORIAL_OVERRIDE_HARVEST_TIME;
 		}
 		float seasonBonus = 0f;
 		if (Jet.Singleton<WeatherManager>.Instance().GetNumSeasonChanges() > 0)

@@ -399,9 +399,9 @@ public class PeopleManager
         // Whatever the save held, the population is topped up to at least 15, so a missing or
         // short People array still yields a working village. For example, 9 loaded people gives 6
         // new ones with fresh ids.
-        if (m_AllPeople.Count < 15)
+        if (m_AllPeople.Count < GameConfig.MIN_NUM_OF_PEOPLE)
         {
-            int adding = 15 - m_AllPeople.Count;
+            int adding = GameConfig.MIN_NUM_OF_PEOPLE - m_AllPeople.Count;
             Debug.LogWarning("Population too low! Adding " + adding);
             CreatePeople(adding);
         }
@@ -413,7 +413,7 @@ public class PeopleManager
         // Unload empties the list without resetting the id counter, so new people continue from
         // the last id.
         Unload();
-        CreatePeople(15);
+        CreatePeople(GameConfig.MIN_NUM_OF_PEOPLE);
     }
 
     public List<Person> GetAllPeople()
@@ -449,7 +449,7 @@ public class PeopleManager
         // All four session stats must be positive: a finished craft, collected water, a started
         // repair and a completed quest.
         bool increaseValidFinshedCraftThisSession = StatsManager.Instance().GetThisSesssionStat("CraftComplete") > 0.0f;
-        bool increaseValidFinishedWaterFetchThisSession = StatsManager.Instance().GetThisSesssionResourceCollectedStat("Water") > 0.0f;
+        bool increaseValidFinishedWaterFetchThisSession = StatsManager.Instance().GetThisSesssionResourceCollectedStat(GameConfig.RESOURCE_ID_WATER) > 0.0f;
         bool increaseValidStartedRepairThisSession = StatsManager.Instance().GetThisSesssionStat("StartRepair") > 0.0f;
         bool increaseValidQuestCompleteThisSession = StatsManager.Instance().GetThisSesssionStat("QuestComplete") > 0.0f;
         bool increaseValidFreeFolk = GetAvailablePeopleCount() >= popIncreaseMinFreePeople;

@@ -479,7 +479,7 @@ public class TechTree
 	public bool IsTechSoftCapped (int unlockedAtLevel)
 	{
 		// Assume that anything unlocked after 50 is 'Team Caps'
-		if (GameCheats.OBEY_SOFT_CAP && unlockedAtLevel > 50 )
+		if (GameCheats.OBEY_SOFT_CAP && unlockedAtLevel > GameConfig.LEVEL_CAP_SOFT )
 		{
 			return true;
 		}
