@@ -178,7 +178,7 @@ public class CampFire : Building
         base.ExtractDBProperties();
 
         float fireX = 0.0f;
-        float fireY = 0.0f;
+        float fireZ = 0.0f;
         Newtonsoft.Json.Linq.JToken jsonX = GetDatabaseObjectProperty("FirePosX");
         if (jsonX != null)
         {
@@ -187,11 +187,11 @@ public class CampFire : Building
         Newtonsoft.Json.Linq.JToken jsonZ = GetDatabaseObjectProperty("FirePosZ");
         if (jsonZ != null)
         {
-            fireY = (float)jsonZ;
+            fireZ = (float)jsonZ;
         }
         // The database Z value goes into the vector's z component; height is always 0 relative to
         // the building.
-        m_CampFirePos = new UnityEngine.Vector3(fireX, 0, fireY);
+        m_CampFirePos = new UnityEngine.Vector3(fireX, 0, fireZ);
 
         // Properties can be re-extracted after the VFX exists, so its position is refreshed here
         // too.

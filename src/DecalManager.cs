@@ -68,11 +68,11 @@ public class DecalManager : MonoBehaviour
 			{
 				facingRotation = Quaternion.Euler(0f, 0f, UnityEngine.Random.Range(0f,360f));
 			}
-			Vector2 s = m_size;
-			m_pos[0] = m_CentrePos + rot * facingRotation * new Vector3(-s.x, -s.y, 0);
-			m_pos[1] = m_CentrePos + rot * facingRotation * new Vector3(s.x, -s.y, 0);
-			m_pos[2] = m_CentrePos + rot * facingRotation *  new Vector3(s.x, s.y, 0);
-			m_pos[3] = m_CentrePos + rot * facingRotation *  new Vector3(-s.x, s.y, 0);
+			Vector2 halfSize = m_size;
+			m_pos[0] = m_CentrePos + rot * facingRotation * new Vector3(-halfSize.x, -halfSize.y, 0);
+			m_pos[1] = m_CentrePos + rot * facingRotation * new Vector3(halfSize.x, -halfSize.y, 0);
+			m_pos[2] = m_CentrePos + rot * facingRotation *  new Vector3(halfSize.x, halfSize.y, 0);
+			m_pos[3] = m_CentrePos + rot * facingRotation *  new Vector3(-halfSize.x, halfSize.y, 0);
 		}
 	}
 
@@ -126,15 +126,15 @@ public class DecalManager : MonoBehaviour
 
 	private int m_Count;
 
-	public void AddDecal(Decal b)
+	public void AddDecal(Decal decal)
 	{
-		m_Decals.Add(b);
+		m_Decals.Add(decal);
 		m_Dirty = true;
 	}
 
-	public void RemoveDecal(Decal b)
+	public void RemoveDecal(Decal decal)
 	{
-		m_Decals.Remove(b);
+		m_Decals.Remove(decal);
 		m_Dirty = true;
 	}
 
@@ -217,12 +217,12 @@ public class DecalManager : MonoBehaviour
 				float z = UnityEngine.Random.Range(minZ, maxZ);
 				if(spawnTransform != null)
 				{
-					float test = UnityEngine.Random.Range(0f,360f);
-					Vector3 v = (Quaternion.Euler(0f, test, 0f) * (new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f),0f,0f)));
-					v = spawnTransform.localToWorldMatrix * v;
-					v += pos;
-					x = v.x;
-					z = v.z;
+					float angle = UnityEngine.Random.Range(0f,360f);
+					Vector3 spot = (Quaternion.Euler(0f, angle, 0f) * (new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f),0f,0f)));
+					spot = spawnTransform.localToWorldMatrix * spot;
+					spot += pos;
+					x = spot.x;
+					z = spot.z;
 				}
 
 				float width = decalData.m_Size.x * 0.5f;
@@ -331,23 +331,23 @@ public class DecalManager : MonoBehaviour
 		m_Count = 0;
 		Vector3 upDir = new Vector3(0,1,0);
 		
-		foreach(Decal tree in m_Decals)
+		foreach(Decal decal in m_Decals)
 		{
-			if(!tree.m_Visible)
+			if(!decal.m_Visible)
 			{
 				continue;
 			}
 			if(m_Count * 4 < m_Vertices.Count)
 			{
 				// Corners are written in reverse order, matching the winding of the indices below.
-				m_Vertices[(m_Count*4)    ] = tree.m_pos[3];
-				m_Vertices[(m_Count*4) + 1] = tree.m_pos[2];
-				m_Vertices[(m_Count*4) + 2] = tree.m_pos[1];
-				m_Vertices[(m_Count*4) + 3] = tree.m_pos[0];
-				m_UVs[(m_Count*4)    ] = tree.m_uvs[3];
-				m_UVs[(m_Count*4) + 1] = tree.m_uvs[2];
-				m_UVs[(m_Count*4) + 2] = tree.m_uvs[1];
-				m_UVs[(m_Count*4) + 3] = tree.m_uvs[0];
+				m_Vertices[(m_Count*4)    ] = decal.m_pos[3];
+				m_Vertices[(m_Count*4) + 1] = decal.m_pos[2];
+				m_Vertices[(m_Count*4) + 2] = decal.m_pos[1];
+				m_Vertices[(m_Count*4) + 3] = decal.m_pos[0];
+				m_UVs[(m_Count*4)    ] = decal.m_uvs[3];
+				m_UVs[(m_Count*4) + 1] = decal.m_uvs[2];
+				m_UVs[(m_Count*4) + 2] = decal.m_uvs[1];
+				m_UVs[(m_Count*4) + 3] = decal.m_uvs[0];
 				m_Normals[(m_Count*4)    ] = upDir;
 				m_Normals[(m_Count*4)  + 1] = upDir;
 				m_Normals[(m_Count*4)  + 2] = upDir;
@@ -355,20 +355,20 @@ public class DecalManager : MonoBehaviour
 			}
 			else
 			{
-				m_Vertices.Add( tree.m_pos[3] );
-				m_Vertices.Add( tree.m_pos[2] );
-				m_Vertices.Add( tree.m_pos[1] );
-				m_Vertices.Add( tree.m_pos[0] );
+				m_Vertices.Add( decal.m_pos[3] );
+				m_Vertices.Add( decal.m_pos[2] );
+				m_Vertices.Add( decal.m_pos[1] );
+				m_Vertices.Add( decal.m_pos[0] );
 				
 				m_Normals.Add(upDir);
 				m_Normals.Add(upDir);
 				m_Normals.Add(upDir);
 				m_Normals.Add(upDir);
 
-				m_UVs.Add( tree.m_uvs[3] );
-				m_UVs.Add( tree.m_uvs[2] );
-				m_UVs.Add( tree.m_uvs[1] );
-				m_UVs.Add( tree.m_uvs[0] );
+				m_UVs.Add( decal.m_uvs[3] );
+				m_UVs.Add( decal.m_uvs[2] );
+				m_UVs.Add( decal.m_uvs[1] );
+				m_UVs.Add( decal.m_uvs[0] );
 
 				
 				m_TriIndices.Add(m_Count*4);

@@ -210,11 +210,11 @@ public class Economy : Jet.Singleton<Economy>
     m_XpLevel = Mathf.FloorToInt(m_XpLevel);
     int originalLevel = (int)m_XpLevel;
 
-    bool calculateLevel = false;
+    bool levelCalculated = false;
     // The level goes up one step at a time until the XP no longer reaches the next threshold. A
     // large XP gain can therefore cross several levels within one call; each level's reward is
     // granted below, and the level-up menu shows the final one.
-    while (!calculateLevel)
+    while (!levelCalculated)
     {
       int reqForNextLevel = GetXpForLevel((int)m_XpLevel + 1);
       if (m_Xp >= reqForNextLevel)
@@ -263,7 +263,7 @@ public class Economy : Jet.Singleton<Economy>
           }
         }
 
-        calculateLevel = true;
+        levelCalculated = true;
       }
     }
   }

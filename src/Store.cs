@@ -169,7 +169,7 @@ public class Store : Building
     /// </summary>
     public Vector3 GetPendingResourceLocation(int offset = 0, bool allowOverlap = false)
     {
-        Vector2 store = GetGridSize() * 0.5f;
+        Vector2 halfSize = GetGridSize() * 0.5f;
         Vector3 pos = transform.position;
 
         int slot = m_PendingResources.Count + offset;
@@ -177,64 +177,64 @@ public class Store : Building
         switch (slot)
         {
             case 0:
-                pos.x += store.x;
+                pos.x += halfSize.x;
                 break;
             case 1:
-                pos.x -= store.x;
+                pos.x -= halfSize.x;
                 break;
             case 2:
-                pos.z += store.y;
+                pos.z += halfSize.y;
                 break;
             case 3:
-                pos.z -= store.y;
+                pos.z -= halfSize.y;
                 break;
             case 4:
-                pos.x += store.x;
-                pos.z += store.y;
+                pos.x += halfSize.x;
+                pos.z += halfSize.y;
                 break;
             case 5:
-                pos.x += store.x;
-                pos.z -= store.y;
+                pos.x += halfSize.x;
+                pos.z -= halfSize.y;
                 break;
             case 6:
-                pos.x -= store.x;
-                pos.z += store.y;
+                pos.x -= halfSize.x;
+                pos.z += halfSize.y;
                 break;
             case 7:
-                pos.x -= store.x;
-                pos.z -= store.y;
+                pos.x -= halfSize.x;
+                pos.z -= halfSize.y;
                 break;
             case 8:
-                pos.x += store.x * 0.5f;
-                pos.z += store.y;
+                pos.x += halfSize.x * 0.5f;
+                pos.z += halfSize.y;
                 break;
             case 9:
-                pos.x -= store.x * 0.5f;
-                pos.z -= store.y;
+                pos.x -= halfSize.x * 0.5f;
+                pos.z -= halfSize.y;
                 break;
             case 10:
-                pos.x -= store.x * 0.5f;
-                pos.z += store.y;
+                pos.x -= halfSize.x * 0.5f;
+                pos.z += halfSize.y;
                 break;
             case 11:
-                pos.x += store.x * 0.5f;
-                pos.z -= store.y;
+                pos.x += halfSize.x * 0.5f;
+                pos.z -= halfSize.y;
                 break;
             case 12:
-                pos.x += store.x;
-                pos.z += store.y * 0.5f;
+                pos.x += halfSize.x;
+                pos.z += halfSize.y * 0.5f;
                 break;
             case 13:
-                pos.x += store.x;
-                pos.z -= store.y * 0.5f;
+                pos.x += halfSize.x;
+                pos.z -= halfSize.y * 0.5f;
                 break;
             case 14:
-                pos.x -= store.x;
-                pos.z += store.y * 0.5f;
+                pos.x -= halfSize.x;
+                pos.z += halfSize.y * 0.5f;
                 break;
             case 15:
-                pos.x -= store.x;
-                pos.z -= store.y * 0.5f;
+                pos.x -= halfSize.x;
+                pos.z -= halfSize.y * 0.5f;
                 break;
             default:
                 {
