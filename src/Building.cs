@@ -105,12 +105,12 @@ public class Building : MonoBehaviour
         // The arrival radius grows with the footprint but never drops below 2.5. Example: a 4x4
         // footprint has magnitude 5.66, times 0.6 gives 3.39; a 1x1 footprint gives 0.85, so 2.5
         // is used. Height is ignored.
-        float distSq = Mathf.Max(gridSize.magnitude * 0.6f, 2.5f);
-        Vector3 dist = (transform.position - character.transform.position);
-        dist.y = 0f;
+        float arrivalRadius = Mathf.Max(gridSize.magnitude * 0.6f, 2.5f);
+        Vector3 offset = (transform.position - character.transform.position);
+        offset.y = 0f;
 
-        float dist2 = dist.magnitude;
-        if (dist2 < distSq)
+        float distance = offset.magnitude;
+        if (distance < arrivalRadius)
         {
              return true;
         }
@@ -2398,8 +2398,8 @@ public class Building : MonoBehaviour
     {
         for (int i = 0; i < (int)BuildState.eBuildState_Count; ++i)
         {
-            string test = GetBuildStateID((BuildState)i);
-            if (test == id)
+            string stateID = GetBuildStateID((BuildState)i);
+            if (stateID == id)
             {
                 return (BuildState)i;
             }

@@ -435,14 +435,14 @@ public class CraftingBuilding : Building
 		//SLOTS
 		data["CSlots"] = m_CraftingSlotsPurchased;
 		//TASKS
-		JArray array = new JArray();
+		JArray tasks = new JArray();
         for (int i = 0; i < m_CraftingTasks.Count; i++)
         {
-            JObject item = new JObject();
-            m_CraftingTasks[i].Serialize(ref item);
-            array.Add(item);
+            JObject taskData = new JObject();
+            m_CraftingTasks[i].Serialize(ref taskData);
+            tasks.Add(taskData);
         }
-        data["CTasks"] = array;
+        data["CTasks"] = tasks;
     }
 
     // Deserialize building from json

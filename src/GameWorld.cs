@@ -172,8 +172,8 @@ public class GameWorld : MonoBehaviour
             JObject managedSaveData = new JObject();
             m_PeopleManager.Serialize(ref managedSaveData);
 
-            JObject oManagers = new JObject();
-            m_ObstacleManager.Serialize(ref oManagers);
+            JObject obstacleManager = new JObject();
+            m_ObstacleManager.Serialize(ref obstacleManager);
             JObject economy = new JObject();
             Jet.Singleton<Economy>.Instance().Serialize(ref economy);
             JObject weather = new JObject();
@@ -195,7 +195,7 @@ public class GameWorld : MonoBehaviour
             data[SaveGameFormat.GetOptimisedID("Advertising")] = advert;
             data[SaveGameFormat.GetOptimisedID("DailyRewards")] = rewardsMan;
             data[SaveGameFormat.GetOptimisedID("PeopleManager")] = managedSaveData;
-            data[SaveGameFormat.GetOptimisedID("Obstacles")] = oManagers;
+            data[SaveGameFormat.GetOptimisedID("Obstacles")] = obstacleManager;
             data[SaveGameFormat.GetOptimisedID("Economy")] = economy;
             data[SaveGameFormat.GetOptimisedID("Weather")] = weather;
             data[SaveGameFormat.GetOptimisedID("Scavenge")] = scavengeManager;
@@ -1030,9 +1030,9 @@ public class GameWorld : MonoBehaviour
         return b;
     }
 
-    public Building SpawnBuilding(string building, Vector3 position)
+    public Building SpawnBuilding(string databaseID, Vector3 position)
     {
-        JToken bData = Jet.Singleton<ObjectDatabase>.Instance().GetBuildingData(building);
+        JToken bData = Jet.Singleton<ObjectDatabase>.Instance().GetBuildingData(databaseID);
 
         if (bData == null)
             return null;
@@ -1052,7 +1052,7 @@ public class GameWorld : MonoBehaviour
 
             if (b != null)
             {
-                b.SetDatabaseObject(bData, building);
+                b.SetDatabaseObject(bData, databaseID);
                 b.SetLevel(1);
                 m_AllBuildings.Add(b);
                 m_WorldStatePollDirty = true;

@@ -86,14 +86,14 @@ public class GameWorldGrid {
         var markerPrefab = markerPrefabAsset as GameObject;
         if (markerPrefab != null) {
 
-            GameObject obj = (GameObject)GameObject.Instantiate(markerPrefab);
-            obj.transform.parent = m_Parent;
+            GameObject markerObject = (GameObject)GameObject.Instantiate(markerPrefab);
+            markerObject.transform.parent = m_Parent;
             // Markers start at the parent origin; ShowGrid sets their real position later.
-            obj.transform.localPosition = new Vector3();
+            markerObject.transform.localPosition = new Vector3();
 
-            marker = obj.GetComponent<PlotMarker>();
+            marker = markerObject.GetComponent<PlotMarker>();
             m_Markers[x][z] = marker;
-            m_MarkerObjects[x][z] = obj;
+            m_MarkerObjects[x][z] = markerObject;
         }
     }
 

@@ -416,10 +416,10 @@ public class HarvestableBuilding : Building
 						asset = m_CropAssetData.m_CropAssetStage3;
 					}
 
-					GameObject obj = Resources.Load("Prefabs/BuildingAssets/" + asset) as GameObject;
-					if (obj != null)
+					GameObject cropPrefab = Resources.Load("Prefabs/BuildingAssets/" + asset) as GameObject;
+					if (cropPrefab != null)
 					{
-						m_CropAsset = Instantiate(obj);
+						m_CropAsset = Instantiate(cropPrefab);
 						m_CropAsset.transform.position = transform.position;
 						m_CropAsset.transform.parent = transform;
 					}

@@ -258,15 +258,15 @@ public class ScavengableBuilding : Building
             return true;
         else if (IsScavenging())
         {
-            int count = m_ScavengeTimeElapsed;
-            int max = m_ScavengeTimeToComplete;
-            int sec = m_ScavengeTimeToComplete - m_ScavengeTimeElapsed;
+            int timeElapsed = m_ScavengeTimeElapsed;
+            int timeToComplete = m_ScavengeTimeToComplete;
+            int timeLeft = m_ScavengeTimeToComplete - m_ScavengeTimeElapsed;
 
             // Clamped because elapsed can pass the duration by the last frame's delta.
-            float progress = Mathf.Clamp01((float)count / (float)max);
+            float progress = Mathf.Clamp01((float)timeElapsed / (float)timeToComplete);
             bar.m_BarAnimationScaleNull.SetScale(new Vector4(progress, 1.0f, 1.0f, 1.0f));
             bar.m_Icon.SetTexture(ContextButton.Icon.Scavenge, false, Vector2.zero);
-            bar.m_TimeVal.SetNumber(sec, SVGTextNumberFormat.SVGTextNumberFormat_dD_hH_mM_sS_Longest2); 
+            bar.m_TimeVal.SetNumber(timeLeft, SVGTextNumberFormat.SVGTextNumberFormat_dD_hH_mM_sS_Longest2); 
 
             return true;
         }
@@ -307,8 +307,8 @@ public class ScavengableBuilding : Building
     {
         if ( IsScavenging() == true )
         {
-            int count = m_ScavengeTimeElapsed;
-            int max = m_ScavengeTimeToComplete;
+            int timeElapsed = m_ScavengeTimeElapsed;
+            int timeToComplete = m_ScavengeTimeToComplete;
             return m_ScavengeTimeToComplete - m_ScavengeTimeElapsed;
         }
         return 0;
@@ -379,20 +379,20 @@ public class ScavengableBuilding : Building
             JToken workers = scavengeData["SWorkers"];
             if (workers != null)
             {
-                JArray array = workers as JArray;
-                for (int i = 0; i < array.Count; ++i)
+                JArray workerIDs = workers as JArray;
+                for (int i = 0; i < workerIDs.Count; ++i)
                 {
-                    PeopleManager.Person person = GameWorld.GetInstance().GetPeopleManager().GetPersonById((int)array[i]);
+                    PeopleManager.Person person = GameWorld.GetInstance().GetPeopleManager().GetPersonById((int)workerIDs[i]);
                     // Workers are re-allocated with the harvesting reason, not the scavenge reason
                     // used when the scavenge started.
                     person.AllocateToBuilding(this, PeopleManager.Person.BuildingAllocationReason.eHarvesting);
                     m_Scavengers.Add(person);
                 }
             }
-            JToken hired = scavengeData["SClaimed"];
-            if (hired != null)
+            JToken claimed = scavengeData["SClaimed"];
+            if (claimed != null)
             {
-                m_ScavengeClaimed = (int)hired;
+                m_ScavengeClaimed = (int)claimed;
             }
         }
     }
