@@ -50,7 +50,7 @@ public class HarvestableBuilding : Building
 		{
 			if (IsHarvesting())
 			{
-				buttons.Add(new ContextButton("CancelHarvest", "Close.png"));
+				buttons.Add(new ContextButton("CancelHarvest", ContextButton.Icon.Cross));
 			}
 			else if (IsHarvestingAllowed() && QuestManager.Instance().GetElementVisibility(UIElement.eContext_Harvest))
 			{
