@@ -824,9 +824,8 @@ public class GameWorld : MonoBehaviour
         float rayDist = 0.0f;
         seaPlane.Raycast( ray, out rayDist);
 
-        Vector3 hitPos = ray.origin + ray.direction * rayDist;
 
-        return hitPos;
+        return ray.origin + ray.direction * rayDist;
     }
 
     public Building GetBuildingAtWorldPos(Vector3 pos)

@@ -634,9 +634,8 @@ public class HarvestableBuilding : Building
 		{
 			int timeElapsed = m_HarvestTimeElapsed;
 			int timeToComplete = m_HarvestTimeToComplete;
-			int timeLeft = m_HarvestTimeToComplete - m_HarvestTimeElapsed;
 
-			return timeLeft;
+			return m_HarvestTimeToComplete - m_HarvestTimeElapsed;
 		}
 
 		return 0;
