@@ -182,8 +182,7 @@ public class HarvestAction
 		float seasonBonus = 0f;
 		if (Jet.Singleton<WeatherManager>.Instance().GetNumSeasonChanges() > 0)
 		{
-			WeatherManager.Season currentSeason = Jet.Singleton<WeatherManager>.Instance().GetCurrentSeason();
-			switch (currentSeason)
+			switch (Jet.Singleton<WeatherManager>.Instance().GetCurrentSeason())
 			{
 			case WeatherManager.Season.eSpring:
 				seasonBonus = this.m_SpringTimeBonusPercent;
