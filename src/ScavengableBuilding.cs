@@ -307,8 +307,6 @@ public class ScavengableBuilding : Building
     {
         if ( IsScavenging() == true )
         {
-            int timeElapsed = m_ScavengeTimeElapsed;
-            int timeToComplete = m_ScavengeTimeToComplete;
             return m_ScavengeTimeToComplete - m_ScavengeTimeElapsed;
         }
         return 0;
